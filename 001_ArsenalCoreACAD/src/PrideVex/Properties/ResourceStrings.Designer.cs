@@ -1,0 +1,90 @@
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.Resources;
+using System.Runtime.CompilerServices;
+
+namespace PrideVex.Properties
+{
+    /// <summary>
+    ///   Clase de recurso fuertemente tipado, para buscar cadenas traducidas, etc.
+    /// </summary>
+    [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+    [DebuggerNonUserCode]
+    internal class ResourceStrings
+    {
+      private static ResourceManager resourceMan;
+      private static CultureInfo resourceCulture;
+
+      internal ResourceStrings()
+      {
+      }
+
+      /// <summary>
+      ///   Devuelve la instancia de ResourceManager almacenada en caché utilizada por esta clase.
+      /// </summary>
+      [EditorBrowsable(EditorBrowsableState.Advanced)]
+      internal static System.Resources.ResourceManager ResourceManager
+      {
+        get
+        {
+          if (ResourceStrings.resourceMan == null)
+            ResourceStrings.resourceMan = new System.Resources.ResourceManager("A.A", typeof (ResourceStrings).Assembly);
+          return ResourceStrings.resourceMan;
+        }
+      }
+
+      /// <summary>
+      ///   Reemplaza la propiedad CurrentUICulture del subproceso actual para todas las
+      ///   búsquedas de recursos mediante esta clase de recurso fuertemente tipado.
+      /// </summary>
+      [EditorBrowsable(EditorBrowsableState.Advanced)]
+      internal static CultureInfo Culture
+      {
+        get => ResourceStrings.resourceCulture;
+        set => ResourceStrings.resourceCulture = value;
+      }
+
+      /// <summary>
+      ///   Busca un recurso de tipo System.Drawing.Bitmap adaptado.
+      /// </summary>
+      internal static Bitmap BitmapOne()
+      {
+        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.A(), ResourceStrings.resourceCulture);
+      }
+
+      /// <summary>
+      ///   Busca un recurso de tipo System.Drawing.Bitmap adaptado.
+      /// </summary>
+      internal static Bitmap BitmapTwo()
+      {
+        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.a(), ResourceStrings.resourceCulture);
+      }
+
+      /// <summary>
+      ///   Busca un recurso de tipo System.Drawing.Bitmap adaptado.
+      /// </summary>
+      internal static Bitmap BitmapThree()
+      {
+        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.B(), ResourceStrings.resourceCulture);
+      }
+
+      /// <summary>
+      ///   Busca un recurso de tipo System.Drawing.Bitmap adaptado.
+      /// </summary>
+      internal static Bitmap BitmapFour()
+      {
+        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.b(), ResourceStrings.resourceCulture);
+      }
+
+      /// <summary>
+      ///   Busca un recurso de tipo System.Drawing.Bitmap adaptado.
+      /// </summary>
+      internal static Bitmap BitmapFive()
+      {
+        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.C(), ResourceStrings.resourceCulture);
+      }
+    }
+}

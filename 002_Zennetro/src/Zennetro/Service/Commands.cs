@@ -1,0 +1,159 @@
+using Autodesk.AutoCAD.ApplicationServices.Core;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.Windows;
+using Autodesk.AutoCAD.ApplicationServices;
+using System.Linq;
+using System.Windows;
+using Zennetro.View;
+using Zennetro.ViewModel;
+using Zennetro.Service;
+using Zennetro.Service.Serializable;
+using ArsenalCoreACAD.Utils;
+using Zennetro.Initialize;
+using Autodesk.AutoCAD.DatabaseServices;
+using System.IO;
+namespace Zennetro.Service
+{
+    public class Commands
+    {
+        [CommandMethod("NDShowObjects")]
+        static public void CmdShowObjects()
+        {
+            // Only runs when a request is pending; the flag is cleared at the end either way, so
+            // one request is handled once.
+            if (VMCADMGR._ShowObjects)
+            {
+                if (Controller._vmSlide?.Context != null)
+                {
+                    var cotnextCAD = Controller._vmSlide.Context as VMContextCAD;
+                    if (cotnextCAD?.CADMGR != null)
+                    {
+                        // Transient events are muted while the database is changed so the edits
+                        // below are not fed back into the transient list.
+                        VMCADMGR._transienteEventsDesabled = true;
+                        MGDTransaction.Open((doc, ed, db, t, commitAction) =>
+                        {
+                            var modelSpace = t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
+                            // Keys are copied first because the loop writes back into the same
+                            // dictionary.
+                            var lstObjs = cotnextCAD.CADMGR.LstObjTransiente.Keys.ToList();
+                            foreach (var objES in lstObjs)
+                            {
+                              
+                                // Objects marked erased but still holding a database id are opened
+                                // including erased ones and then erased for real.
+                                if (objES.Id.IsValid && objES.IsErased)
+                                {
+                                    var mgdObj = t.GetObject(objES.Id, OpenMode.ForWrite, true, false) as Entity;
+                                    if (mgdObj != null)
+                                    {
+                                        mgdObj.Erase(false);
+                                    }
+                                }
+                                else if (!objES.Id.IsValid)
+                                {
+                                    // Objects with no valid id have never been added, so they go
+                                    // into the current space and their new id is recorded.
+                                    modelSpace.AppendEntity(objES as Entity);
+                                    t.AddNewlyCreatedDBObject(objES, true);
+                                    cotnextCAD.CADMGR.LstObjTransiente[objES as Entity] = objES.Id;
+                                }
+                            }
+                        }, null, true, true);
+                        VMCADMGR._transienteEventsDesabled = false;
+                    }
+                }
+            }
+            VMCADMGR._ShowObjects = false;
+        }
+        [CommandMethod("Telnotix")]
+        static public void CmdTelnoTix()
+        {
+            Controller.CreatePalette();
+            // Toggles the button and the palette separately; they stay in step only if they
+            // matched before.
+            Startup.btPalletStatus.IsChecked = !Startup.btPalletStatus.IsChecked;
+            Controller._paletteBrowser.Visible = !Controller._paletteBrowser.Visible;
+        }
+        [CommandMethod("TelnotixSwap")]
+        static public void CmdTelnoTixPallet()
+        {
+            Controller.CreatePalette();
+            // Makes the palette visibility follow the button state instead of toggling it.
+            if (Startup.btPalletStatus.IsChecked)
+            {
+                Controller._paletteBrowser.Visible = true;
+            }
+            else
+            {
+                Controller._paletteBrowser.Visible = false;
+            }
+        }
+        [CommandMethod("NDNext")]
+        static public void cmdNextNote()
+        {
+            if (Controller._vmPalette != null && Controller._vmPalette.SelectedNotebook != null)
+            {
+                Controller._vmPalette.SelectedNotebook.Next();
+            }
+        }
+        [CommandMethod("NDPrev")]
+        static public void cmdPrevNote()
+        {
+            if (Controller._vmPalette != null && Controller._vmPalette.SelectedNotebook != null)
+            {
+                Controller._vmPalette.SelectedNotebook.Previous();
+            }
+        }
+
+        [CommandMethod("ndsettings")]
+        public static void cmdNdSettings()
+        {
+            VISettings newSettings = new VISettings();
+            // Edits a clone so cancelling the dialog leaves the live settings untouched.
+            VMSettings vmSettings = new VMSettings(Controller.SettingsLocal.Clone());
+            newSettings.DataContext = vmSettings;
+            Controller.SetDefaultWindowsOwner(newSettings);
+            if (Controller.ShowDialog(newSettings) == true)
+            {
+                vmSettings.ApplyUserChanges();
+            }
+        }
+        [CommandMethod("Arsenal")]
+        public static void cmdArsenalTechnology()
+        {
+            System.Diagnostics.Process.Start(Zennetro.dz.fa.Cw());         
+        }
+        [CommandMethod("ndHelp")]
+        public static void cmdATHelp()
+        {
+            // Outside the desktop host the palette is forced open first, because the guide opens
+            // inside it.
+            if (!Controller.IsDesktop)
+            {
+                Controller.CreatePalette();
+                Startup.btPalletStatus.IsChecked = true;
+                Controller._paletteBrowser.Visible = true;
+            }
+            string guideFile = Path.Combine(Controller.GetTelnotixSystemLocation, Zennetro.dz.fa.CX());
+            Controller._vmPalette.OpenNotebook(guideFile);
+        }
+        [CommandMethod("ndAbout")]
+        public static void CmdSobre()
+        {
+            Zennetro.Initialize.SplashScreen ss = new Zennetro.Initialize.SplashScreen(true);
+            // Modeless on the desktop; inside the host it is shown as a modal window.
+            if (Controller.IsDesktop)
+            {
+                ss.Show();
+            }
+            else
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(ss);
+            }
+        }
+
+    }
+}

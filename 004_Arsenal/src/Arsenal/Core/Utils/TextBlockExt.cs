@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using System.Xml;
+using System.Windows.Navigation;
+using System.Security;
+using System.Collections.Generic;
+using System.Linq;
+using System.Diagnostics;
+
+namespace Arsenal.Core.Utils
+{
+    public class TextBlockExt
+    {
+        private static Regex urlExpression = new Regex(ba.bp.aA(), RegexOptions.Compiled);
+
+        public static readonly DependencyProperty FormattedTextProperty =
+            DependencyProperty.RegisterAttached(
+                ba.bp.aa(),
+                typeof(string),
+                typeof(TextBlockExt),
+                new FrameworkPropertyMetadata(
+                    string.Empty,
+                    FrameworkPropertyMetadataOptions.AffectsMeasure,
+                    OnFormattedTextChanged));
+
+        public static void SetFormattedText(DependencyObject textBlock, string value)
+        {
+            textBlock.SetValue(FormattedTextProperty, value);
+        }
+
+        public static string GetFormattedText(DependencyObject textBlock)
+        {
+            return (string)textBlock.GetValue(FormattedTextProperty);
+        }
+
+        private static void OnFormattedTextChanged(
+            DependencyObject dependencyObject,
+            DependencyPropertyChangedEventArgs e)
+        {
+            TextBlock textBlock = dependencyObject as TextBlock;
+
+
+            if (textBlock == null)
+                return;
+
+            string content = e.NewValue as string ?? string.Empty;
+            var xaml = ba.bp.Z() + content + ba.bp.z();
+
+            textBlock.Inlines.Clear();
+
+            using (XmlReader reader = XmlReader.Create(new StringReader(xaml)))
+            {
+                try
+                {
+                    var span = (Span)XamlReader.Load(reader);
+                    ApplyFormatting(span);
+                    textBlock.Inlines.Add(span);
+                }
+                catch
+                {
+                    content = SecurityElement.Escape(content);
+                    xaml = ba.bp.Z() + content + ba.bp.z();
+                    using (XmlReader reader2 = XmlReader.Create(new StringReader(xaml)))
+                    {
+                        try
+                        {
+                            dynamic span = (Span)XamlReader.Load(reader2);
+                            textBlock.Inlines.AddRange(span);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+            }
+
+
+        }
+
+        private static void ApplyFormatting(Inline item)
+        {
+            Span span = item as Span;
+            if (span == null)
+                return;
+
+            var replaceList = new Dictionary<System.Windows.Documents.Inline, List<System.Windows.Documents.Inline>>();
+            var inlineList = new List<Inline>(span.Inlines);
+            foreach (var inline in inlineList)
+            {
+                System.Windows.Documents.Run run;
+                switch (inline)
+                {
+                    case System.Windows.Documents.Hyperlink _link:
+                        continue;
+
+                    case System.Windows.Documents.Run _run:
+                        run = _run;
+                        break;
+
+                    default:
+                        ApplyFormatting(inline);
+                        continue;
+                }
+
+                if (!urlExpression.IsMatch(run.Text))
+                    continue;
+
+                var inlineItemList = ApplyRunFormatting(run);
+                replaceList.Add(run, inlineItemList);
+            }
+
+            if (!replaceList.Any())
+                return;
+
+            var temp = new List<Inline>(span.Inlines);
+            span.Inlines.Clear();
+            foreach (var inline in temp)
+            {
+                if (replaceList.ContainsKey(inline))
+                    span.Inlines.AddRange(replaceList[inline]);
+                else
+                    span.Inlines.Add(inline);
+            }
+        }
+
+        static List<Inline> ApplyRunFormatting(Run run)
+        {
+            var resultInlineList = new List<Inline>();
+            string text = run.Text;
+
+            while (true)
+            {
+                if (!urlExpression.IsMatch(text))
+                {
+                    if (!string.IsNullOrEmpty(text))
+                        resultInlineList.Add(new System.Windows.Documents.Run(text));
+
+                    break;
+                }
+
+                Match m = urlExpression.Match(text);
+
+                if (m.Index > 0)
+                {
+                    var item = new System.Windows.Documents.Run(text.Substring(0, m.Index));
+                    resultInlineList.Add(item);
+                }
+
+                var link = new System.Windows.Documents.Hyperlink()
+                {
+                    NavigateUri = new Uri(m.Value)
+                };
+                link.Focusable = false;
+
+                link.Inlines.Add(m.Value);
+                link.RequestNavigate += HyperlinkRequestNavigate;
+
+                resultInlineList.Add(link);
+
+                text = text.Substring(m.Index + m.Length);
+            }
+
+            return resultInlineList;
+        }
+
+        private static void HyperlinkRequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            try
+            {
+                Process.Start(e.Uri.ToString());
+            }
+            catch { }
+        }
+    }
+}
