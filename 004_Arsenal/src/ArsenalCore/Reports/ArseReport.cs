@@ -28,8 +28,8 @@ namespace ArsenalCore.Reports
 
 
             /// <summary>
-            /// Adds a new tab on every call. Each column binds to a path built from its index, so
-            /// the third column binds "A2B", resolved against each line item.
+            /// Adds a new tab on every call. Each column binds to the cell at its index, so the
+            /// third column binds "LstCells[2].ValueToShow", resolved against each line item.
             /// </summary>
             public void GenerateTabStructure(TabControl ViewTabControl)
             {
@@ -52,7 +52,7 @@ namespace ArsenalCore.Reports
                     NewCol.Header = c.Name;
                     NewCol.Width = c.Width;
                     //Create a new linked Propery
-                    NewCol.DisplayMemberBinding = new Binding("A" + LstQuantColumn.IndexOf(c).ToString() + "B");
+                    NewCol.DisplayMemberBinding = new Binding("LstCells[" + LstQuantColumn.IndexOf(c).ToString() + "].ValueToShow");
                     NewGridView.Columns.Add(NewCol);
                 }
 
@@ -259,7 +259,7 @@ namespace ArsenalCore.Reports
             /// <summary>
             /// value + unit
             /// </summary>
-            public string ValueToShow { get { return (Unit != null) ? Value + "(" + Unit : Value; } }
+            public string ValueToShow { get { return !string.IsNullOrEmpty(Unit) ? Value + "(" + Unit + ")" : Value; } }
 
         }
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Windows;
-using ArseReport;
+using static ArsenalCore.Reports.ArseReport;
 
 namespace ArsenalCore.Reports
 {

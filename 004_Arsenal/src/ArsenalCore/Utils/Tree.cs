@@ -19,6 +19,8 @@ namespace ArsenalCore.Utils
         public Tree(string key)
         {
             Key = key;
+            LstObj = new List<T>();
+            LstNodes = new List<Tree<T>>();
         }
         /// <summary>
         /// Rebuilds the folder from DNA. Children named "Tree" become subfolders, and every other

@@ -155,8 +155,7 @@ namespace Arsenal.Utils.EasyData
         {
             get
             {
-                // Throws NullReferenceException until Text has been set once, because the stored
-                // item starts as null.
+                // Null until Text has been set once.
                 return this.GetTextValue();
             }
             set
@@ -233,7 +232,7 @@ namespace Arsenal.Utils.EasyData
 
         string GetTextComboBoxMethod()
         {
-            return mValText.cbText;
+            return mValText?.cbText;
         }
 
         void SetComboBoxMethod(int value)

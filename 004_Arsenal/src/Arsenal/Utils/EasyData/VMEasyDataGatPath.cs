@@ -74,9 +74,8 @@ namespace Arsenal.Utils.EasyData
             fbd.ShowNewFolderButton = true;
             if (fbd.ShowDialog() == DialogResult.OK)
             {
-                // The field is written directly, so no SelPath change is raised and bound views
-                // keep showing the old path. DoSomeThing runs only on OK.
-                mSelPath = fbd.SelectedPath;
+                // DoSomeThing runs only on OK.
+                SelPath = fbd.SelectedPath;
                 DoSomeThing();
             }
         }
