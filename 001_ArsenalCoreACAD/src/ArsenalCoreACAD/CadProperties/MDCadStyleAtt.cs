@@ -1,8 +1,6 @@
 using Arsenal.Core.Utils;
-using Arsenal.SCC.Dialogs;
 using Arsenal.Utils.DNA;
 using Arsenal.Utils.EasyData;
-using ArsenalCoreACAD.Dialogs;
 using System;
 using System.CodeDom;
 using System.Collections.Generic;
@@ -57,11 +55,11 @@ namespace ArsenalCoreACAD.CadProperties
             {
                 ID = dnaData.GetAtt(CONST_ID, (string)null);
                 Name = dnaData.GetAtt(CONST_NAME, (string)null);
-                // Goes through the Value property, so reading a line type, text style or layer
-                // setting also resolves its ObjId in the current drawing.
-                Value = dnaData.GetAtt(CONST_VALUE, (string)null);
                 // A record without a Type attribute is read as a checkbox.
                 AttType = dnaData.GetAtt(CONST_TYPE, StyleAttType.CHECKBOX);
+                // Goes through the Value property after the type is known, so reading a line type,
+                // text style or layer setting also resolves its ObjId in the current drawing.
+                Value = dnaData.GetAtt(CONST_VALUE, (string)null);
             }
         }
         /// <summary>

@@ -1,6 +1,6 @@
 using Arsenal.Core.Utils;
 using Arsenal.Utils.DNA;
-using ArsenalCoreACAD.Extentions;
+using ArsenalCoreACAD.Utils;
 using ArsenalCoreACAD.Geometrics;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace ArsenalCoreACAD.CadProperties
         #region Constant
 
         public const string CONST_CLASS = "ARSENAL_Style";
-        public const string CONST_FILE_NAME = @"Service\DefaultStyle.xml";
+        public const string CONST_FILE_NAME = "Service/DefaultStyle.xml";
         public const string CONST_STYLE_NAME = "Name";
         public const string CONST_STYLE_ID = "Id";
         public const string CONST_ATT_NAME = "Name";

@@ -1,5 +1,5 @@
 using Arsenal.Core.Utils;
-using ArsenalCoreACAD.Extentions;
+using ArsenalCoreACAD.Utils;
 using System;
 using System.Drawing;
 using System.Windows.Input;
@@ -15,7 +15,7 @@ namespace ArsenalCoreACAD.CadProperties
     /// </summary>
     public class VMCadStyleAttColor : Arsenal.Utils.EasyData.VMEasyDataItem
     {
-        const string CONST_PATTERN = "_BYCOLOR_/";
+        const string CONST_PATTERN = CmdCADStyleAttTypeGroup.AttSplit;
         public VMCadStyleAttColor(string label)
         {
             Label = label;

@@ -4,14 +4,8 @@ using System.Windows;
 using ArsenalCoreACAD.Utils;
 
 using Arsenal.Core.Utils;
-using Arsenal.Core.Utils.Base;
-using Arsenal.Core.Utils.CadGeoUtils;
-using Arsenal.Core.Utils.GenericCadUtils;
-using static Arsenal.Core.Utils.CadGeoUtils.CommonIntersections;
+using static Arsenal.Core.Utils.GenericCadUtils;
 using Arsenal.Utils.DNA;
-using Arsenal.Core.Utils.PropertyDlgUtils;
-using Arsenal.Core.Utils.Bindables;
-using TH.Arsenal.Core.Utils.UI.PropertyDlg;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -91,13 +85,11 @@ namespace ArsenalCoreACAD.Geometrics
 		public ArseAngularDim(DNACadData dna) : base()
 		{
 			SetByDNA(dna);
-			// Attributes are read through the keys in ArseDNAKeywords, not through the constants
-			// declared on this class.
-			TextValue = dna.GetAtt<string>(ArseDNAKeywords.CONST_ATT_TEXTVALUE);
-			StartPt = dna.GetAtt<Point3d>(ArseDNAKeywords.CONST_ATT_STARTPT);
-			EndPt = dna.GetAtt<Point3d>(ArseDNAKeywords.CONST_ATT_ENDPT);
-			CenterPt = dna.GetAtt<Point3d>(ArseDNAKeywords.CONST_ATT_CENTERPT);
-			var dimStyleName = dna.GetAtt<string>(ArseDNAKeywords.CONST_ATT_DIMSTYLE);
+			TextValue = dna.GetAtt<string>(CONST_ATT_TEXTVALUE);
+			StartPt = dna.GetAtt<Point3d>(CONST_ATT_STARTPT);
+			EndPt = dna.GetAtt<Point3d>(CONST_ATT_ENDPT);
+			CenterPt = dna.GetAtt<Point3d>(CONST_ATT_CENTERPT);
+			var dimStyleName = dna.GetAtt<string>(CONST_ATT_DIMSTYLE);
 			// With a missing or empty style name, DimStyleId keeps its default value and the
 			// dimension uses the current style.
 			if (!string.IsNullOrEmpty(dimStyleName))
@@ -114,12 +106,12 @@ namespace ArsenalCoreACAD.Geometrics
 
 		public DNACadData GetDNA()
 		{
-			var rt = base.GetDNA(ArseDNAKeywords.CONST_CLASS_ANGULARDIMENSION);
+			var rt = base.GetDNA(CONST_CLASS);
 
-			rt.AddOrSetAtt(ArseDNAKeywords.CONST_ATT_TEXTVALUE, TextValue);
-			rt.AddOrSetAtt(ArseDNAKeywords.CONST_ATT_STARTPT, StartPt);
-			rt.AddOrSetAtt(ArseDNAKeywords.CONST_ATT_ENDPT, EndPt);
-			rt.AddOrSetAtt(ArseDNAKeywords.CONST_ATT_CENTERPT, CenterPt);
+			rt.AddOrSetAtt(CONST_ATT_TEXTVALUE, TextValue);
+			rt.AddOrSetAtt(CONST_ATT_STARTPT, StartPt);
+			rt.AddOrSetAtt(CONST_ATT_ENDPT, EndPt);
+			rt.AddOrSetAtt(CONST_ATT_CENTERPT, CenterPt);
 
 			// The style is stored by name, not by ObjectId, so it can be resolved again in
 			// whatever drawing reads this record.
@@ -128,7 +120,7 @@ namespace ArsenalCoreACAD.Geometrics
 				DimStyleTableRecord textStyle;
 				textStyle = transaction.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord;
 				if (textStyle != null)
-					rt.AddOrSetAtt(ArseDNAKeywords.CONST_ATT_DIMSTYLE, textStyle.Name);
+					rt.AddOrSetAtt(CONST_ATT_DIMSTYLE, textStyle.Name);
 			});
 			return rt;
 		}
@@ -200,14 +192,16 @@ namespace ArsenalCoreACAD.Geometrics
 		}
 
 		/// <summary>
-		/// Only points inside the given area move; the center point is never transformed.
+		/// Only points inside the given area, or all of them when no area is given, move.
 		/// </summary>
 		public override void TransformBy(Matrix3d transform, Extents area = null)
 		{
-			if (area.IsInside(StartPt))
+			if (area == null || area.IsInside(StartPt))
 				StartPt = StartPt.TransformBy(transform);
-			if (area.IsInside(EndPt))
+			if (area == null || area.IsInside(EndPt))
 				EndPt = EndPt.TransformBy(transform);
+			if (area == null || area.IsInside(CenterPt))
+				CenterPt = CenterPt.TransformBy(transform);
 		}
 
 

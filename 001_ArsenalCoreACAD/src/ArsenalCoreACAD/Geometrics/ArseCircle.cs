@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using System;
 using System.Collections.Generic;
-using THArsenalCore.Geometrics;
+using ArsenalCoreACAD.Geometrics;
 
 namespace ArsenalCoreACAD.Geometrics
 {
@@ -207,10 +207,11 @@ namespace ArsenalCoreACAD.Geometrics
             Arsenal.Core.Utils.GenericCadUtils.Extents area = null)
         {
             // Only a center inside the area, or any center when no area is given, is moved. The
-            // radius is never scaled, so a scaling transform keeps the size.
+            // radius follows the transform's scale.
             if ((area == null) || (area.IsInside(Center)))
             {
                 Center = Center.TransformBy(transform);
+                Radius = Vector3d.XAxis.MultiplyBy(Radius).TransformBy(transform).Length;
             }
         }
         /// <summary>

@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
 using System;
 using System.Collections.Generic;
-using THArsenalCore.Geometrics;
+using ArsenalCoreACAD.Geometrics;
 
 using ArsenalCoreACAD.Utils;
 

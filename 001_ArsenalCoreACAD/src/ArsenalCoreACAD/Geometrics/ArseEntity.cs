@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using Arsenal.Core.Utils.GenericCadUtils;
+using static Arsenal.Core.Utils.GenericCadUtils;
 using System;
 using System.Collections.Generic;
 using ArsenalCoreACAD.Service;

@@ -4,14 +4,8 @@ using System.Windows;
 using ArsenalCoreACAD.Utils;
 
 using Arsenal.Core.Utils;
-using Arsenal.Core.Utils.Base;
-using Arsenal.Core.Utils.CadGeoUtils;
-using Arsenal.Core.Utils.GenericCadUtils;
-using static Arsenal.Core.Utils.CadGeoUtils.CommonIntersections;
+using static Arsenal.Core.Utils.GenericCadUtils;
 using Arsenal.Utils.DNA;
-using Arsenal.Core.Utils.PropertyDlgUtils;
-using Arsenal.Core.Utils.Bindables;
-using TH.Arsenal.Core.Utils.UI.PropertyDlg;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -45,7 +39,7 @@ namespace ArsenalCoreACAD.Geometrics
 
 		public DNACadData GetDNA()
 		{
-			var rt = base.GetDNA(ArseDNAKeywords.CONST_CLASS_GENERICENTITY);
+			var rt = base.GetDNA(CONST_CLASS);
 			return rt;
 		}
 

@@ -1,4 +1,4 @@
-using Arsenal.Core.Utils.GenericCadUtils;
+using static Arsenal.Core.Utils.GenericCadUtils;
 using Arsenal.Utils.DNA;
 using ArsenalCoreACAD.Utils;
 using Autodesk.AutoCAD.Colors;
@@ -80,7 +80,7 @@ namespace ArsenalCoreACAD.Geometrics
                         // Every loop is closed by repeating its first vertex at the end. Other
                         // constructors follow the same rule, and the saved data therefore already
                         // holds the closing vertex.
-                        lstVertices.Add(lstVertices.First());
+                        lstVertices.Add(lstVertices.First().Clone());
                     }
                 });
 
@@ -150,7 +150,7 @@ namespace ArsenalCoreACAD.Geometrics
             // An empty point list leaves one empty loop and adds no closing vertex.
             if (lstVertices.Count() > 0)
             {
-                lstVertices.Add(lstVertices.First());
+                lstVertices.Add(lstVertices.First().Clone());
             }
         }
 
@@ -175,7 +175,7 @@ namespace ArsenalCoreACAD.Geometrics
                 // Empty input loops stay in LstLoops as empty lists.
                 if (lstVertices.Count() > 0)
                 {
-                    lstVertices.Add(lstVertices.First());
+                    lstVertices.Add(lstVertices.First().Clone());
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public DNACadData GetDNA()
         {
-            var dna = base.GetDNA(ArseEntity.CONST_CLASS);
+            var dna = base.GetDNA(CONST_CLASS);
 
             dna.AddOrSetAtt<string>(CONST_ATT_PATTERN, Pattern);
             dna.AddOrSetAtt<double>(CONST_ATT_SCALE, Scale);

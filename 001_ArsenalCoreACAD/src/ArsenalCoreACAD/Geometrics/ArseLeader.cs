@@ -223,8 +223,8 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public override void TransformBy(Matrix3d transform, Extents area = null)
         {
-            if (area.IsInside(StartPt)) StartPt = StartPt.TransformBy(transform);
-            if (area.IsInside(TextPt)) TextPt = TextPt.TransformBy(transform);
+            if (area == null || area.IsInside(StartPt)) StartPt = StartPt.TransformBy(transform);
+            if (area == null || area.IsInside(TextPt)) TextPt = TextPt.TransformBy(transform);
         }
 
         #region PropertiesGetSet

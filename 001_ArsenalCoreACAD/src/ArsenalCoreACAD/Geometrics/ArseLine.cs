@@ -15,6 +15,7 @@ namespace ArsenalCoreACAD.Geometrics
         public const string CONST_ATT_CLOSED = "Closed";
         public const string CONST_ATT_STARTWIDTH = "StartWidth";
         public const string CONST_ATT_ENDWIDTH = "EndWidth";
+        public const string CONST_CIUL_BR = "pt-BR";
 
         public ArseLine() 
         {

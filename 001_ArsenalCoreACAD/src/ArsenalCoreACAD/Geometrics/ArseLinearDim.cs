@@ -205,12 +205,14 @@ namespace ArsenalCoreACAD.Geometrics
         }
 
         /// <summary>
-        /// Only endpoints inside the area move. LinePt and TextPosition stay where they are.
+        /// Only points inside the area, or all of them when no area is given, move. TextPosition
+        /// stays where it is.
         /// </summary>
         public override void TransformBy(Matrix3d transform, Extents area = null)
         {
-            if (area.IsInside(StartPt)) StartPt = StartPt.TransformBy(transform);
-            if (area.IsInside(EndPt)) EndPt = EndPt.TransformBy(transform);
+            if (area == null || area.IsInside(StartPt)) StartPt = StartPt.TransformBy(transform);
+            if (area == null || area.IsInside(EndPt)) EndPt = EndPt.TransformBy(transform);
+            if (area == null || area.IsInside(LinePt)) LinePt = LinePt.TransformBy(transform);
         }
 
         #region PropertiesGetSet

@@ -1,5 +1,4 @@
-using Arsenal.Core.Utils.GenericCadUtils;
-using Arsenal.Core.Utils.UndoRedo;
+using static Arsenal.Core.Utils.GenericCadUtils;
 using Arsenal.Utils.DNA;
 using ArsenalCoreACAD.Utils;
 using Autodesk.AutoCAD.Colors;

@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
 using System;
 using Arsenal.Utils.DNA;
-using Arsenal.Core.Utils.GenericAttributes;
 
 namespace ArsenalCoreACAD.Overulle
 {

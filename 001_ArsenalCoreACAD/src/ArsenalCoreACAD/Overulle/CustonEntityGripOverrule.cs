@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.Runtime;
 using System.Collections.Generic;
 using System;
 using Arsenal.Utils.DNA;
-using Arsenal.Core.Utils.GenericAttributes;
 using Autodesk.AutoCAD.Geometry;
 
 namespace ArsenalCoreACAD.Overulle

@@ -47,9 +47,9 @@ namespace ArsenalCoreACAD.Utils
         public static double AngleClockWise( this Vector3d vec)
         {
             Vector3d vecNorm = vec.GetNormal();
-            // The angle is measured from negative X, and the negative Y test puts the result in
-            // the 0 to 2π range.
-            double angle = vecNorm.GetAngleTo(-Vector3d.XAxis);
+            // The angle is measured from X, and the negative Y test puts the result in the 0 to
+            // 2π range.
+            double angle = vecNorm.GetAngleTo(Vector3d.XAxis);
             var perpVec = vecNorm.GetAngleTo(-Vector3d.YAxis);
             if (perpVec > Math.PI / 2) angle = 2*Math.PI - angle;
             return angle;

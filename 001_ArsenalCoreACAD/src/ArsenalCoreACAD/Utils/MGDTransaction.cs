@@ -31,14 +31,12 @@ namespace ArsenalCoreACAD.Utils
             if (db is null)
                 db = HostApplicationServices.WorkingDatabase;
 
-            // Whether a top transaction already existed is recorded before the choice below, so
-            // Commit is skipped exactly when an outer caller owns the transaction.
+            // An outer caller's top transaction is borrowed only when UseTopTransaction asks for
+            // it; otherwise a transaction of this call's own is started, nested if need be.
             bool hasTopTransaction = db.TransactionManager.TopTransaction != null;
             if (UseTopTransaction)
                 UseTopTransaction = hasTopTransaction;
 
-            // With UseTopTransaction false a fresh transaction is started even when an outer one
-            // is open, but the commit check below still looks at the outer one.
             var trans = UseTopTransaction ? db.TransactionManager.TopTransaction : db.TransactionManager.StartTransaction();
 
             try
@@ -72,16 +70,16 @@ namespace ArsenalCoreACAD.Utils
                     action(doc, ed, db, trans, retAction);
                 // A transaction begun here is committed only after the action returns; if the
                 // action throws, the finally block disposes it without commit and the changes are
-                // rolled back.
-                if (!hasTopTransaction)
+                // rolled back. A borrowed one is left to its owner.
+                if (!UseTopTransaction)
                 {
                     trans.Commit();
                 }
             }
             finally
             {
-                // This also disposes a borrowed top transaction when UseTopTransaction was true.
-                trans?.Dispose();
+                if (!UseTopTransaction)
+                    trans?.Dispose();
             }
             return retObjs;
         }

@@ -163,10 +163,10 @@ namespace PrideVex.Utils
 
             public bool IsOver(Point pt)
             {
-                // The distance from start is not capped by the segment length, so a point on the
-                // ray past EndPt also passes. The tolerance is 1E-06 in drawing units.
+                // The point must lie between StartPt and EndPt. The tolerance is 1E-06 in drawing
+                // units.
                 double distance = this.StartPt.GetDistance(pt);
-                return pt.GetDistance(ArseMath.PointCalc(this.StartPt, this.EndPt, distance)) < 1E-06;
+                return distance <= this.Length + 1E-06 && pt.GetDistance(ArseMath.PointCalc(this.StartPt, this.EndPt, distance)) < 1E-06;
             }
 
             public bool IntersectWith(ArseMath.MathSegment seg, out Point ptResult)
@@ -282,11 +282,11 @@ namespace PrideVex.Utils
                             foreach (Point point in list2)
                             {
                                 // A split point on the segment start adds no segment but still
-                                // closes the current piece. Any empty piece is removed by the
-                                // zero-length pass below.
+                                // closes the current piece; an empty piece is not kept.
                                 if (startPt != point)
                                     line.Segments.Add(new ArseMath.MathSegment(startPt, point));
-                                list.Add(line);
+                                if (line.Segments.Count > 0)
+                                    list.Add(line);
                                 line = new ArseMath.MathLine();
                                 startPt = point;
                             }
@@ -298,7 +298,7 @@ namespace PrideVex.Utils
                     }
                     // For a closed line, the last piece wraps round to the first, so they are
                     // joined into one and the line start is not a cut.
-                    if (this.IsClosed)
+                    if (this.IsClosed && line.Segments.Count > 0)
                         list.First().JoinLine(line);
                     else
                         list.Add(line);
@@ -417,13 +417,13 @@ namespace PrideVex.Utils
                 {
                     foreach (ArseMath.MathLine mathLine in source1)
                     {
-                        // A piece is kept if any segment midpoint lies inside the other outline.
-                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => otherLine.PointIsInside(X.MidPt))))
+                        // A piece is kept if any segment midpoint lies outside the other outline.
+                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => !otherLine.PointIsInside(X.MidPt))))
                             mathLineList.Add(mathLine);
                     }
                     foreach (ArseMath.MathLine mathLine in source2)
                     {
-                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => this.PointIsInside(X.MidPt))))
+                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => !this.PointIsInside(X.MidPt))))
                             mathLineList.Add(mathLine);
                     }
                     foreach (ArseMath.MathLine mathLine1 in mathLineList.ToList<ArseMath.MathLine>())

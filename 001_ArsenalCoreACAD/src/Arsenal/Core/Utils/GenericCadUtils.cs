@@ -13,7 +13,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.PlottingServices;
 using System.IO;
 using Autodesk.AutoCAD.GraphicsSystem;
-using ba = ArsenalCoreACAD.Resources;
 
 namespace Arsenal.Core.Utils
 {
@@ -681,7 +680,7 @@ namespace Arsenal.Core.Utils
                     if (!isInitialized)
                         throw new System.Exception(ba.bo.aL());
 
-                    return new List<Point3d>() { MinPoint, RightBottomPoint, MaxPoint, LeftTopPoint };
+                    return new List<Point3d>() { MinPoint, RightBottomPoint, new Point3d(this.MaxX, this.MaxY, this.MinZ), LeftTopPoint };
                 }
             }
 

@@ -117,8 +117,7 @@ namespace Arsenal.Utils.DNA
 
 		/// <summary>
 		/// A plain DNAData is wrapped in a DNACadData so that GetDxfAtt and ClearBeforeWirte are
-		/// available. Children are then cast straight to DNACadData, so each child must already be
-		/// one.
+		/// available; its children are wrapped the same way.
 		/// </summary>
 		public static void WrhiteDictionaryContent(DNAData dnaData, DBDictionary dicContainer, Transaction tr )
 		{
@@ -152,7 +151,7 @@ namespace Arsenal.Utils.DNA
 			AppendDict(tr, exNewDic, newDict);
 			
 
-			foreach (DNAData child in dnaData.LstChildrens) WrhiteDictionaryContent((DNACadData)child, exNewDic,tr);
+			foreach (DNAData child in dnaData.LstChildrens) WrhiteDictionaryContent(child, exNewDic,tr);
 		}
 
         private static void AppendDict(Transaction tr, DBDictionary exNewDic, Dictionary<string, TypedValue> newDict)
@@ -326,7 +325,7 @@ namespace Arsenal.Utils.DNA
 								string strData = Convert.ToString(dxfData.Value);
 								// Text equal to the null marker reads back as null, matching how
 								// null values are stored as text.
-								if (strData == DNAConstantNomenclature.NullValue) dataVal = null;
+								if (strData == KeywordStr.NULL) dataVal = null;
 								else dataVal = strData;
 								break;
 							}
