@@ -1,4 +1,4 @@
-namespace Telnotix.Properties {
+namespace Zennetro.Properties {
 
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
@@ -56,5 +56,10 @@ namespace Telnotix.Properties {
                 return ((System.Drawing.Bitmap)(ResourceManager.GetObject(dz.fa.Dc(), resourceCulture)));
             }
         }
+
+        internal static string String_OK => "OK";
+        internal static string String_Cancel => "Cancel";
+        internal static string String_Yes => "Yes";
+        internal static string String_No => "No";
     }
 }

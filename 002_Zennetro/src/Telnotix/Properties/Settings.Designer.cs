@@ -1,4 +1,4 @@
-namespace Telnotix.Properties {
+namespace Zennetro.Properties {
 
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "11.0.0.0")]
     internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase {
@@ -8,6 +8,18 @@ namespace Telnotix.Properties {
         public static Settings Default {
             get {
                 return defaultInstance;
+            }
+        }
+
+        // The account of a user who has not signed in (the guest account of MDSettings).
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute(global::Arsenal.Core.Utils.Constants.GuessNameUser)]
+        public string LocalUser {
+            get {
+                return ((string)(this["LocalUser"]));
+            }
+            set {
+                this["LocalUser"] = value;
             }
         }
     }

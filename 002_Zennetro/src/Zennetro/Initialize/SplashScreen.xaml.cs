@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
-using Zennetro.Service.Controller;
+using SettingsLocal = Zennetro.Service.Controller;
 
 namespace Zennetro.Initialize
 {

@@ -11,11 +11,8 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Autodesk.Windows;
 using Zennetro.Service;
-using Arsenal.Core.Ambience;
-using Arsenal.Core.Converter;
 using Orientation = System.Windows.Controls.Orientation;
 using dz;
-using static Arsenal.Core.Model.Model;
 using Zennetro.View;
 #endregion
 

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Controls;
-using Zennetro.Extensions;
 
 namespace Zennetro.Model
 {
@@ -10,7 +9,7 @@ namespace Zennetro.Model
         Dotted
     }
     public enum enNoteType {
-        Anonymous, User
+        Anonymous, User, Local, SlideOnly
 
 
     }

@@ -269,12 +269,12 @@ namespace Zennetro.Model
             ShowStroke = true;
             // Stroke and fill default to the same opaque colour, stored as its "#AARRGGBB" string.
             // Opacities use a 0–100 scale.
-            StrokeColorCode = new SolidColorBrush(Color.FromArgb(255, 115, 197, 255)).Color.ToString();
+            StrokeColorCode = "#FF73C5FF"; // Color.FromArgb(255, 115, 197, 255)
             StrokeOpacity = 100;
             StrokeThickness = 5;
             StrokeLine = enStrockLine.Solid;
             ShowFill = false;
-            FillColorCode = new SolidColorBrush(Color.FromArgb(255, 115, 197, 255)).Color.ToString();
+            FillColorCode = "#FF73C5FF"; // Color.FromArgb(255, 115, 197, 255)
             FillOpacity = 50;
             TextFont = enTextFont.Arial;
             TextSize = 30;

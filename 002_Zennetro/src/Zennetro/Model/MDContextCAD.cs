@@ -13,6 +13,7 @@ using Autodesk.AutoCAD.Geometry;
 using System.Globalization;
 using Autodesk.AutoCAD.ApplicationServices;
 using LiteDB;
+using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 
 namespace Zennetro.Model
 {

@@ -1,4 +1,3 @@
-using Arsenal.Core.GenericMessageBox;
 using Arsenal.Core.Utils;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using LiteDB;
@@ -10,7 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Zennetro.Service.ALiteDB;
-using Zennetro.Service.Controller;
+using static Zennetro.Service.Controller;
 using Zennetro.Service.Services;
 
 namespace Zennetro.Model

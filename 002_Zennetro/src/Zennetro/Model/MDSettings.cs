@@ -1,4 +1,4 @@
-using Arsenal.Core.Enum;
+using SettingsLocal = Zennetro.Service.Controller;
 using Arsenal.Core.Utils;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using LiteDB;

@@ -22,7 +22,8 @@ namespace Zennetro.Model
         public string UserName { get => _UserName; set => _UserName = value; }
         private string _UserIdAppStore;
         public string UserIdAppStore { get => _UserIdAppStore; set => _UserIdAppStore = value; }
-        private ImageSource _AvatarImage;
+        // Held as object so that the user record loads where WPF is absent (storage, tests).
+        private object _AvatarImage;
 
         public MDUser()
         {
@@ -44,7 +45,7 @@ namespace Zennetro.Model
         /// The avatar is loaded from the image table keyed by Id, not stored in the user record.
         /// </summary>
         [LiteDB.BsonIgnore]
-        public ImageSource AvatarImage { get => _AvatarImage; set => _AvatarImage = value; }
+        public ImageSource AvatarImage { get => (ImageSource)_AvatarImage; set => _AvatarImage = value; }
 
     }
 }

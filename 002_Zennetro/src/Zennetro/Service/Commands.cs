@@ -9,7 +9,6 @@ using System.Windows;
 using Zennetro.View;
 using Zennetro.ViewModel;
 using Zennetro.Service;
-using Zennetro.Service.Serializable;
 using ArsenalCoreACAD.Utils;
 using Zennetro.Initialize;
 using Autodesk.AutoCAD.DatabaseServices;

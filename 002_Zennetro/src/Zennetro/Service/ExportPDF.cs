@@ -14,6 +14,7 @@ using Zennetro.Model;
 using Zennetro.ViewModel;
 using XImage = PdfSharp.Drawing.XImage;
 using XPen = PdfSharp.Drawing.XPen;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 
 namespace Zennetro.Service
 {
@@ -36,6 +37,9 @@ namespace Zennetro.Service
         /// watermark image is loaded only once per process.
         /// </summary>
         static Dictionary<string, System.Drawing.Bitmap> DictImages = new Dictionary<string, System.Drawing.Bitmap>();
+
+        // PDFsharp's core build finds fonts only through a font resolver: set once, before any font.
+        static ExportPDF() => PdfSharp.Fonts.GlobalFontSettings.FontResolver = new PdfFontResolver();
 
         #region PDF Geração
         /// <summary>
@@ -146,7 +150,8 @@ namespace Zennetro.Service
 
                     DrawText(vmn, gfx, ref atualHeight);
 
-                    // print may be null here. DrawImage then only pulls the cursor back 3 mm.
+                    // print may be null here, and cadMark is null for an attached file. DrawImage then
+                    // only pulls the cursor back 3 mm.
                     DrawImage(print, height, width, gfx, ref atualHeight, cadMark);
                     #endregion
 
@@ -261,7 +266,16 @@ namespace Zennetro.Service
 
             var width = img.Width / divider;
             var height = img.Height / divider;
-            gfx.DrawImage(img, new XRect(x, y, width, height));
+            gfx.DrawImage(ToXImage(img), new XRect(x, y, width, height));
+        }
+
+        // PDFsharp takes a bitmap as an XImage read from a stream.
+        static XImage ToXImage(System.Drawing.Image img)
+        {
+            var ms = new MemoryStream();
+            img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            ms.Position = 0;
+            return XImage.FromStream(ms);
         }
 
         /// <summary>
@@ -271,11 +285,11 @@ namespace Zennetro.Service
         {
             XUnit anchorX = XUnit.FromMillimeter(20);
 
-            if (img != null)
+            if (img != null && cadMark != null)
             {
                 double rectangleItemSize = 8.0;
                 double rectangleHigh = 5.0;
-                gfx.DrawImage(img, new XRect(anchorX.Point, atualHeight.Point + rectangleItemSize, width, height));
+                gfx.DrawImage(ToXImage(img), new XRect(anchorX.Point, atualHeight.Point + rectangleItemSize, width, height));
 
                 XPen penhigh = new XPen(XColors.Gray, rectangleItemSize);
                 gfx.DrawLine(penhigh, anchorX.Point, atualHeight.Point + rectangleItemSize / 2, anchorX.Point + width, atualHeight.Point + rectangleItemSize / 2);

@@ -1,7 +1,6 @@
 using System.Net.Sockets;
 using Autodesk.AutoCAD.ApplicationServices;
 using Newtonsoft.Json.Linq;
-using Zennetro.Helper;
 using Zennetro.View;
 using Zennetro.ViewModel;
 

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Zennetro.Helper;
 
 namespace Zennetro.View
 {

@@ -150,6 +150,17 @@ namespace Zennetro.View
 
             return dlg.DlgResult;
         }
+        /// <summary>
+        /// The numbered custom-button form: button 1 answers Yes (captioned Yes unless given),
+        /// button 2 No and button 3 Cancel; iconMessage is the detail image.
+        /// </summary>
+        public static enDlgResult ShowDialog(string mainText, enButtonsOpt buttonsOpt, ImageSource img, bool beep,
+                                string customBtn_2, string customBtn_3, ImageSource iconMessage, ImageSource iconBtn_1, ImageSource iconBtn_2,
+                                string customBtn_1 = null, ImageSource iconBtn_3 = null)
+        {
+            return ShowDialog(mainText, buttonsOpt, img, beep, btYesmsg: customBtn_1 ?? Properties.Resources.String_Yes, btNomsg: customBtn_2,
+                btCancelmsg: customBtn_3, imgDetail: iconMessage, imgBtYes: iconBtn_1, imgBtYNo: iconBtn_2, imgBtCancel: iconBtn_3);
+        }
         private void Brd_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (Mouse.LeftButton == MouseButtonState.Pressed)

@@ -24,11 +24,6 @@ namespace Zennetro.View
 
         public VISlideContent()
         {
-            // Loads DiagramDesigner.dll from the program's own folder before InitializeComponent,
-            // so the types the XAML needs can be resolved.
-            string folder = System.IO.Path.Combine(Controller.AssemblyLocationPath, "DiagramDesigner.dll");
-            Assembly asm = Assembly.LoadFrom(folder);
-
             InitializeComponent();
         }        
 

@@ -272,6 +272,18 @@ namespace Zennetro.ViewModel
         // pontos q desenham a curva
         public List<Point> Points { get => Model.Points; set { Model.Points = value; FirePropertyChanged(nameof(Points)); FirePropertyChanged(nameof(PoinstToBinding)); } }
 
+        /// <summary>
+        /// The shown points as path markup: "M x,y L x,y ...", ending in " Z" when the shape is closed.
+        /// </summary>
+        public string StrGeoMetry
+        {
+            get
+            {
+                var pts = PoinstToBinding.Select(p => p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture)).ToList();
+                return pts.Count == 0 ? "" : "M" + string.Join(" L", pts) + (IsClosed ? " Z" : "");
+            }
+        }
+
         public PointCollection PoinstToBinding
         {
             get

@@ -59,6 +59,11 @@ namespace Zennetro.ViewModel
                 return percent;
         }
 
+        /// <summary>
+        /// The slide's opacity for a background snapshot; the slide announces its change on each image.
+        /// </summary>
+        public double OpacitySnapShot => ParentSlide.OpacitySnapShot;
+
         public double FillOpacity
         {
             get { return Model.Opacity; }

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Zennetro.Model;
 using Zennetro.Service;
-using Zennetro.ViewModel.Dlg;
 using Arsenal.Core.Utils;
 
 namespace Zennetro.ViewModel

@@ -90,7 +90,7 @@ namespace Zennetro.ViewModel
 
                 if (vm == enDlgResult.Yes)
                 {
-                    foreach (VMNote note in Notebook.RootNote.GetAllNotes())
+                    foreach (VMNote note in Notebook.RootNote.GetAllNotes(false))
                     {
                         if (note.Slide != null)
                         {

@@ -1035,7 +1035,7 @@ public class VMNote : NotifyPropertyChangedBase
         if (this.Slide == null)
         {
             MDSlide mdSlide = new MDSlide(this.MdNote);
-            MDContextCAD mdContext = new MDContextCAD(mdSlide, creatByCode: !Controller.IsDesktop);
+            MDContextCAD mdContext = new MDContextCAD(mdSlide, SetCurDoc: !Controller.IsDesktop);
             mdContext.SetLayout();
             mdSlide.Context = mdContext;
 
@@ -1049,7 +1049,7 @@ public class VMNote : NotifyPropertyChangedBase
                     VMContextCAD vmCad = Controller._vmSlide.Context as VMContextCAD;
                     // In the CAD host with a slide already showing, the new slide copies its
                     // context and background, so it starts from the current view.
-                    vmContext.MdContextBase = vmCad.MdContextBase.Clone(saveContext: true);
+                    vmContext.MdContextBase = vmCad.MdContextBase.Clone(forEdition: false);
                     MDCanvasImage MDbackground = Controller._vmSlide.CanvBackGround.Model.Clone(false) as MDCanvasImage;
                     vmsReturn.MdSlide.LstCanvasObj.Add(MDbackground);
                     vmsReturn.LstCanvasObj.Add(new VMCanvasImage(MDbackground, vmsReturn));
@@ -1216,7 +1216,7 @@ public class VMNote : NotifyPropertyChangedBase
         {
             return;
         }
-        this.Notebook.AddNote(this, AddImmediately: true);
+        this.Notebook.AddNote(this, addAsChild: true);
     }
     #endregion
     #region Clone

@@ -129,7 +129,7 @@ namespace Zennetro.ViewModel
             {
                 if(Controller._vmSlide != null )
                     Controller._vmSlide.Cancel();
-                SelectedNote.ShowScene();
+                SelectedNote.ShowScene(true);
             }
         }
 
@@ -367,7 +367,9 @@ namespace Zennetro.ViewModel
             }
         }
 
-        public override void Drop(IDropInfo dropInfo)
+        public void DragOver(IDropInfo dropInfo) => GongSolutions.Wpf.DragDrop.DragDrop.DefaultDropHandler.DragOver(dropInfo);
+
+        public void Drop(IDropInfo dropInfo)
         {
             if (!AtobaCore.CheckIfUserIsLoged("Drag/Drop on Zennetro is off!"))
                 return;
@@ -389,7 +391,7 @@ namespace Zennetro.ViewModel
                 }
 
                 VMNote.elapsedTicks = DateTime.Now.Ticks;
-                base.Drop(dropInfo);
+                GongSolutions.Wpf.DragDrop.DragDrop.DefaultDropHandler.Drop(dropInfo);
                 // After a copy onto the same place, base.Drop replaces Data with the new item, so
                 // source and newParent must be read again here and not before.
                 source = (dropInfo.Data as VMNote);     // source is updated by base.Drop() when you copy and paste into the same location

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Arsenal.Core.CadUtils;
 using Arsenal.Core.Utils;
 using System.IO;
 using LiteDB;

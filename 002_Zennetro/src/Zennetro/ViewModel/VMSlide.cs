@@ -390,7 +390,7 @@ namespace Zennetro.ViewModel
         }
         public VMSlide Clone()
         {
-            var vm = new VMSlide(MdSlide.Clone(), NoteParent);
+            var vm = new VMSlide(MdSlide.Clone(true), NoteParent);
             return vm;
         }
         public virtual void Show()
@@ -1005,7 +1005,7 @@ namespace Zennetro.ViewModel
 
             if (l_resultDlg == enDlgResult.Yes)
             {
-                vmContCad.RelinkAll();
+                vmContCad.RelinkAll(true);
             }
         }
 

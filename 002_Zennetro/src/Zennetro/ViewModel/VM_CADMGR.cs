@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
 using Arsenal.Core;
-using Arsenal.Core.Geometry;
+using Utils = Arsenal.Core.Utils;
 using Arsenal.Core.Utils;
 using ArsenalCoreACAD.Utils;
 using System;
