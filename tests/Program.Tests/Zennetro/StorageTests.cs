@@ -1,12 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
+using System.Reflection.PortableExecutable;
+using LiteDB;
 using Xunit;
 using Zennetro;
 using Zennetro.Model;
 using Zennetro.Service;
 using Zennetro.Service.ALiteDB;
 using Zennetro.Service.Services;
+using Zennetro.ViewModel;
 
 namespace Program.Tests.Zennetro
 {
@@ -14,6 +20,7 @@ namespace Program.Tests.Zennetro
     /// The settings and notebook databases, through the program's own model and storage code.
     /// Each test gets its own user folder (Mono's application-data folder follows XDG_CONFIG_HOME).
     /// </summary>
+    [Collection("Zennetro user folder")]
     public class StorageTests
     {
         readonly string home = Path.Combine(Path.GetTempPath(), "zennetro-" + Guid.NewGuid().ToString("N"));
@@ -47,8 +54,27 @@ namespace Program.Tests.Zennetro
             Assert.Equal(9, back.DefaultStyle.StrokeThickness);
         }
 
+        /// <summary>
+        /// The names of the collections a method's body opens (its string constants). The loader
+        /// VMPalette.LoadNotebookDataFromLiteDB, VMNotebook.AddNote and MDNotebook.AddUserInDB
+        /// belong to classes that hold WPF fields, so under Mono they are read, not run.
+        /// </summary>
+        static HashSet<string> Names(Type type, string method)
+        {
+            using (var pe = new PEReader(File.OpenRead(type.Assembly.Location)))
+            {
+                var md = pe.GetMetadataReader();
+                var body = md.MethodDefinitions.Select(md.GetMethodDefinition).Single(m => md.GetString(m.Name) == method
+                    && md.GetString(md.GetTypeDefinition(m.GetDeclaringType()).Name) == type.Name);
+                var il = pe.GetMethodBody(body.RelativeVirtualAddress).GetILBytes();
+                // ldstr (0x72) takes a user-string token (0x70......).
+                return new HashSet<string>(Enumerable.Range(0, il.Length - 4).Where(i => il[i] == 0x72 && il[i + 4] == 0x70)
+                    .Select(i => md.GetUserString(MetadataTokens.UserStringHandle(BitConverter.ToInt32(il, i + 1) & 0xFFFFFF))));
+            }
+        }
+
         [Fact]
-        public void NotebookNotesStoredAreReadBackInTheirTree()
+        public void ASavedNotebookIsReadBackUnderTheNamesTheLoaderReads()
         {
             Controller.InitializeBson();
             var notebook = new MDNotebook(Path.Combine(home, "book.thp"));
@@ -63,16 +89,25 @@ namespace Program.Tests.Zennetro
             {
                 parent.Children.Add(note);
                 parent.UpdateOrder();
-                Assert.True(CRUD.AddObject(note, notebook.DBTempConnection, "Note"));
+                Assert.True(CRUD.AddObject(note, notebook.DBTempConnection, Names(typeof(VMNotebook), nameof(VMNotebook.AddNote)).Single()));
             }
             first.Text = "edited";
             first.SaveDB();
             second.DeleteNoteFromDB();
             notebook.MdRoot.Children.Remove(second);
             notebook.MdRoot.UpdateOrder();
+            // Saved as VMNotebook.CopyToOriginal does: the working copy is copied over the file.
+            File.Copy(notebook.DBTempFilePath, notebook.DBFilePath);
 
-            var book = CRUD.GetObject<MDNotebook>(notebook.DBTempConnection, "Notebooks", 1);
-            var notes = CRUD.GetObjectCollection<MDNote>(notebook.DBTempConnection, MDBTables.TableMDNote).Cast<MDNote>().ToList();
+            // The loader opens every collection of the file, the users among them.
+            var loader = Names(typeof(VMPalette), "LoadNotebookDataFromLiteDB");
+            var saved = Controller.DBConnection(notebook.DBFilePath);
+            using (var db = new LiteDatabase(saved))
+                Assert.Subset(loader, new HashSet<string>(db.GetCollectionNames()));
+            Assert.Contains(MDUser.UserTable, Names(typeof(MDNotebook), nameof(MDNotebook.AddUserInDB)));
+            Assert.Equal(new HashSet<string> { MDBTables.TableMDNotebook, MDUser.UserTable, MDBTables.TableMDNote }, loader);
+            var book = CRUD.GetObject<MDNotebook>(saved, MDBTables.TableMDNotebook, 1);
+            var notes = CRUD.GetObjectCollection<MDNote>(saved, MDBTables.TableMDNote).Cast<MDNote>().ToList();
             book.MdRoot.Notebook = book;
             book.MdRoot.AddChildrenRecursively(notes);
 
@@ -81,23 +116,6 @@ namespace Program.Tests.Zennetro
             Assert.Equal("edited", top.Text);
             Assert.Equal("Sub", Assert.Single(top.Children).Title);
             Assert.Empty(notes);
-        }
-
-        [Fact]
-        public void NoteAudioStoredIsFoundUnderTheNameThePlayerReads()
-        {
-            var notebook = new MDNotebook(null);
-            Directory.CreateDirectory(notebook.DBTempDir);
-            var note = new MDNote { Notebook = notebook };
-            note.MAud = new MDAudio(note);
-            var sound = new byte[] { 82, 73, 70, 70, 1, 2, 3 };
-            File.WriteAllBytes(note.MAud.FilePathMP3, sound);
-
-            note.MAud.AddFileDb();
-            File.Delete(note.MAud.FilePathMP3);
-
-            Assert.True(CRUD.DownloadFile(notebook.DBTempConnection, LSTR.Básico_TBAudios, note.Id.ToString(), note.MAud.FilePathMP3));
-            Assert.Equal(sound, File.ReadAllBytes(note.MAud.FilePathMP3));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using Zennetro.Service;
 using Zennetro.Service.ALiteDB;
+using Zennetro.Service.Services;
 
 namespace Zennetro.Model
 {
@@ -88,7 +89,7 @@ namespace Zennetro.Model
 
         public bool CreateUpdateDB()
         {
-            CRUD.AddObject(this, DBTempConnection, "Notebooks");
+            CRUD.AddObject(this, DBTempConnection, MDBTables.TableMDNotebook);
             return true;
         }
 
@@ -101,7 +102,7 @@ namespace Zennetro.Model
             MDUser user = ListUsersInDb.Where(u => u.UserIdAppStore == id).FirstOrDefault();
             if (user.AvatarImage == null)
             {
-                user.AvatarImage = CRUD.GetImage(DBTempConnection, "User", user.Id.ToString());
+                user.AvatarImage = CRUD.GetImage(DBTempConnection, MDUser.UserImagesTable, user.Id.ToString());
             }
             if(user.AvatarImage == null)
             {
@@ -120,13 +121,13 @@ namespace Zennetro.Model
             if (!ListUsersInDb.Any(b => b.UserIdAppStore == Controller.SettingsLocal.CurrentUser.UserIdAppStore))
             {
                 ListUsersInDb.Add(Controller.SettingsLocal.CurrentUser);
-                CRUD.AddObject(Controller.SettingsLocal.CurrentUser, DBTempConnection, "Users");
+                CRUD.AddObject(Controller.SettingsLocal.CurrentUser, DBTempConnection, MDUser.UserTable);
 
                 if (Controller.SettingsLocal.CurrentUser.AvatarImage != null)
                 {
                     string filename = Path.Combine(DBTempDir, Controller.SettingsLocal.CurrentUser.Id.ToString() + ".png");
-                    CRUD.DownloadFile(Controller.DBSettConnection, "User", Controller.SettingsLocal.CurrentUser.Id.ToString(), filename);
-                    CRUD.AddFile(DBTempConnection, "User", Controller.SettingsLocal.CurrentUser.Id.ToString(), filename);
+                    CRUD.DownloadFile(Controller.DBSettConnection, MDUser.UserImagesTable, Controller.SettingsLocal.CurrentUser.Id.ToString(), filename);
+                    CRUD.AddFile(DBTempConnection, MDUser.UserImagesTable, Controller.SettingsLocal.CurrentUser.Id.ToString(), filename);
                     File.Delete(filename);
                 }
             }

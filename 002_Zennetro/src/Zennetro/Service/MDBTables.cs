@@ -1,8 +1,9 @@
 namespace Zennetro.Service.Services
 {
     /// <summary>
-    /// Collection names of the notebook and settings databases. A note is inserted into "Note"
-    /// and the notebook record into "Notebooks", so updates go to the same collections.
+    /// Collection names of the notebook and settings databases: every writer and the loader
+    /// (VMPalette) use these; a notebook's users and avatars go under MDUser.UserTable and
+    /// MDUser.UserImagesTable.
     /// </summary>
     public static class MDBTables
     {

@@ -73,8 +73,8 @@ namespace Zennetro.View
                 VMNote vmNote = (VMNote)DataContext;
                 vmNote.ShowTextBox = Visibility.Collapsed;
                 vmNote.ShowTitleBox = Visibility.Collapsed;
-                // A body left empty or whitespace is stored as null rather than as blank text.
-                if (string.IsNullOrWhiteSpace((txtSender as TextBox).Text))
+                // A description left empty or whitespace is stored as null rather than as blank text.
+                if (txtSender != TbText && string.IsNullOrWhiteSpace((txtSender as TextBox).Text))
                 {
                     vmNote.Text = null;
                 }

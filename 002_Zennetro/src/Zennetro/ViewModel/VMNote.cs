@@ -942,6 +942,7 @@ public class VMNote : NotifyPropertyChangedBase
         {
             Player.Dispose();
             Player = null;
+            ButtonAudio = StateAudio.Stoped;
         }
     }
     public void ChageButtonImageAfterPlay()
@@ -1004,6 +1005,7 @@ public class VMNote : NotifyPropertyChangedBase
             {
                 // A file slide made here starts in edit mode.
                 this.Slide = new VMSlide(new MDSlide(this.MdNote), this);
+                this.MdNote.Slide = this.Slide.MdSlide;
                 this.Slide.IsEditMode = true;
             }
 
@@ -1254,9 +1256,9 @@ public class VMNote : NotifyPropertyChangedBase
             FirePropertyChanged(nameof(IsSelected));
         }
 
-        // The list is made before removing; a child is removed again from its parent, which is
-        // harmless once the parent was already removed.
-        foreach (VMNote vmNoteToBeRemoved in this.GetAllNotes(true))
+        // The list is made before removing and walked deepest first, so every sub-note still finds
+        // its parent and leaves the notebook file before the note above it is detached.
+        foreach (VMNote vmNoteToBeRemoved in Enumerable.Reverse(this.GetAllNotes(true)))
         {
             VMNote parent = vmNoteToBeRemoved.Parent;
             // Skipped for the root, which has no parent and so is never deleted here.

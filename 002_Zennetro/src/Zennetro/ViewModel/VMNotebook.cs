@@ -314,7 +314,7 @@ namespace Zennetro.ViewModel
             // position.
             mdNote.Parent.UpdateOrder();
 
-            ALiteDB.CRUD.AddObject<MDNote>(mdNote, DBTempConnection, "Note");
+            ALiteDB.CRUD.AddObject<MDNote>(mdNote, DBTempConnection, Service.Services.MDBTables.TableMDNote);
 
             SelectedNote = newNote;
             WasChangend = true;
@@ -331,8 +331,9 @@ namespace Zennetro.ViewModel
                 return;
             }
 
-            // Removing each note from its parent in turn leaves the selected note detached.
-            foreach (VMNote note in SelectedNote.GetAllNotes(true))
+            // Deepest first, so every sub-note still finds its parent and leaves the notebook file
+            // before the selected note is detached.
+            foreach (VMNote note in Enumerable.Reverse(SelectedNote.GetAllNotes(true)))
             {
                 VMNote parentNote = note.Parent;
                 if (parentNote != null)
@@ -684,11 +685,11 @@ namespace Zennetro.ViewModel
             if (userInFile != null)
             {
                 // remove the user from db
-                ALiteDB.CRUD.DeleteObject<MDUser>(DBTempConnection, "UserLocal", userInFile.Id);
+                ALiteDB.CRUD.DeleteObject<MDUser>(DBTempConnection, MDUser.UserTable, userInFile.Id);
 
                 // remove the user image (if it has)
                 if (userInFile.AvatarImage != null)
-                    ALiteDB.CRUD.DeleteFile(DBTempConnection, "images", userInFile.Id.ToString());
+                    ALiteDB.CRUD.DeleteFile(DBTempConnection, MDUser.UserImagesTable, userInFile.Id.ToString());
 
                 // remove the user from the in-memory collection
                 MdModel.ListUsersInDb.Remove(userInFile);

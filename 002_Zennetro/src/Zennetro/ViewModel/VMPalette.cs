@@ -52,7 +52,7 @@ namespace Zennetro.ViewModel
             // The loop ends only once a name is found that no open notebook already uses.
             while (true)
             {
-                Name = string.Format("strNewNotebook", x);
+                Name = string.Format("strNewNotebook{0}", x);
 
                 if (!OpendNotebook.Any(it => it.Name == Name))
                     break;
@@ -89,7 +89,7 @@ namespace Zennetro.ViewModel
             //Select DB and open it
             var dlg = new OpenFileDialog();
             dlg.Title = "strOpenNotebook";
-            dlg.Filter = "strNotebookPattern";
+            dlg.Filter = "thp files (*.thp)|*.thp|json files (*.json)|*.json|bin files (*.bin)|*.bin|All files (*.*)|*.*";
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 var fileName = dlg.FileName;
@@ -116,7 +116,7 @@ namespace Zennetro.ViewModel
                 try
                 {
                     LoadNotebookDataFromLiteDB(fileName, out mdNotebookFound);
-                    notebookLoadedSuccessfully = true;
+                    notebookLoadedSuccessfully = mdNotebookFound != null;
                 }
                 catch (Exception E)
                 {
@@ -192,22 +192,20 @@ namespace Zennetro.ViewModel
         {
             using (LiteDatabase db = new LiteDatabase(Controller.DBConnection(fn)))
             {
-                var cd = db.GetCollection<MDNotebook>("strNotebook");
+                var cd = db.GetCollection<MDNotebook>(Service.Services.MDBTables.TableMDNotebook);
                 // A database without record 1 in this collection is treated as an invalid file.
-                // mdNotebook then stays null and the method returns early.
+                // mdNotebook then stays null, the method returns early and the caller reports the
+                // file as not opened.
                 mdNotebook = cd.FindById(1);
 
                 if (mdNotebook == null)
                 {
                     //Invalid File
-                    vmProg.EndWaiting();
-                    VICustomMessage.ShowDialog ("strErrorOpening", enButtonsOpt.OK, GenericUtils.GetImageFromRD("imgLockedBig", 60), true, null, null, null, false, null, null, null, null, null, GenericUtils.GetImageFromRD("imgWindowClose", 20), null, null, null);
-
                     return;
                 }
 
                 #region Get users list
-                var users = db.GetCollection<MDUser>("strUsers");
+                var users = db.GetCollection<MDUser>(MDUser.UserTable);
 
                 var userList = users.FindAll();
 
@@ -225,7 +223,7 @@ namespace Zennetro.ViewModel
                 //Complete Tree
                 mdNotebook.MdRoot.Notebook = mdNotebook;
 
-                var colNotes = db.GetCollection<MDNote>("strNotes");
+                var colNotes = db.GetCollection<MDNote>(Service.Services.MDBTables.TableMDNote);
                 var lstNotes = colNotes.FindAll().ToList();
                 foreach (var n in lstNotes)
                 {

@@ -98,7 +98,7 @@ namespace Zennetro.ViewModel
             if (File.Exists(SlectedImageFile))
             {
                 // update image db file with new image file
-                ALiteDB.CRUD.AddFile(Controller.DBSettConnection, "images", this.MdSettings.CurrentUser.Id.ToString(), VIAvatarImage.AvatarImageFilePath);
+                ALiteDB.CRUD.AddFile(Controller.DBSettConnection, MDUser.UserImagesTable, this.MdSettings.CurrentUser.Id.ToString(), VIAvatarImage.AvatarImageFilePath);
         
                 if (File.Exists(VIAvatarImage.AvatarImageFilePath))
                     File.Delete(VIAvatarImage.AvatarImageFilePath);
