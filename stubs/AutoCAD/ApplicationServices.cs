@@ -123,6 +123,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public event DocumentCollectionEventHandler DocumentToBeDeactivated;
         public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event DocumentCollectionEventHandler DocumentCreated;
 
         public IEnumerator GetEnumerator() => documents.ToList().GetEnumerator();
 
@@ -153,6 +154,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             documents.Add(doc);
             MdiActiveDocument = doc;
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             return doc;
         }
 

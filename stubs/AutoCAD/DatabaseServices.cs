@@ -387,6 +387,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public const string PaperSpace = "*Paper_Space";
         List<ObjectId> entities = new List<ObjectId>();
         public ObjectId LayoutId { get; internal set; }
+        public bool IsLayout => !LayoutId.IsNull;
 
         public ObjectId AppendEntity(Entity entity)
         {

@@ -56,6 +56,8 @@ namespace Autodesk.Windows
 
     public class RibbonTab
     {
+        public string Id { get; set; }
+        public string Title { get; set; }
         public string AutomationName { get; set; }
         public bool IsActive { get; set; }
         public ObservableCollection<RibbonPanel> Panels { get; } = new ObservableCollection<RibbonPanel>();

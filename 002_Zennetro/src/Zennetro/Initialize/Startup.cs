@@ -46,11 +46,12 @@ namespace Zennetro.Initialize
         {
             #region Subscribe to events
             // This hooks only the document that is active at this moment; documents opened later
-            // are not subscribed by this line.
+            // are hooked by DocumentCreated.
             AcMulDoc.Core.Application.DocumentManager.MdiActiveDocument.CommandWillStart += Events.activeDoc_CommandWillStart;//in dwg
             AcMulDoc.Core.Application.DocumentManager.DocumentToBeDeactivated += Events.callback_DocumentManager_DocumentActivationChanged;
             AcMulDoc.Core.Application.QuitWillStart += Events.callback_QuitWillStart;
             AcMulDoc.Core.Application.DocumentManager.DocumentToBeDestroyed += Events.DocumentManager_DocumentToBeDestroyed;
+            AcMulDoc.Core.Application.DocumentManager.DocumentCreated += Events.DocumentManager_DocumentCreated;
             #endregion
 
             InitializeRibbon();
@@ -140,14 +141,14 @@ namespace Zennetro.Initialize
         }
 
         /// <summary>
-        /// Adds the panel only to the first tab whose AutomationName matches. If no tab matches,
-        /// nothing is added and btPalletStatus stays unset. Each call adds a new panel.
+        /// Adds the panel only to the first tab whose AutomationName or Id matches. If no tab
+        /// matches, the plug-in's own tab is added first. Each call adds a new panel.
         /// </summary>
         public static void CreateRibbon()
         {
             foreach (RibbonTab ribTab in ComponentManager.Ribbon.Tabs)
             {
-                if (ribTab.AutomationName == fa.DO())
+                if (ribTab.AutomationName == fa.DO() || ribTab.Id == _TelnotixTabId)
                 {
                     //Add Pallet Status Button
                     RibbonPanelSource panelSource = new RibbonPanelSource();
@@ -185,6 +186,8 @@ namespace Zennetro.Initialize
                     return;
                 }
             }
+            ComponentManager.Ribbon.Tabs.Add(new RibbonTab { Id = _TelnotixTabId, Title = fa.DO() });
+            CreateRibbon();
         }
 
         /// <summary>

@@ -219,7 +219,10 @@ namespace Zennetro.Model
             if (MAud != null)
                 note.MAud = MAud.Clone(note);
             if (Slide != null)
+            {
                 note.Slide = Slide.Clone(false);
+                note.Slide.Parent = note;
+            }
             CRUD.AddObject(note, Notebook.DBTempConnection, MDBTables.TableMDNote);
             return note;
         }

@@ -42,7 +42,7 @@ namespace Zennetro.Service
                             {
                               
                                 // Objects marked erased but still holding a database id are opened
-                                // including erased ones and then erased for real.
+                                // including erased ones and un-erased.
                                 if (objES.Id.IsValid && objES.IsErased)
                                 {
                                     var mgdObj = t.GetObject(objES.Id, OpenMode.ForWrite, true, false) as Entity;

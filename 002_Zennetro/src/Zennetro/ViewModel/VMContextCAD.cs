@@ -116,13 +116,13 @@ namespace Zennetro.ViewModel
             {
                 Layout layout = null;
 
-                // SpaceIdToZoom holds a handle as hex text. If that handle no longer resolves to a
-                // live LAYOUT block record, the code falls back to looking up the layout by name
-                // in the layout dictionary.
+                // SpaceIdToZoom holds the handle of the layout's block record as hex text. If that
+                // handle no longer resolves to a live layout block record, the code falls back to
+                // looking up the layout by name in the layout dictionary.
                 long lnNodeNameHexCode = Convert.ToInt64(MdMarkCAD.SpaceIdToZoom, 16);
                 Handle han = new Handle(lnNodeNameHexCode);
                 ObjectId objId = database.GetObjectId(true, han, 0);
-                if (objId.IsValid == true && objId.IsErased == false && objId.ObjectClass.DxfName == "LAYOUT")
+                if (objId.IsValid == true && objId.IsErased == false && objId.ObjectClass.DxfName == "BLOCK_RECORD" && ((BlockTableRecord)objId.GetObject(OpenMode.ForRead)).IsLayout)
                 {
                     BlockTableRecord btr = transaction.GetObject(objId, OpenMode.ForRead, false, false) as BlockTableRecord;
                     layout = transaction.GetObject(btr.LayoutId, OpenMode.ForRead, false, false) as Layout;
@@ -153,7 +153,7 @@ namespace Zennetro.ViewModel
                     }
                     catch { }
             }
-          );
+          , null, true, true);
             DeactiveViewChange = false;
         }
 
@@ -209,10 +209,9 @@ namespace Zennetro.ViewModel
             double escMX = (maxMX - min2dMX) / frameCount;
             double escMY = (maxMY - min2dMY) / frameCount;
 
-            // Animation runs only when the center moves or both the width and the height change. A
-            // change in only one dimension with the center fixed skips straight to the refresh
-            // below, and the view is never set to the target.
-            if (centerMX != 0 || centerMY != 0 || (escMY != 0 && escMX != 0))
+            // Animation runs when the center moves or the width or the height changes; otherwise
+            // the view is already the target and only the refresh below runs.
+            if (centerMX != 0 || centerMY != 0 || (escMY != 0 || escMX != 0))
             {
                 // Overlay transforms are suspended while the view animates. Each SetCurrentView
                 // raises ViewChanged, which would otherwise rescale the canvas objects once per

@@ -948,20 +948,20 @@ namespace Zennetro.ViewModel
 
                 var vmContCad = Context as VMContextCAD;
 
-                // For a context that is not active, a relink message is shown when a file path
-                // exists, and the view is fitted to the screen. A CAD context is assumed here,
-                // because vmContCad is used without a null check.
+                // For a context that is not active, a CAD slide with a file path gets a relink
+                // message, and the view is fitted to the screen. A file slide is opened by
+                // InitializeContext and has no drawing view to fit.
                 if (!Context.IsActiveContext)
                 {
-                    if (!string.IsNullOrEmpty(Context.FilePath))
+                    if (vmContCad != null && !string.IsNullOrEmpty(Context.FilePath))
                     {
                         Action action = () => RelinkDlg();
 
                         this.SetMessage(TH_Images.wng_Msg_24, TH_Insert_Program_Image.unlink_16, TH_Insert_Program_Dlg.btlink_unlink, action);
                     }
 
-                    vmContCad.SetSlideDimensionAndPosition();
-                    vmContCad.SetZoomBasedOnScreenSize();
+                    vmContCad?.SetSlideDimensionAndPosition();
+                    vmContCad?.SetZoomBasedOnScreenSize();
 
                     AnimateCanvas();
                 }

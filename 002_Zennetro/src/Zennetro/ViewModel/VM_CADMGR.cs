@@ -41,7 +41,7 @@ namespace Zennetro.ViewModel
         #region Static
 
         /// <summary>
-        /// Static flag set before the empty editor strings are queued.
+        /// Static flag set before the NDShowObjects command is queued.
         /// </summary>
         public static bool _ShowObjects = false;
 
@@ -206,9 +206,8 @@ namespace Zennetro.ViewModel
             if (HatchBackground != null)
             {
                 TransientManager.CurrentTransientManager.EraseTransient(HatchBackground , intCol);
-                // The hatch reference stays set after disposal, so a second clear calls
-                // EraseTransient on a disposed hatch.
                 HatchBackground.Dispose( );
+                HatchBackground = null;
             }
         }
         #endregion
@@ -248,14 +247,14 @@ namespace Zennetro.ViewModel
                 {
                     if (value == true)
                     {
-                        // The first time tracking turns on, _ShowObjects is set and two empty
-                        // strings are queued to the editor; after that, UnereseAddingObj does the
-                        // same thing.
+                        // The first time tracking turns on, _ShowObjects is set and the
+                        // NDShowObjects command is queued to the editor; after that,
+                        // UnereseAddingObj does the same thing.
                         if (!textInit)
                         {
                             _ShowObjects = true;
                             Application.DocumentManager.MdiActiveDocument.SendStringToExecute(string.Empty, false, true, false);
-                            Application.DocumentManager.MdiActiveDocument.SendStringToExecute(string.Empty, false, false, false);
+                            Application.DocumentManager.MdiActiveDocument.SendStringToExecute("NDShowObjects ", false, false, false);
                             textInit = true;
 
                         }
@@ -429,7 +428,7 @@ namespace Zennetro.ViewModel
         {
             _ShowObjects = true;
             Application.DocumentManager.MdiActiveDocument.SendStringToExecute(string.Empty, false, true, false);
-            Application.DocumentManager.MdiActiveDocument.SendStringToExecute(string.Empty, false, false, false);
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute("NDShowObjects ", false, false, false);
         }
 
 #region Event trigger
