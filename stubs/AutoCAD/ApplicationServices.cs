@@ -13,8 +13,8 @@ using Autodesk.AutoCAD.Runtime;
 namespace Autodesk.AutoCAD.ApplicationServices.Core
 {
     /// <summary>
-    /// System variables hold what is set under the exact name given. VIEWCTR, VIEWSIZE and
-    /// SCREENSIZE give the active view, CTAB the current layout.
+    /// System variables hold what is set under the exact name given; VIEWCTR gives the active
+    /// view's centre.
     /// </summary>
     public static partial class Application
     {
@@ -27,13 +27,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static object GetSystemVariable(string name)
         {
             var ed = DocumentManager.MdiActiveDocument?.Editor;
-            switch (name)
-            {
-                case "VIEWCTR": return new Point3d(ed.ViewCenter.X, ed.ViewCenter.Y, 0);
-                case "VIEWSIZE": return ed.ViewHeight;
-                case "SCREENSIZE": return new Point2d(ed.ScreenSize.Width, ed.ScreenSize.Height);
-                case "CTAB": return LayoutManager.Current.CurrentLayout;
-            }
+            if (name == "VIEWCTR") return new Point3d(ed.ViewCenter.X, ed.ViewCenter.Y, 0);
             return variables.TryGetValue(name, out var v) ? v : null;
         }
 
@@ -41,21 +35,13 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             if (Equals(GetSystemVariable(name), value)) return;
             var ed = DocumentManager.MdiActiveDocument?.Editor;
-            switch (name)
-            {
-                case "VIEWCTR": var c = (Point3d)value; ed.ViewCenter = new Point2d(c.X, c.Y); break;
-                case "VIEWSIZE": ed.ViewHeight = Convert.ToDouble(value); break;
-                case "CTAB": LayoutManager.Current.CurrentLayout = (string)value; break;
-                default: variables[name] = value; break;
-            }
+            if (name == "VIEWCTR") ed.ViewCenter = new Point2d(((Point3d)value).X, ((Point3d)value).Y);
+            else variables[name] = value;
             SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name));
         }
 
         /// <summary>There is no screen to refresh.</summary>
         public static void UpdateScreen() { }
-
-        /// <summary>Raises QuitWillStart; the host process is not ended.</summary>
-        public static void Quit() => QuitWillStart?.Invoke(null, EventArgs.Empty);
     }
 }
 
@@ -191,7 +177,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal void RaiseViewChanged() => ViewChanged?.Invoke(this, EventArgs.Empty);
 
         /// <summary>Raises DocumentToBeDestroyed and closes the document without saving.</summary>
-        public void CloseAndDiscard() => Core.Application.DocumentManager.Close(this);
 
         /// <summary>
         /// Runs at once, in this document, the [CommandMethod] of each word of the string that names

@@ -83,36 +83,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(r);
         }
 
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
-
-        /// <summary>The inverse, by Gauss-Jordan elimination with partial pivoting; throws when singular.</summary>
-        public Matrix3d Inverse()
-        {
-            double[] a = ToArray(), inv = new Matrix3d().ToArray();
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int row = col + 1; row < 4; row++)
-                    if (Math.Abs(a[row * 4 + col]) > Math.Abs(a[pivot * 4 + col])) pivot = row;
-                if (Math.Abs(a[pivot * 4 + col]) < 1e-300) throw new InvalidOperationException("Matrix3d is singular.");
-                for (int k = 0; k < 4; k++)
-                {
-                    (a[col * 4 + k], a[pivot * 4 + k]) = (a[pivot * 4 + k], a[col * 4 + k]);
-                    (inv[col * 4 + k], inv[pivot * 4 + k]) = (inv[pivot * 4 + k], inv[col * 4 + k]);
-                }
-                double p = a[col * 4 + col];
-                for (int k = 0; k < 4; k++) { a[col * 4 + k] /= p; inv[col * 4 + k] /= p; }
-                for (int row = 0; row < 4; row++)
-                {
-                    if (row == col) continue;
-                    double f = a[row * 4 + col];
-                    for (int k = 0; k < 4; k++) { a[row * 4 + k] -= f * a[col * 4 + k]; inv[row * 4 + k] -= f * inv[col * 4 + k]; }
-                }
-            }
-            return new Matrix3d(inv);
-        }
-
         public override string ToString()
             => "(" + string.Join(",", ToArray().Select(d => d.ToString("R", CultureInfo.InvariantCulture))) + ")";
     }

@@ -99,7 +99,7 @@ namespace Program.Tests.Zennetro
             // Saved as VMNotebook.CopyToOriginal does: the working copy is copied over the file.
             File.Copy(notebook.DBTempFilePath, notebook.DBFilePath);
 
-            // The loader opens every collection of the file, the users among them.
+            // Every collection the file holds is one the loader opens; users go where the loader reads them.
             var loader = Names(typeof(VMPalette), "LoadNotebookDataFromLiteDB");
             var saved = Controller.DBConnection(notebook.DBFilePath);
             using (var db = new LiteDatabase(saved))

@@ -25,13 +25,13 @@ namespace Zennetro.Model
         public void AddFileDb()
         {
             // AddFile replaces any earlier recording stored for this note.
-            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, LSTR.Básico_TBAudios, NoteParent.Id.ToString(), FilePathMP3);
+            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, fa.aL(), NoteParent.Id.ToString(), FilePathMP3);
         }
 
         // Delete file and release to database
         public void DeleteFileDb()
         {
-            CRUD.DeleteFile(NoteParent.Notebook.DBTempConnection, LSTR.Básico_TBAudios, NoteParent.Id.ToString());
+            CRUD.DeleteFile(NoteParent.Notebook.DBTempConnection, fa.aL(), NoteParent.Id.ToString());
             try
             {
                 // Removing the local MP3 is best effort. Any IO failure is swallowed after the
@@ -52,8 +52,8 @@ namespace Zennetro.Model
             // into it. If that file already exists, DownloadFile keeps it as-is and the old
             // content is uploaded under the clone's id.
             var path = Controller.FolderAppDataTemp + AClone.NoteParent.Id.ToString() + fa.DD();
-            CRUD.DownloadFile(NoteParent.Notebook.DBTempConnection, LSTR.Básico_TBAudios, this.NoteParent.Id.ToString(), path);
-            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, LSTR.Básico_TBAudios, AClone.NoteParent.Id.ToString(), path);
+            CRUD.DownloadFile(NoteParent.Notebook.DBTempConnection, fa.aL(), this.NoteParent.Id.ToString(), path);
+            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, fa.aL(), AClone.NoteParent.Id.ToString(), path);
 
             return AClone;
         }

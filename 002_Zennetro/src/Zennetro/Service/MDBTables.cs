@@ -7,7 +7,7 @@ namespace Zennetro.Service.Services
     /// </summary>
     public static class MDBTables
     {
-        public const string TableMDNote = "Note";
+        public const string TableMDNote = Zennetro.Model.MDNotebook.TableNotes;
         public const string TableMDNotebook = "Notebooks";
         public const string TableMDSettings = "Settings";
     }
