@@ -22,6 +22,7 @@ namespace ZennetroDesktop
             Controller.IsDesktop = true;
             InitializeComponent();
             Initialize();
+            Zennetro.Initialize.Startup.InitializationAfterDocumentOpend();
             VMUpdate.CheckIfUpdated();
             OpenNotebookFromOutside();
         }

@@ -44,6 +44,22 @@ namespace Program.Tests.Arsenal
         }
 
         [Fact]
+        public void DoubleWrittenUnderDecimalCommaCultureReadsBack()
+        {
+            var saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+                var root = new DNAData("Root");
+                root.AddOrSetAtt("Area", 120.5);
+                string path = TempXml();
+                DNAParserXML.WriteXML(root, path);
+                Assert.Equal(120.5, DNAParserXML.ReadXML(path, "Root").GetAtt<double>("Area"));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = saved; }
+        }
+
+        [Fact]
         public void ReadXmlGivesNullForMissingFileOrTag()
         {
             string path = TempXml();

@@ -38,6 +38,9 @@ namespace Zennetro.Initialize
             // subscriptions and the ribbon are set up.
             Controller.Initialization(true, () => InitialStaff());
             Controller.InitializeBson();
+            // AutoCAD raises no DocumentCreated for the drawing already open at load.
+            if (AcMulDoc.Core.Application.DocumentManager.MdiActiveDocument != null)
+                InitializationAfterDocumentOpend();
         }
         public void Terminate()
         {

@@ -28,10 +28,25 @@ namespace Zennetro.Service
         public static MDSettings SettingsLocal { get; set; }
         public static MDUser UserCurrent => SettingsLocal.CurrentUser;
 
-        static object vmPalette, vmSlide, vmCurrentStyle, dlgDesktop, dlgSlide, dlgSlideContent, dlgDrawingStyle, paletteBrowser;
+        static object vmPalette, vmSlide, dlgDesktop, dlgSlide, dlgSlideContent, dlgDrawingStyle, paletteBrowser;
         public static VMPalette _vmPalette { get => (VMPalette)vmPalette; set => vmPalette = value; }
         public static VMSlide _vmSlide { get => (VMSlide)vmSlide; set => vmSlide = value; }
-        public static VMDrawingStyle _vmCurrentStyle { get => (VMDrawingStyle)vmCurrentStyle; set => vmCurrentStyle = value; }
+        /// <summary>
+        /// The style that the style dialog edits and new objects take: that of the selected curves,
+        /// the ones just drawn first, or, with none selected, the settings' default style.
+        /// </summary>
+        public static VMDrawingStyle _vmCurrentStyle
+        {
+            get
+            {
+                // No lambda here: one naming a WPF type would keep Controller from loading without WPF.
+                var selected = new System.Collections.Generic.List<object>(DiagramDesigner.MoveThumb.objCanvasToSelectWhenBorned);
+                foreach (var control in DiagramDesigner.MoveThumb._lstSelControl)
+                    selected.Add(control.DataContext);
+                var curves = selected.OfType<VMCanvasCurve>().Distinct().ToList();
+                return curves.Count > 0 ? new VMDrawingStyle(curves) : new VMDrawingStyle(SettingsLocal.DefaultStyle);
+            }
+        }
         public static Window _dlgDesktop { get => (Window)dlgDesktop; set => dlgDesktop = value; }
         public static VISlide _dlgSlide { get => (VISlide)dlgSlide; set => dlgSlide = value; }
         public static VISlideContent _dlgSlideContent { get => (VISlideContent)dlgSlideContent; set => dlgSlideContent = value; }

@@ -55,7 +55,7 @@ namespace Arsenal.Utils.DNA
 				}
 				else
 				{
-					objWriter.WriteAttributeString(keyValuePair.Key, keyValuePair.Value.ToString());
+					objWriter.WriteAttributeString(keyValuePair.Key, Convert.ToString(keyValuePair.Value, new CultureInfo("en")));
 				}
 			}
 			foreach (DNAData xml in xmlTag.LstChildrens)
