@@ -42,6 +42,13 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         /// <summary>There is no screen to refresh.</summary>
         public static void UpdateScreen() { }
+
+        /// <summary>Raises QuitWillStart, then closes every open drawing without saving.</summary>
+        public static void Quit()
+        {
+            QuitWillStart?.Invoke(null, EventArgs.Empty);
+            foreach (Document doc in DocumentManager) DocumentManager.Close(doc);
+        }
     }
 }
 
@@ -176,11 +183,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public DocumentLock LockDocument() => new DocumentLock();
         internal void RaiseViewChanged() => ViewChanged?.Invoke(this, EventArgs.Empty);
 
-        /// <summary>Raises DocumentToBeDestroyed and closes the document without saving.</summary>
-
         /// <summary>
-        /// Runs at once, in this document, the [CommandMethod] of each word of the string that names
-        /// one (case ignored, a leading "_" or "." allowed); other words are left alone.
+        /// Takes each word of the string as a command: raises CommandWillStart for it, then runs at
+        /// once, in this document, the [CommandMethod] of that name if there is one (case ignored, a
+        /// leading "_" or "." allowed).
         /// </summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
@@ -188,9 +194,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             foreach (var word in (command ?? "").Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var name = word.TrimStart('_', '.');
+                CommandWillStart?.Invoke(this, new CommandEventArgs(name.ToUpperInvariant()));
                 var method = CommandMethods.Find(name);
                 if (method == null) continue;
-                CommandWillStart?.Invoke(this, new CommandEventArgs(name.ToUpperInvariant()));
                 object target = null;
                 if (!method.IsStatic && !commandObjects.TryGetValue(method.DeclaringType, out target))
                     commandObjects[method.DeclaringType] = target = Activator.CreateInstance(method.DeclaringType, true);
