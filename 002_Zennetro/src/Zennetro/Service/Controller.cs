@@ -28,12 +28,13 @@ namespace Zennetro.Service
         public static MDSettings SettingsLocal { get; set; }
         public static MDUser UserCurrent => SettingsLocal.CurrentUser;
 
-        static object vmPalette, vmSlide, dlgDesktop, dlgSlide, dlgSlideContent, dlgDrawingStyle, paletteBrowser;
+        static object vmPalette, vmSlide, vmCurrentStyle, styleSelection, dlgDesktop, dlgSlide, dlgSlideContent, dlgDrawingStyle, paletteBrowser;
         public static VMPalette _vmPalette { get => (VMPalette)vmPalette; set => vmPalette = value; }
         public static VMSlide _vmSlide { get => (VMSlide)vmSlide; set => vmSlide = value; }
         /// <summary>
         /// The style that the style dialog edits and new objects take: that of the selected curves,
-        /// the ones just drawn first, or, with none selected, the settings' default style.
+        /// the ones just drawn first, or, with none selected, the settings' default style. The same
+        /// one is given while that stays, so a dialog bound to it sees the changes made through it.
         /// </summary>
         public static VMDrawingStyle _vmCurrentStyle
         {
@@ -44,7 +45,13 @@ namespace Zennetro.Service
                 foreach (var control in DiagramDesigner.MoveThumb._lstSelControl)
                     selected.Add(control.DataContext);
                 var curves = selected.OfType<VMCanvasCurve>().Distinct().ToList();
-                return curves.Count > 0 ? new VMDrawingStyle(curves) : new VMDrawingStyle(SettingsLocal.DefaultStyle);
+                var key = curves.Count > 0 ? curves.Cast<object>().ToList() : new System.Collections.Generic.List<object> { SettingsLocal.DefaultStyle };
+                if (styleSelection == null || !key.SequenceEqual((System.Collections.Generic.List<object>)styleSelection))
+                {
+                    styleSelection = key;
+                    vmCurrentStyle = curves.Count > 0 ? new VMDrawingStyle(curves) : new VMDrawingStyle(SettingsLocal.DefaultStyle);
+                }
+                return (VMDrawingStyle)vmCurrentStyle;
             }
         }
         public static Window _dlgDesktop { get => (Window)dlgDesktop; set => dlgDesktop = value; }
