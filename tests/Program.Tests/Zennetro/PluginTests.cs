@@ -104,7 +104,7 @@ namespace Program.Tests.Zennetro
 
         /// <summary>
         /// The command's own body holds the slide's view model (WPF), so the stand-in's
-        /// CommandWillStart, raised once the command is found, is where the test stops it.
+        /// CommandWillStart, raised for each command word sent, is where the test stops it.
         /// </summary>
         [Fact]
         public void TrackingSendsTheCommandThatShowsTheSlideObjects()
