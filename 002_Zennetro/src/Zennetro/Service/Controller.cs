@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -41,12 +42,12 @@ namespace Zennetro.Service
             get
             {
                 // No lambda here: one naming a WPF type would keep Controller from loading without WPF.
-                var selected = new System.Collections.Generic.List<object>(DiagramDesigner.MoveThumb.objCanvasToSelectWhenBorned);
+                var selected = new List<object>(DiagramDesigner.MoveThumb.objCanvasToSelectWhenBorned);
                 foreach (var control in DiagramDesigner.MoveThumb._lstSelControl)
                     selected.Add(control.DataContext);
                 var curves = selected.OfType<VMCanvasCurve>().Distinct().ToList();
-                var key = curves.Count > 0 ? curves.Cast<object>().ToList() : new System.Collections.Generic.List<object> { SettingsLocal.DefaultStyle };
-                if (styleSelection == null || !key.SequenceEqual((System.Collections.Generic.List<object>)styleSelection))
+                var key = curves.Count > 0 ? curves.Cast<object>().ToList() : new List<object> { SettingsLocal.DefaultStyle };
+                if (styleSelection == null || !key.SequenceEqual((List<object>)styleSelection))
                 {
                     styleSelection = key;
                     vmCurrentStyle = curves.Count > 0 ? new VMDrawingStyle(curves) : new VMDrawingStyle(SettingsLocal.DefaultStyle);
