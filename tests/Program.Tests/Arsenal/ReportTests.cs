@@ -73,6 +73,8 @@ namespace Program.Tests.Arsenal
             Assert.Equal(template, book.FullName);
             Assert.Equal(new object[] { "v0", "v1", "v2", "v17", "v7", "v8", "v13" },
                 new[] { Cell(sheet, 3, 3), Cell(sheet, 3, 10), Cell(sheet, 4, 3), Cell(sheet, 3, 7), Cell(sheet, 6, 3), Cell(sheet, 6, 4), Cell(sheet, 9, 3) });
+            // The second recovery and the final average each keep their mark and its markup.
+            Assert.Equal(new object[] { "v14", "v15", "v16" }, new[] { Cell(sheet, 9, 4), Cell(sheet, 10, 3), Cell(sheet, 10, 4) });
             Assert.Equal(new object[] { "a1", "r1", "n1", "m1", "a2", "m2" },
                 new[] { Cell(sheet, 18, 3), Cell(sheet, 18, 4), Cell(sheet, 18, 5), Cell(sheet, 18, 6), Cell(sheet, 19, 3), Cell(sheet, 19, 6) });
         }

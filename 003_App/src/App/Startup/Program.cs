@@ -59,8 +59,9 @@ namespace App.Startup
                 if (args.Count() > 1)
                 {
                     // Written before the broadcast because the receiver reads the file when the
-                    // message arrives. Only the first argument is passed on.
-                    File.WriteAllText(NativeMethods.MessageFilePath, args[1]);
+                    // message arrives. Only the first argument is passed on, as a full path
+                    // because the receiver runs in its own working folder.
+                    File.WriteAllText(NativeMethods.MessageFilePath, Path.GetFullPath(args[1]));
                 }
 
                 NativeMethods.PostMessage((IntPtr)NativeMethods.HwndBroadcast, NativeMethods.ActivateMessage, IntPtr.Zero, IntPtr.Zero);

@@ -210,7 +210,13 @@ namespace ArsenalCore.Reports
             excelRange.Value = recmod2;
 
             excelRange = worksheet.Range["D9", Type.Missing];
-            // Rows 6–9 pair a value in column C with a value in column D.
+            excelRange.Value = recmod2mkp;
+
+            excelRange = worksheet.Range["C10", Type.Missing];
+            excelRange.Value = mediafinal;
+
+            excelRange = worksheet.Range["D10", Type.Missing];
+            // Rows 6–10 pair a value in column C with a value in column D.
             excelRange.Value = mediafinalmkp;
             // The counter is incremented before writing, so the first student lands on row 18 and
             // each later student on the next row.

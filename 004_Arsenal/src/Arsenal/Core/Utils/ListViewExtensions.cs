@@ -104,6 +104,10 @@ namespace Arsenal.Core.Utils
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A reset (e.g. Clear) carries no old items.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+                _listView.SelectedItems.Clear();
+
             foreach (var item in e.NewItems ?? new object[] { })
             {
                 if (!_listView.SelectedItems.Contains(item))

@@ -57,6 +57,9 @@ namespace Arsenal.Core.Utils
             {
                 try
                 {
+                    // Only text and plain inline formatting go to the XAML loader; other markup is shown as text.
+                    if (!IsInlineMarkup(xaml))
+                        throw new XmlException();
                     var span = (Span)XamlReader.Load(reader);
                     ApplyFormatting(span);
                     textBlock.Inlines.Add(span);
@@ -69,8 +72,8 @@ namespace Arsenal.Core.Utils
                     {
                         try
                         {
-                            dynamic span = (Span)XamlReader.Load(reader2);
-                            textBlock.Inlines.AddRange(span);
+                            var span = (Span)XamlReader.Load(reader2);
+                            textBlock.Inlines.Add(span);
                         }
                         catch
                         {
@@ -80,6 +83,18 @@ namespace Arsenal.Core.Utils
             }
 
 
+        }
+
+        private static readonly string[] inlineTags = { "Span", "Run", "Bold", "Italic", "Underline", "LineBreak", "Hyperlink" };
+
+        private static bool IsInlineMarkup(string xaml)
+        {
+            using (XmlReader reader = XmlReader.Create(new StringReader(xaml)))
+                while (reader.Read())
+                    if (reader.NodeType == XmlNodeType.Element && reader.Depth > 0
+                        && (reader.HasAttributes || Array.IndexOf(inlineTags, reader.Name) < 0))
+                        return false;
+            return true;
         }
 
         private static void ApplyFormatting(Inline item)

@@ -65,6 +65,8 @@ namespace Arsenal.Utils.EasyData
             {
                 mBtTextSub = value;
                 FirePropertyChanged(nameof(BtTextSub));
+                FirePropertyChanged(nameof(BtTextSubVisib));
+                FirePropertyChanged(nameof(Height));
             }
         }
         public Visibility BtTextSubVisib => string.IsNullOrEmpty(mBtTextSub) ? Visibility.Collapsed : Visibility.Visible;
