@@ -311,8 +311,11 @@ namespace Zennetro.Initialize
             {
                 SplashScreen splashScreen = new SplashScreen(false);
                 splashScreen.Show();
-                // Blocks only the splash thread; BeginWaiting returns at once.
-                System.Threading.Thread.Sleep(3000);
+                // Waits three seconds on the splash thread while its dispatcher runs, so the window
+                // is drawn; BeginWaiting returns at once.
+                var frame = new System.Windows.Threading.DispatcherFrame();
+                new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(3), System.Windows.Threading.DispatcherPriority.Normal, (s, e) => frame.Continue = false, splashScreen.Dispatcher);
+                System.Windows.Threading.Dispatcher.PushFrame(frame);
                 splashScreen.Close();
             }
         }

@@ -95,11 +95,13 @@ namespace Zennetro.Model
 
         /// <summary>
         /// Avatar is loaded lazily from the temporary database, then a generic image is used when
-        /// none is stored.
+        /// none is stored. Returns null when no user in the notebook has the id.
         /// </summary>
         public MDUser GetUser(string id)
         {
             MDUser user = ListUsersInDb.Where(u => u.UserIdAppStore == id).FirstOrDefault();
+            if (user == null)
+                return null;
             if (user.AvatarImage == null)
             {
                 user.AvatarImage = CRUD.GetImage(DBTempConnection, MDUser.UserImagesTable, user.Id.ToString());

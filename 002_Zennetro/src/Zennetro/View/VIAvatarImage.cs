@@ -163,13 +163,14 @@ namespace Zennetro.View
             double left = brdImg.Margin.Left - moveLeft;
             double top = brdImg.Margin.Top - moveTop;
 
-            // Clamp before applying so the image always covers the crop circle.
+            brdImg.Width = newWidth;
+            brdImg.Height = newHeight;
+
+            // Clamp against the new size before applying so the image always covers the crop
+            // circle.
             AdjustLeftNeTop(ref left, ref top);
 
             brdImg.Margin = new Thickness(left, top, 0, 0);
-
-            brdImg.Width = newWidth;
-            brdImg.Height = newHeight;
 
             // Must be updated after every zoom, or the crop on OK would use a stale scale.
             m_imgOriginalWidth = brdImg.Width;
@@ -185,8 +186,8 @@ namespace Zennetro.View
             if (m_processBitmap == null)
                 return;
 
-            // Drag start point; it is taken relative to canvasContainer, which is the same element
-            // moved by the margin changes.
+            // Drag start point; it is taken relative to canvasContainer, which stays in place while
+            // the margin changes move brdImg inside it.
             _prev = e.GetPosition(canvasContainer);
         }
 
@@ -280,13 +281,14 @@ namespace Zennetro.View
                     target.Save(AvatarImageFilePath, myImageCodecInfo, ep);
 
                     // DialogResult is set only once the save succeeds; on any exception the dialog
-                    // stays open and the error is dropped.
+                    // stays open and the error is shown.
                     DialogResult = true;
 
                     Close();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
             }
         }

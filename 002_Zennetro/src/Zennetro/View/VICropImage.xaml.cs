@@ -45,12 +45,13 @@ namespace Zennetro.View
             var rectangle1Bounds = imgFindimg.TransformToAncestor(contGrid).
                 Transform(new Point(0, 0));
 
-            // A rectangle that starts left of or above the image is clamped to 0, but its width
-            // and height are not reduced.
+            // A rectangle that reaches past the image is cut to it, so the crop keeps to the part
+            // of the image inside the rectangle.
             Rect area = new Rect(
-                Math.Max(Canvas.GetLeft(rectCrop) - rectangle1Bounds.X, 0),
-                Math.Max(Canvas.GetTop(rectCrop) - rectangle1Bounds.Y, 0),
+                Canvas.GetLeft(rectCrop) - rectangle1Bounds.X,
+                Canvas.GetTop(rectCrop) - rectangle1Bounds.Y,
                 rectCrop.Width, rectCrop.Height);
+            area.Intersect(new Rect(0, 0, imgFindimg.ActualWidth, imgFindimg.ActualHeight));
 
             // Maps displayed units to source units. Example: a 1000-wide source shown 500 wide
             // gives factor 2, so a crop X of 50 becomes 100.
@@ -67,8 +68,8 @@ namespace Zennetro.View
             try
             {
 
-                // CroppedBitmap throws when the rectangle reaches past the source, and the preview
-                // then keeps its previous image.
+                // CroppedBitmap throws when the rectangle misses the image (an empty area), and the
+                // preview then keeps its previous image.
                 var crop = new CroppedBitmap((BitmapSource)imgFindimg.Source, resultCrop);
 
                 imgPreview.Source = crop;

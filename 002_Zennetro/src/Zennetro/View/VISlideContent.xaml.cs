@@ -228,8 +228,8 @@ namespace Zennetro.View
                 new PointHitTestParameters(edvt));
 
             // Each hit path is made hit-test invisible and the test is run again to reach shapes
-            // underneath. The list is changed while it is being looped over.
-            foreach (HitTestResult hit in hitResultsList)
+            // underneath. The loop runs over a copy, since each test adds to the list.
+            foreach (HitTestResult hit in hitResultsList.ToArray())
             {
                 ((Path)hit.VisualHit).IsHitTestVisible = false;
 
@@ -241,8 +241,8 @@ namespace Zennetro.View
 
             foreach (HitTestResult hit in hitResultsList)
             {
-                Rectangle hitRect = (Rectangle)hit.VisualHit;
-                txt += hitRect.Tag.ToString() + "\n";
+                Path hitPath = (Path)hit.VisualHit;
+                txt += hitPath.Tag + "\n";
             }
 
             if(hitResultsList.Count > 0)

@@ -1,6 +1,7 @@
 using Arsenal.Core.Utils;
 using NAudio.CoreAudioApi;
 using NAudio.Lame;
+using NAudio.Utils;
 using NAudio.Wave;
 using System;
 using System.Collections.Generic;
@@ -172,7 +173,8 @@ namespace Zennetro.Service.NAudio
         private WaveFileWriter _writer;
         /// <summary>
         /// Blocks for the given seconds capturing system output into an in-memory WAV.
-        /// RecordingStopped closes the writer and disposes the capture.
+        /// RecordingStopped closes the writer and disposes the capture; closing the writer leaves
+        /// the returned stream open.
         /// </summary>
         public MemoryStream GetWavSample(int seconds, string filepath)
         {
@@ -180,7 +182,7 @@ namespace Zennetro.Service.NAudio
             finalFilename = filepath;
 
             _waveIn = new WasapiLoopbackCapture();
-            _writer = new WaveFileWriter(wav, _waveIn.WaveFormat);
+            _writer = new WaveFileWriter(new IgnoreDisposeStream(wav), _waveIn.WaveFormat);
 
             _waveIn.DataAvailable += _waveIn_DataAvailable;
             _waveIn.RecordingStopped += _waveIn_RecordingStopped;
@@ -188,6 +190,10 @@ namespace Zennetro.Service.NAudio
             Thread.Sleep(seconds * 1000);
 
             _waveIn.StopRecording();
+            // Dispose waits for the capture thread, so the last buffers are written; Flush then
+            // sets the WAV header's lengths, unless RecordingStopped has closed the writer already.
+            _waveIn.Dispose();
+            _writer?.Flush();
             if (filepath != StringTable.D_)
             {
                 using (var fileStream = new FileStream(filepath, FileMode.Create, FileAccess.Write))
