@@ -108,53 +108,59 @@ namespace Zennetro.ViewModel
             if (!IsActiveContext)
                 return;
             // Switching layouts raises ViewChanged. The static flag mutes that handler so it does
-            // not recompute the zoom while the layout is changing. The flag is not reset if the
+            // not recompute the zoom while the layout is changing. The flag is reset even if the
             // transaction throws.
             DeactiveViewChange = true;
 
-            MGDTransaction.Open((document, editor, database, transaction, ts) =>
+            try
             {
-                Layout layout = null;
+                MGDTransaction.Open((document, editor, database, transaction, ts) =>
+                {
+                    Layout layout = null;
 
-                // SpaceIdToZoom holds the handle of the layout's block record as hex text. If that
-                // handle no longer resolves to a live layout block record, the code falls back to
-                // looking up the layout by name in the layout dictionary.
-                long lnNodeNameHexCode = Convert.ToInt64(MdMarkCAD.SpaceIdToZoom, 16);
-                Handle han = new Handle(lnNodeNameHexCode);
-                ObjectId objId = database.GetObjectId(true, han, 0);
-                if (objId.IsValid == true && objId.IsErased == false && objId.ObjectClass.DxfName == "BLOCK_RECORD" && ((BlockTableRecord)objId.GetObject(OpenMode.ForRead)).IsLayout)
-                {
-                    BlockTableRecord btr = transaction.GetObject(objId, OpenMode.ForRead, false, false) as BlockTableRecord;
-                    layout = transaction.GetObject(btr.LayoutId, OpenMode.ForRead, false, false) as Layout;
-                }
-                else
-                {
-                    ObjectId layoutDicID = database.LayoutDictionaryId;
-                    foreach (DBDictionaryEntry item in (DBDictionary)layoutDicID.GetObject(OpenMode.ForRead))
-                        if (item.Key == MdMarkCAD.SpaceNameToZoom)
-                            layout = transaction.GetObject(item.Value, OpenMode.ForRead, false, false) as Layout;
-                }
-                if (layout == null)
-                {
-                    if (VICustomMessage.ShowDialog("The context of space \"" + MdMarkCAD.SpaceNameToZoom +
-                        "\" is not exist. Current space is \"" + LayoutManager.Current.CurrentLayout +
-                        "\" . Do you want to use Current space and save ?",
-                         enButtonsOpt.YesNo, GenericUtils.GetImageFromRD("Zennetro.msg49.png", 60)) == enDlgResult.Yes)
+                    // SpaceIdToZoom holds the handle of the layout's block record as hex text. If that
+                    // handle no longer resolves to a live layout block record, the code falls back to
+                    // looking up the layout by name in the layout dictionary.
+                    long lnNodeNameHexCode = Convert.ToInt64(MdMarkCAD.SpaceIdToZoom, 16);
+                    Handle han = new Handle(lnNodeNameHexCode);
+                    ObjectId objId = database.GetObjectId(true, han, 0);
+                    if (objId.IsValid == true && objId.IsErased == false && objId.ObjectClass.DxfName == "BLOCK_RECORD" && ((BlockTableRecord)objId.GetObject(OpenMode.ForRead)).IsLayout)
                     {
-                        MdMarkCAD.SetLayout();
-                        MdMarkCAD.NoteParent.SaveDB();
+                        BlockTableRecord btr = transaction.GetObject(objId, OpenMode.ForRead, false, false) as BlockTableRecord;
+                        layout = transaction.GetObject(btr.LayoutId, OpenMode.ForRead, false, false) as Layout;
                     }
-                }
-                else
-                    if (LayoutManager.Current.CurrentLayout != layout.LayoutName)
-                    try
+                    else
                     {
-                        LayoutManager.Current.CurrentLayout = layout.LayoutName;
+                        ObjectId layoutDicID = database.LayoutDictionaryId;
+                        foreach (DBDictionaryEntry item in (DBDictionary)layoutDicID.GetObject(OpenMode.ForRead))
+                            if (item.Key == MdMarkCAD.SpaceNameToZoom)
+                                layout = transaction.GetObject(item.Value, OpenMode.ForRead, false, false) as Layout;
                     }
-                    catch { }
+                    if (layout == null)
+                    {
+                        if (VICustomMessage.ShowDialog("The context of space \"" + MdMarkCAD.SpaceNameToZoom +
+                            "\" is not exist. Current space is \"" + LayoutManager.Current.CurrentLayout +
+                            "\" . Do you want to use Current space and save ?",
+                             enButtonsOpt.YesNo, GenericUtils.GetImageFromRD("Zennetro.msg49.png", 60)) == enDlgResult.Yes)
+                        {
+                            MdMarkCAD.SetLayout();
+                            MdMarkCAD.NoteParent.SaveDB();
+                        }
+                    }
+                    else
+                        if (LayoutManager.Current.CurrentLayout != layout.LayoutName)
+                        try
+                        {
+                            LayoutManager.Current.CurrentLayout = layout.LayoutName;
+                        }
+                        catch { }
+                }
+              , null, true, true);
             }
-          , null, true, true);
-            DeactiveViewChange = false;
+            finally
+            {
+                DeactiveViewChange = false;
+            }
         }
 
         public void DoZoom()

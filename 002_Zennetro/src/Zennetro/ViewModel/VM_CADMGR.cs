@@ -334,11 +334,16 @@ namespace Zennetro.ViewModel
 
                     _transienteEventsDesabled = true;
                     // Raised around the insert so the ObjectAppended handler ignores the entities
-                    // this copies into the main database; reset right after so user edits are
-                    // tracked again. If Insert throws, the flag is never reset and tracking stays
-                    // off.
-                    idBlock = mainDb.Insert(Utils.Constants.VIEW_XREF , dbExt , true);
-                    _transienteEventsDesabled = false;
+                    // this copies into the main database; reset right after, even if Insert
+                    // throws, so user edits are tracked again.
+                    try
+                    {
+                        idBlock = mainDb.Insert(Utils.Constants.VIEW_XREF , dbExt , true);
+                    }
+                    finally
+                    {
+                        _transienteEventsDesabled = false;
+                    }
 
                     using (Transaction tr = mainDb.TransactionManager.StartTransaction( ))
                     {
@@ -456,9 +461,8 @@ namespace Zennetro.ViewModel
             {
                 IntegerCollection intCol = new IntegerCollection( );
 
-                // The check only matches invalid ids equal to the entity's id, so a valid,
-                // already-tracked entity still reaches Add and throws on a duplicate key.
-                if (!LstObjTransiente.Values.Any(c => !c.IsValid && c == ent.ObjectId))
+                // An entity already tracked under its valid id is only redrawn, not added again.
+                if (!LstObjTransiente.Values.Any(c => c.IsValid && c == ent.ObjectId))
                 {
                     LstObjTransiente.Add(ent , ent.ObjectId);
                     TransientManager.CurrentTransientManager.AddTransient(ent , TransientDrawingMode.DirectShortTerm , 0 , intCol);
