@@ -961,11 +961,14 @@ public class VMNote : NotifyPropertyChangedBase
                 FirePropertyChanged(nameof(CurrentProgress));                
             }
         }
+        // With no player, as after a recording stops, one tick refreshes the time and ends it.
+        else if (this.Player == null && ButtonAudio != StateAudio.Recording)
+            timer.Stop();
     }
     public void TimerUpdateProgress()
     {
-        // Each call makes a new timer and does not stop the last one, so earlier timers keep
-        // ticking until ChageButtonImageAfterPlay stops only the newest.
+        // Each call stops the last timer before making a new one, so only one ever ticks.
+        timer?.Stop();
         timer = new DispatcherTimer() {
             Interval = TimeSpan.FromMilliseconds(300)
         };
@@ -1046,11 +1049,11 @@ public class VMNote : NotifyPropertyChangedBase
 
             if (Controller.IsDesktop)
             {
-                if (Controller._vmSlide != null)
+                if (Controller._vmSlide?.Context is VMContextCAD)
                 {
                     VMContextCAD vmCad = Controller._vmSlide.Context as VMContextCAD;
-                    // In the CAD host with a slide already showing, the new slide copies its
-                    // context and background, so it starts from the current view.
+                    // With a CAD slide already showing, the new slide copies its context and
+                    // background, so it starts from the current view.
                     vmContext.MdContextBase = vmCad.MdContextBase.Clone(forEdition: false);
                     MDCanvasImage MDbackground = Controller._vmSlide.CanvBackGround.Model.Clone(false) as MDCanvasImage;
                     vmsReturn.MdSlide.LstCanvasObj.Add(MDbackground);
@@ -1058,7 +1061,7 @@ public class VMNote : NotifyPropertyChangedBase
                 }
                 else
                 {
-                    // With nothing showing, a default 0,0 to 100,100 zoom window is used.
+                    // With no CAD slide showing, a default 0,0 to 100,100 zoom window is used.
                     vmContext.FirstZoomCadPt = new UI.Point(0, 0);
                     vmContext.SecondZoomCadPt = new UI.Point(100, 100);
                 }

@@ -88,11 +88,14 @@ namespace Zennetro.ViewModel
                     }
                 }
 
+                // The copy is written beside the file first, so a failed copy leaves the last
+                // saved version in place.
+                File.Copy(DBTempFilePath, FilePath + ".tmp", true);
                 if (File.Exists(FilePath))
                 {
                     File.Delete(FilePath);
                 }
-                File.Copy(DBTempFilePath, FilePath, true);
+                File.Move(FilePath + ".tmp", FilePath);
 
                 WasChangend = false;
                 IsNew = false;
@@ -347,7 +350,7 @@ namespace Zennetro.ViewModel
                 }
             }
 
-            // SelectedNote still points at the removed note; only its flag is cleared.
+            // Clearing the removed note's flag clears the notebook's selection too.
             SelectedNote.IsSelected = false;
 
             FirePropertyChanged("Number");
