@@ -584,7 +584,7 @@ namespace Zennetro.ViewModel
         {
             get
             {
-                if (Model.TextContent == null)
+                if (string.IsNullOrEmpty(Model.TextContent))
                     return string.Empty;
                 double iterator = 1;
                 if (IsAnimating)

@@ -184,13 +184,17 @@ namespace Zennetro.ViewModel
             get { return Model.StrokeColorCode; }
             set
             {
-                // An unreadable code makes BrushConverter throw, and nothing here catches it. Only
-                // a solid brush is applied; gradients and other brush types are ignored.
-                if (new BrushConverter().ConvertFromString(value) is SolidColorBrush mcolor)
+                // A bad stroke code is caught below, as the fill code is. Only a solid brush is
+                // applied; gradients and other brush types are ignored.
+                try
                 {
-                    LstObjExtended.ForEach(e => e.StrokeColor = mcolor);
-                    Model.WasChanged = true;
+                    if (new BrushConverter().ConvertFromString(value) is SolidColorBrush mcolor)
+                    {
+                        LstObjExtended.ForEach(e => e.StrokeColor = mcolor);
+                        Model.WasChanged = true;
+                    }
                 }
+                catch { }
                 // The change events are raised even if nothing was applied, so the bound text goes
                 // back to the stored code.
                 FirePropertyChanged(NPChanged_Arg.StrokeColor);
@@ -289,13 +293,13 @@ namespace Zennetro.ViewModel
             {
                 return Model.ShowFill;
             }
-            // Unlike ShowStroke, this does not mark the model as changed.
             set
             {
                 LstObjExtended.ForEach(e => e.ShowFill = value);
                 FirePropertyChanged(NPChanged_Arg.FillColorCode);
                 FirePropertyChanged(NPChanged_Arg.FillColor);
                 FirePropertyChanged(NPChanged_Arg.ShowFillColor);
+                Model.WasChanged = true;
             }
         }
 

@@ -1659,8 +1659,9 @@ namespace Zennetro.ViewModel
 
                 MoveThumb.objCanvasToSelectWhenBorned.Add(vmImage);
                 vmImage.FirePropertyChanged("ShowObj");
+                wasChanged = true;
             }
-            else if (LstCopiedObj != null)
+            else if (LstCopiedObj != null && Clipboard.GetText() == fname_Copied)
             {
                 if (isEditMode && (!cadCopied))
                 {
@@ -1693,6 +1694,7 @@ namespace Zennetro.ViewModel
                     }
 
                     addLeft += 20;
+                    wasChanged = true;
                 }
 
             }
