@@ -117,7 +117,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Flags] public enum MoveGripPointsFlags { Polar = 1 }
     public enum GripStatus { GripsDone = 0, GripsToBeDeleted = 1 }
     public enum Intersect { OnBothOperands = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
-    public enum ObjectSnapModes { ModeEnd = 1, ModeMid = 2, ModeCen = 3, ModeApint = 11 }
+    public enum ObjectSnapModes { ModeEnd = 1, ModeMid = 2, ModeCen = 3, ModeNear = 10 }
 
     public class GripData : RXObject
     {

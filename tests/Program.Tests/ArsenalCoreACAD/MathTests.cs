@@ -86,6 +86,7 @@ namespace Program.Tests.ArsenalCoreACAD
             Assert.Equal(Math.PI, (-Vector3d.XAxis).AngleClockWise(), 9);
             Assert.Equal(3 * Math.PI / 2, Vector3d.YAxis.AngleClockWise(), 9);
             Assert.Equal(7 * Math.PI / 4, new Vector3d(1, 1, 0).AngleClockWise(), 9);
+            Assert.Equal(3 * Math.PI / 2, Vector3d.YAxis.AngleClockWise(Vector3d.XAxis), 9);
             var pts = new List<Point3d> { new Point3d(5, 0, 0), new Point3d(1, 1, 0), new Point3d(1, -1, 0) };
             Assert.Equal(new Point3d(1, 1, 0), new Point3d(0, 0, 0).Nearest(pts));
             Assert.Equal(new Point3d(2, 3, 4), new Point3d(1, 1, 1).Add(1, 2, 3));

@@ -70,5 +70,15 @@ namespace Program.Tests.ArsenalCoreACAD
             style.GetAttByID(G.AttActive).Value = "False";
             Assert.False(new ArseLine(A, B, "Default").Visible);
         }
+
+        [Fact]
+        public void LinesKeepTheLineTypeScaleBesideAHatchScale()
+        {
+            Acad.NewDoc();
+            var style = CadController.MdStyleMgd.GetStyleByName("Default");
+            style.GetAttByID(G.AttLineTypeScale).Value = "2";
+            style.LstAtt.Add(new MDCadStyleAtt(G.AttHatchScale, "Hatch scale", "5", StyleAttType.DOUBLE));
+            Assert.Equal(2.0, new ArseLine(A, B, "Default").LineTypeScale);
+        }
     }
 }

@@ -30,6 +30,7 @@ namespace ArsenalCoreACAD.CadProperties
         private ObjectId ObjectLeaderStyle { get; set; }
         private double TextHeight { get; set; }
         private double LineTypeScale { get; set; }
+        private double HatchScale { get; set; }
         private double AngleHatch { get; set; }
         private string ObjectPatternHatch { get; set; }
         private double PolylineWidth { get; set; }
@@ -189,9 +190,9 @@ namespace ArsenalCoreACAD.CadProperties
                 else if (ent is ArseHatch)
                 {
                     ArseHatch hatch = ent as ArseHatch;
-                    if (LineTypeScale > 0)
+                    if (HatchScale > 0)
                     {
-                        hatch.Scale = LineTypeScale;
+                        hatch.Scale = HatchScale;
                     }
                     // Only positive angles are applied, so a stored angle of zero leaves the hatch
                     // angle as it was.
@@ -225,7 +226,8 @@ namespace ArsenalCoreACAD.CadProperties
         }
         /// <summary>
         /// Same rules as the ArseEntity overload applied to native entities. Widths reach only
-        /// Polyline2d, and the line type scale is used only as a hatch pattern scale.
+        /// Polyline2d, the line type scale is not applied here, and the hatch scale reaches only
+        /// hatches.
         /// </summary>
         public bool SetStyle(List<Entity> lstEnt)
         {
@@ -274,9 +276,9 @@ namespace ArsenalCoreACAD.CadProperties
                 else if (item is Hatch)
                 {
                     Hatch hatch = item as Hatch;
-                    if (LineTypeScale > 0)
+                    if (HatchScale > 0)
                     {
-                        hatch.PatternScale = LineTypeScale;
+                        hatch.PatternScale = HatchScale;
                     }
                     if (AngleHatch > 0)
                     {
@@ -321,6 +323,7 @@ namespace ArsenalCoreACAD.CadProperties
             this.ObjectLeaderStyle = ObjectId.Null;
             this.TextHeight = 0;
             this.LineTypeScale = 0;
+            this.HatchScale = 0;
             this.AngleHatch = 0;
             this.ObjectPatternHatch = null;
             // A width of -1 means no width was given; the SetStyle overloads test for >= 0, so a
@@ -435,11 +438,9 @@ namespace ArsenalCoreACAD.CadProperties
                 this.TextHeight = Convert.ToDouble(att.Value);
             }
             att = this.GetAttByID(CmdCADStyleAttTypeGroup.AttHatchScale);
-            // This is read after the line type scale and writes the same field, so when both
-            // attributes exist the hatch scale is what lines and hatches both receive.
             if (att != null)
             {
-                this.LineTypeScale = Convert.ToDouble(att.Value);
+                this.HatchScale = Convert.ToDouble(att.Value);
             }
             att = this.GetAttByID(CmdCADStyleAttTypeGroup.AttHatchAngle);
             if (att != null)

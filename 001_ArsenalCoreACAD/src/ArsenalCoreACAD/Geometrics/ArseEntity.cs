@@ -86,11 +86,11 @@ namespace ArsenalCoreACAD.Geometrics
         {
             if (Visible)
             {
-                // The traits are set once before the loop and restored after each object. The
-                // second and later objects therefore draw with the restored colour and fill.
-                AssertEnvironment(wd);
+                // The traits are set before each object and restored after it, so every object
+                // draws with the entity's colour and fill.
                 foreach (var item in GetDBObjects())
                 {
+                    AssertEnvironment(wd);
                     item.WorldDraw(wd);
                     // Each temporary object is disposed right after it is drawn. GetDBObjects has
                     // to return fresh objects on every call.
@@ -103,9 +103,9 @@ namespace ArsenalCoreACAD.Geometrics
         {
             if (Visible)
             {
-                AssertEnvironment(vp);
                 foreach (var item in GetDBObjects())
                 {
+                    AssertEnvironment(vp);
                     item.ViewportDraw(vp);
                     item.Dispose();
                     RestoreEnvironment(vp);

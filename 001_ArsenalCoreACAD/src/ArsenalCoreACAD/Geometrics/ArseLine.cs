@@ -380,20 +380,28 @@ namespace ArsenalCoreACAD.Geometrics
             {
                 var pt1 = LstVertex[i].Pt3d;
                 Point3d pt2;
-                // The last vertex pairs with the first, so a closing segment is always tested,
-                // whatever Closed is set to. With one vertex, the segment runs from that point to
-                // itself.
+                // On a closed line the last vertex pairs with the first. On an open line the last
+                // vertex starts no segment and gives only its end snap. With one closed vertex,
+                // the segment runs from that point to itself.
                 if (i + 1 == LstVertex.Count)
+                {
+                    if (!Closed)
+                    {
+                        if (snapMode == ObjectSnapModes.ModeEnd)
+                            snapPoints.Add(pt1);
+                        break;
+                    }
                     pt2 = LstVertex[0].Pt3d;
+                }
                 else
                     pt2 = LstVertex[i + 1].Pt3d;
 
                 var line = new LineSegment3d(pt1, pt2);
                 switch (snapMode)
                 {
-                    // ModeApint adds the nearest point on every segment, one point per segment,
+                    // ModeNear adds the nearest point on every segment, one point per segment,
                     // not only on the segment nearest the pick.
-                    case ObjectSnapModes.ModeApint:
+                    case ObjectSnapModes.ModeNear:
                         snapPoints.Add(line.GetClosestPointTo(pickPoint).Point);
                         break;
                     case ObjectSnapModes.ModeMid:

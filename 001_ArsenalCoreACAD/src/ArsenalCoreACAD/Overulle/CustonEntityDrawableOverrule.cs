@@ -76,6 +76,11 @@ namespace ArsenalCoreACAD.Overulle
                         }
                     }
                 }
+                else
+                {
+                    // Like WorldDraw, an entity with an invalid id draws normally.
+                    base.ViewportDraw(drawable, vd);
+                }
             }
             else
             {

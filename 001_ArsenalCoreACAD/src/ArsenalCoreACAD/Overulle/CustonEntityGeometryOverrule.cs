@@ -30,14 +30,12 @@ namespace ArsenalCoreACAD.Overulle
                 // snappable; otherwise points stays as passed in.
                 if (drawableTmp.IsContentSnappable(ent1))
                 {
-                    // This overload calls the base without the projection plane, so proj is
-                    // ignored.
-                    base.IntersectWith(ent1, ent2, intType, points, thisGsm, otherGsm);
+                    base.IntersectWith(ent1, ent2, intType, proj, points, thisGsm, otherGsm);
                 }
             }
             else
             {
-                base.IntersectWith(ent1, ent2, intType, points, thisGsm, otherGsm);
+                base.IntersectWith(ent1, ent2, intType, proj, points, thisGsm, otherGsm);
             }
         }
 

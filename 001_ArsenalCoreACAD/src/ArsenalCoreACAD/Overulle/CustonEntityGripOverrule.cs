@@ -15,8 +15,8 @@ namespace ArsenalCoreACAD.Overulle
     {
         private Func<Entity, CustomEntity> initCustonEntity;
         /// <summary>
-        /// Ids whose grips are already supplied; an id stays here until GripsToBeDeleted arrives,
-        /// so grips are not added twice for one entity.
+        /// Ids whose grips are supplied; an id stays here until GripsToBeDeleted arrives. Each
+        /// request brings a new collection, so a repeat request is filled again.
         /// </summary>
         HashSet<ObjectId> entityHash = new HashSet<ObjectId>();
         public CustonEntityGripOverrule(string regAppName, Func<Entity, CustomEntity> initCustonEntity)
@@ -36,12 +36,6 @@ namespace ArsenalCoreACAD.Overulle
         {
             if (!entity.Id.IsNull && !entity.ObjectId.IsErased && entity.ObjectId.IsValid)
             {
-                // A repeat request while grips are still live adds nothing, so the collection
-                // keeps only the first set.
-                if (entityHash.Contains(entity.ObjectId))
-                {
-                    return;
-                }
                 entityHash.Add(entity.ObjectId);
                 CustomEntity drawableTmp = initCustonEntity(entity);
                 // A false result from the custom entity means it did not handle grips, so the

@@ -69,9 +69,9 @@ namespace ArsenalCoreACAD.Service
                     foreach (DNACadData d in data.LstChildrens)
                     {
                         string currGroup = d.GetAtt<string>(DNAPathConsts.REFERENCE_GEO_DB_COMP_NODE_GROUP_ATT);
-                        // Add throws on a repeated group attribute, which leaves the cache partly
-                        // filled and not null, so later calls skip loading.
-                        dicGeoLink.Add(currGroup, d);
+                        // A repeated group attribute replaces the earlier entry, so the whole file
+                        // still loads.
+                        dicGeoLink[currGroup] = d;
                     }
                 }
             }

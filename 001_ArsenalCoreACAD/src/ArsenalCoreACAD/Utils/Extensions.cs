@@ -64,9 +64,10 @@ namespace ArsenalCoreACAD.Utils
         {
             Vector3d vecNorm = vec.GetNormal();
             double angle = vecNorm.GetAngleTo(vecRef);
-            // Measured against the reference vector's perpendicular, so the rotation sense depends
-            // on which perpendicular GetPerpendicularVector returns.
-            var perpVec = vecNorm.GetAngleTo(vecRef.GetPerpendicularVector());
+            // Measured against the reference vector turned a quarter clockwise, as the overload
+            // above uses -Y for X (GetPerpendicularVector turns it counter-clockwise in the XY
+            // plane).
+            var perpVec = vecNorm.GetAngleTo(-vecRef.GetPerpendicularVector());
             if (perpVec > Math.PI / 2) angle = 2 * Math.PI - angle;
             return angle;
         }

@@ -141,13 +141,12 @@ namespace Arsenal.Core.Utils
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             double scrFactor = GetScreenFactor();
 
-            // The vector runs from ptCAD to the view centre, so it grows as the point moves away
-            // from the centre in the opposite direction.
-            Vector3d vec = ((Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.E())).TransformBy(doc.Editor.CurrentUserCoordinateSystem) - ptCAD;
+            // The vector runs from the view centre to ptCAD.
+            Vector3d vec = ptCAD - ((Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.E())).TransformBy(doc.Editor.CurrentUserCoordinateSystem);
             var screenCenter = (Point2d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.F());
-            // Each screen size component is divided by 4 as the base, and the scaled offset is
+            // Half of each screen size component is the screen centre, and the scaled offset is
             // added to it. Z is always 0.
-            return new Point3d(screenCenter.X / 4, screenCenter.Y / 4, 0).Add(vec.X * scrFactor, vec.Y * scrFactor, 0);
+            return new Point3d(screenCenter.X / 2, screenCenter.Y / 2, 0).Add(vec.X * scrFactor, vec.Y * scrFactor, 0);
         }
         /// <summary>
         /// Plots a window of doc's layout to a file at path using plotConfig. Errors are shown in a
@@ -893,10 +892,8 @@ namespace Arsenal.Core.Utils
                                             {
                                                 Extents borders = new Extents(ent.GeometricExtents);
                                                 // An entity is kept when all four XY corners of its
-                                                // box lie in the zoom box, or when any zoom corner
-                                                // lies in the entity's box. An entity that only
-                                                // crosses one edge, with no corner inside the other
-                                                // box, is left out.
+                                                // box lie in the zoom box, or when its box overlaps
+                                                // the zoom box in XY.
                                                 if (zoom.IsInside(borders.MaxPoint) &&
                                                     zoom.IsInside(borders.MinPoint) &&
                                                     zoom.IsInside(borders.LeftTopPoint) &&
@@ -904,10 +901,8 @@ namespace Arsenal.Core.Utils
                                                 {
                                                     view.Add(ent, m);
                                                 }
-                                                else if (borders.IsInside(zoom.MaxPoint) ||
-                                                         borders.IsInside(zoom.MinPoint) ||
-                                                         borders.IsInside(zoom.LeftTopPoint) ||
-                                                         borders.IsInside(zoom.RightBottomPoint))
+                                                else if (borders.MinX <= zoom.MaxX && zoom.MinX <= borders.MaxX &&
+                                                         borders.MinY <= zoom.MaxY && zoom.MinY <= borders.MaxY)
                                                 {
                                                     view.Add(ent, m);
                                                 }

@@ -158,9 +158,10 @@ namespace Arsenal.Utils.DNA
                             else if (DictAtt[attName] is string)
                             {
                                 string[] valuedata = DictAtt[attName].ToString().Replace(KeywordKey.RIGHTPARENTHESES, KeywordKey.BLANK).Replace(KeywordKey.LEFTPARENTHESES, KeywordKey.BLANK).Split(',');
-                                // The string must have three parts, like the 3D form. Only the
-                                // first two become X and Y, so "(4,5,0)" gives (4,5).
-                                if (valuedata.Count() == 3)
+                                // The string has two parts, as a Point2d is written, or three
+                                // like the 3D form. Only the first two become X and Y, so
+                                // "(4,5)" and "(4,5,0)" both give (4,5).
+                                if (valuedata.Count() == 2 || valuedata.Count() == 3)
                                 {
                                     res = new Point2d(double.Parse(valuedata[0], culture), double.Parse(valuedata[1], culture));
                                 }

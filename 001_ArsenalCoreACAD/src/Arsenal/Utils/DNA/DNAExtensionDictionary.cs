@@ -267,9 +267,7 @@ namespace Arsenal.Utils.DNA
 			if (dbToRead == null) dbToRead = HostApplicationServices.WorkingDatabase;
 
             MGDTransaction.Open((doc, ed, db, tr, pm) => {
-                // The dictionary is read from the editor's document database, not from the db
-                // argument of the callback.
-                DBDictionary nod = tr.GetObject(ed.Document.Database.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
+                DBDictionary nod = tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
                 if (!nod.Contains(dictName))
                     return;
 
