@@ -198,7 +198,7 @@ namespace Program.Tests.ArsenalCoreACAD
         [Fact]
         public void EntitiesDrawSnapAndGripAsTheHostAsks()
         {
-            var db = Acad.NewDoc().Database;
+            Acad.NewDoc();
             var ent = new TwoProbes { Color = 3 };
             ent.Draw(new WorldDraw());
             Assert.Equal(new short[] { 3, 3 }, ent.Drawn.SelectMany(p => p.Colors));
@@ -222,7 +222,7 @@ namespace Program.Tests.ArsenalCoreACAD
             // Grips asked for again while the entity stays selected come again.
             var saved = (Entity)Acad.Add(new Line(Point3d.Origin, new Point3d(1, 0, 0)))[0].GetObject(OpenMode.ForRead);
             var grips = new CustonEntityGripOverrule("TEST_APP", e => new OneGrip());
-            foreach (var round in new[] { 1, 2 })
+            for (int round = 0; round < 2; round++)
             {
                 var collected = new GripDataCollection();
                 grips.GetGripPoints(saved, collected, 1, 5, Vector3d.ZAxis, GetGripPointsFlags.GripPointsOnly);
