@@ -254,12 +254,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class BulgeVertexCollection : List<BulgeVertex> { }
 
-    /// <summary>A boundary loop given as vertices with bulges.</summary>
+    /// <summary>A boundary loop given as vertices with bulges, or as edge curves.</summary>
     public class HatchLoop
     {
         internal HatchLoopTypes loopType;
         internal List<BulgeVertex> vertices = new List<BulgeVertex>();
-        public bool IsPolyline => true;
+        internal Curve2dCollection curves;
+        public bool IsPolyline => curves == null;
         public BulgeVertexCollection Polyline
         {
             get
@@ -269,7 +270,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return c;
             }
         }
-        public Curve2dCollection Curves => new Curve2dCollection();
+        public Curve2dCollection Curves => curves ?? new Curve2dCollection();
     }
 
     public class Hatch : Entity
@@ -292,6 +293,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             for (int i = 0; i < vertices.Count; i++) loop.vertices.Add(new BulgeVertex(vertices[i], bulges != null && i < bulges.Count ? bulges[i] : 0));
             loops.Add(loop);
         }
+
+        public void AppendLoop(HatchLoopTypes loopType, Curve2dCollection edgePtrs, IntegerCollection edgeTypes) => loops.Add(new HatchLoop { loopType = loopType, curves = edgePtrs });
 
         public override void TransformBy(Matrix3d transform)
         {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using ArsenalCoreACAD.CadProperties;
 using ArsenalCoreACAD.Geometrics;
 using ArsenalCoreACAD.Service;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -120,6 +122,84 @@ namespace Program.Tests.ArsenalCoreACAD
             // Only the points inside a given area move.
             angular.TransformBy(Move, new Extents(new Point3d(0, 0, 0), new Point3d(2, 2, 0)));
             Assert.Equal((new Point3d(2, 2, 0), new Point3d(1, 11, 0)), (angular.CenterPt, angular.EndPt));
+        }
+
+        [Fact]
+        public void CircleKeepsAValidScaleAndItsStylesVisibility()
+        {
+            var db = Acad.NewDoc().Database;
+            Assert.Equal(1, Added<Circle>(new ArseCircle(new Point3d(1, 1, 0), 2), db).LinetypeScale);
+            CadController.MdStyleMgd.GetStyleByName("Default").GetAttByID(CmdCADStyleAttTypeGroup.AttActive).Value = "False";
+            var hidden = new ArseCircle(new Point3d(1, 1, 0), 2, "Default");
+            Assert.False(hidden.Visible);
+            Assert.False(hidden.Clone().Visible);
+        }
+
+        [Fact]
+        public void HatchReadsTheArcsAndCirclesOfEdgeLoops()
+        {
+            Acad.NewDoc();
+            var source = new Hatch();
+            source.AppendLoop(HatchLoopTypes.Outermost, new Curve2dCollection(new Curve2d[] {
+                new LineSegment2d(new Point2d(0, 0), new Point2d(1, 0)),
+                new CircularArc2d(new Point2d(1, 0), new Point2d(Math.Sqrt(0.5), Math.Sqrt(0.5)), new Point2d(0, 1)),
+                new LineSegment2d(new Point2d(0, 1), new Point2d(0, 0)) }), new IntegerCollection());
+            source.AppendLoop(HatchLoopTypes.Outermost, new Curve2dCollection(new Curve2d[] {
+                new CircularArc2d(new Point2d(5, 5), 1, 0, 2 * Math.PI, Vector2d.XAxis, true) }), new IntegerCollection());
+            var hatch = new ArseHatch(source);
+            double quarter = Math.Round(Math.Tan(Math.PI / 8), 9);
+            Assert.Equal(quarter, Math.Round(hatch.GetBulge(Point2d.Origin, new Point2d(1, 0), new Point2d(0, 1)), 9));
+            (double, double, double) Row(ArseVertex v) => (Math.Round(v.Pt2d.X, 9), Math.Round(v.Pt2d.Y, 9), Math.Round(v.Bulge, 9));
+            // Each vertex holds the bulge of the edge that starts there.
+            Assert.Equal(new[] { (0.0, 0.0, 0.0), (1.0, 0.0, quarter), (0.0, 1.0, 0.0), (0.0, 0.0, 0.0) }, hatch.LstLoops[0].Select(Row));
+            // A clockwise full circle becomes two clockwise half arcs.
+            Assert.Equal(new[] { (4.0, 5.0, -1.0), (6.0, 5.0, -1.0), (4.0, 5.0, -1.0) }, hatch.LstLoops[1].Select(Row));
+        }
+
+        [Fact]
+        public void HatchCopyKeepsItsTransparency()
+        {
+            Acad.NewDoc();
+            var hatch = new ArseHatch(new List<Point3d> { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 4, 0) }) { Transparency = 128 };
+            Assert.Equal(128, ((ArseHatch)hatch.Clone()).Transparency);
+        }
+
+        [Fact]
+        public void VertexBulgeSurvivesRotationAndACommaCulture()
+        {
+            var vertex = new ArseVertex(new Point2d(1, 0), 0.5);
+            vertex.TransformBy(Matrix3d.Rotation(2 * Math.PI / 3, Vector3d.ZAxis, Point3d.Origin));
+            Assert.Equal(0.5, vertex.Bulge);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+            try { Assert.Equal(0.5, vertex.Clone().Bulge); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void TextWithoutAStyleCopiesAndTurnsWithTheDrawing()
+        {
+            Acad.NewDoc();
+            var text = new ArseText(new Point3d(1, 0, 0), "Hi", 0, 2, AttachmentPoint.BottomLeft);
+            Assert.Equal("Hi", ((ArseText)text.Clone()).Contents);
+            text.TransformBy(Matrix3d.Rotation(Math.PI / 2, Vector3d.ZAxis, Point3d.Origin));
+            text.TransformBy(Matrix3d.Scaling(2, Point3d.Origin));
+            Assert.True(new Point3d(0, 2, 0).IsEqualTo(text.Location));
+            Assert.Equal((Math.Round(Math.PI / 2, 9), 4.0), (Math.Round(text.Rotation, 9), Math.Round(text.TextHeight, 9)));
+        }
+
+        [Fact]
+        public void DimensionsAndLeaderWithoutAStyleAreSavedUnderTheirOwnTag()
+        {
+            Acad.NewDoc();
+            var linear = new ArseLinearDim(new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(0, -3, 0));
+            var angular = new ArseAngularDim(new Point3d(10, 0, 0), new Point3d(0, 10, 0), Point3d.Origin);
+            Assert.False(linear.DimStyleId.IsValid || angular.DimStyleId.IsValid);
+            Assert.Equal(ArseLinearDim.CONST_CLASS, linear.GetDNA().Name);
+            Assert.Equal(ArseAngularDim.CONST_CLASS, ((ArseAngularDim)angular.Clone()).GetDNA().Name);
+            Assert.DoesNotContain(ArseLeader.CONST_CLASS, new[] { ArseLinearDim.CONST_CLASS, ArseAngularDim.CONST_CLASS });
+            var leader = new ArseLeader(new Point3d(0, 0, 0), new Point3d(5, 2, 0), "Note", 1) { LeaderStyleId = ObjectId.Null };
+            Assert.Equal("Note", ((ArseLeader)leader.Clone()).TextValue);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace ArsenalCoreACAD.Geometrics
 {
 	public class ArseAngularDim : ArseEntity
 	{
-		public const string CONST_CLASS = "ArseLeader";
+		public const string CONST_CLASS = "ArseAngularDim";
 
 		public const string CONST_ATT_TEXTVALUE = "TextValue";
 		public const string CONST_ATT_STARTPT = "StartPt";
@@ -75,14 +75,14 @@ namespace ArsenalCoreACAD.Geometrics
 			{
 				DimStyleTable dimStyleTable;
 				dimStyleTable = transaction.GetObject(database.DimStyleTableId, OpenMode.ForRead) as DimStyleTable;
-				// A null or unknown style name leaves DimStyleId at its default, and the style
-				// lines in GetDBObjects are skipped.
-				if (dimStyleTable.Has(styleName))
+				// A null, empty or unknown style name leaves DimStyleId at its default, and the
+				// style lines in GetDBObjects are skipped.
+				if (!string.IsNullOrEmpty(styleName) && dimStyleTable.Has(styleName))
 					DimStyleId = dimStyleTable[styleName];
 			});
 		}
 
-		public ArseAngularDim(DNACadData dna) : base()
+		public ArseAngularDim(DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
 		{
 			SetByDNA(dna);
 			TextValue = dna.GetAtt<string>(CONST_ATT_TEXTVALUE);
@@ -114,11 +114,11 @@ namespace ArsenalCoreACAD.Geometrics
 			rt.AddOrSetAtt(CONST_ATT_CENTERPT, CenterPt);
 
 			// The style is stored by name, not by ObjectId, so it can be resolved again in
-			// whatever drawing reads this record.
+			// whatever drawing reads this record. An unset style id writes no name.
 			MGDTransaction.Open((doc, editor, database, transaction, objToCommit) =>
 			{
 				DimStyleTableRecord textStyle;
-				textStyle = transaction.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord;
+				textStyle = DimStyleId.IsValid ? transaction.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord : null;
 				if (textStyle != null)
 					rt.AddOrSetAtt(CONST_ATT_DIMSTYLE, textStyle.Name);
 			});

@@ -27,9 +27,9 @@ namespace ArsenalCoreACAD.Geometrics
 
         /// <summary>
         /// Rebuilds a circle from a record; absent attributes give a center at the origin and a
-        /// radius of 0.0.
+        /// radius of 0.0. The saved style id decides visibility, as for a new circle.
         /// </summary>
-        public ArseCircle(Arsenal.Utils.DNA.DNACadData dna) : base(null)
+        public ArseCircle(Arsenal.Utils.DNA.DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             // Calls the base loader directly so the shared attributes, including line type and
             // scale, are read before center and radius.
@@ -140,12 +140,13 @@ namespace ArsenalCoreACAD.Geometrics
                     Layer = GetValidLayer(),
                 };
 
-                // An invalid line type id is not assigned, so the new circle keeps its default
-                // line type.
+                // An invalid line type id or an unset (zero) scale is not assigned, so the new
+                // circle keeps its default line type or scale.
                 if (LineType.IsValid)
                     circle.LinetypeId = LineType;
 
-                circle.LinetypeScale = LineTypeScale;
+                if (LineTypeScale > 0)
+                    circle.LinetypeScale = LineTypeScale;
 
                 dbObjects.Add(circle);
             }

@@ -18,6 +18,7 @@ namespace ArsenalCoreACAD.Geometrics
         public const string CONST_ATT_PATTERN = "Pattern";
         public const string CONST_ATT_SCALE = "Scale";
         public const string CONST_ATT_ANGLE = "Angle";
+        public const string CONST_ATT_TRANSPARENCY = "Transparency";
         public const string CONST_ATT_ELEVATION = "Elevation";
         public const string CONST_ATT_ORIGIN = "Origin";
         public const string CONST_ATT_LOOP = "Loop";
@@ -61,8 +62,9 @@ namespace ArsenalCoreACAD.Geometrics
                         else
                         {
                             // Non-polyline loops are stored as one vertex per curve, taken at the
-                            // curve's end point. Straight segments get bulge 0, and only circular
-                            // arcs get a computed bulge.
+                            // curve's start point, since a bulge applies to the segment starting
+                            // at its vertex. Straight segments get bulge 0, and only circular
+                            // arcs get a computed bulge, negative for a clockwise arc.
                             foreach (Curve2d curIt in entity.GetLoopAt(i).Curves)
                             {
                                 var bulge = 0d;
@@ -70,10 +72,18 @@ namespace ArsenalCoreACAD.Geometrics
                                 {
                                     var elm = curIt as CircularArc2d;
 
-                                    bulge = GetBulge(elm.Center, elm.StartPoint, elm.EndPoint);
+                                    bulge = elm.IsClockWise ? -GetBulge(elm.Center, elm.EndPoint, elm.StartPoint) : GetBulge(elm.Center, elm.StartPoint, elm.EndPoint);
+
+                                    // A full circle starts and ends at one point, so it is kept as
+                                    // two half arcs through the opposite point.
+                                    if (elm.StartPoint.IsEqualTo(elm.EndPoint))
+                                    {
+                                        bulge = elm.IsClockWise ? -1 : 1;
+                                        lstVertices.Add(new ArseVertex(elm.Center + (elm.Center - elm.StartPoint), bulge));
+                                    }
                                 }
 
-                                lstVertices.Add(new ArseVertex(curIt.EndPoint, bulge));
+                                lstVertices.Add(new ArseVertex(curIt.StartPoint, bulge));
                             }
                         }
 
@@ -95,7 +105,7 @@ namespace ArsenalCoreACAD.Geometrics
 
         /// <summary>
         /// Returns the bulge for an arc as the tangent of a quarter of its swept angle. The angle
-        /// is measured from a to b clockwise, so a at 90° and b at 0° sweeps 90° and gives
+        /// is measured from a to b counter-clockwise, so a at 0° and b at 90° sweeps 90° and gives
         /// tan(22.5°) ≈ 0.414.
         /// </summary>
         public double GetBulge(Point2d ptCenter, Point2d a, Point2d b)
@@ -104,13 +114,13 @@ namespace ArsenalCoreACAD.Geometrics
 
             var endAngle = Math.Atan2(b.Y - ptCenter.Y, b.X - ptCenter.X);
 
-            double totalAngle = startAngle - endAngle;
+            double totalAngle = endAngle - startAngle;
 
             // Atan2 yields values in (-π, π], so a negative difference is wrapped into positive
-            // range by adding approximately 2π.
+            // range by adding 2π.
             if (totalAngle < 0)
             {
-                totalAngle += 6.28319;
+                totalAngle += 2 * Math.PI;
             }
 
             return Math.Tan(totalAngle / 4);
@@ -181,13 +191,14 @@ namespace ArsenalCoreACAD.Geometrics
         }
 
         public ArseHatch(DNACadData dna)
-            : base(null)
+            : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             SetByDNA(dna);
 
             Pattern = dna.GetAtt<string>(CONST_ATT_PATTERN);
             Scale = dna.GetAtt<double>(CONST_ATT_SCALE);
             Angle = dna.GetAtt<double>(CONST_ATT_ANGLE);
+            Transparency = dna.GetAtt(CONST_ATT_TRANSPARENCY, 0d);
             Elevation = dna.GetAtt<double>(CONST_ATT_ELEVATION);
             Origin = dna.GetAtt<Point2d>(CONST_ATT_ORIGIN);
 
@@ -220,6 +231,7 @@ namespace ArsenalCoreACAD.Geometrics
             dna.AddOrSetAtt<string>(CONST_ATT_PATTERN, Pattern);
             dna.AddOrSetAtt<double>(CONST_ATT_SCALE, Scale);
             dna.AddOrSetAtt<double>(CONST_ATT_ANGLE, Angle);
+            dna.AddOrSetAtt<double>(CONST_ATT_TRANSPARENCY, Transparency);
             dna.AddOrSetAtt<double>(CONST_ATT_ELEVATION, Elevation);
             dna.AddOrSetAtt<Point2d>(CONST_ATT_ORIGIN, Origin);
 

@@ -51,7 +51,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// and the origin point. A missing or empty style name falls back to the configured
         /// default.
         /// </summary>
-        public ArseLeader(Arsenal.Utils.DNA.DNACadData dna) : base(null)
+        public ArseLeader(Arsenal.Utils.DNA.DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             base.SetByDNA(dna);
             this.TextValue = dna.GetAtt<string>(ArseLeader.CONST_ATT_TEXTVALUE, null);
@@ -76,8 +76,8 @@ namespace ArsenalCoreACAD.Geometrics
 
         /// <summary>
         /// Stores the style by name rather than by ObjectId, because ids belong to one open
-        /// drawing. If the id does not open as an MLeaderStyle, the name is left out, and reloading
-        /// then falls back to the default style.
+        /// drawing. If the id is unset or does not open as an MLeaderStyle, the name is left out,
+        /// and reloading then falls back to the default style.
         /// </summary>
         public DNACadData GetDNA()
         {
@@ -90,7 +90,7 @@ namespace ArsenalCoreACAD.Geometrics
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
-                MLeaderStyle leaderStyle = _Tr.GetObject(this.LeaderStyleId, OpenMode.ForRead) as MLeaderStyle;
+                MLeaderStyle leaderStyle = this.LeaderStyleId.IsValid ? _Tr.GetObject(this.LeaderStyleId, OpenMode.ForRead) as MLeaderStyle : null;
                 if (leaderStyle != null)
                 {
                     dna.AddOrSetAtt<string>(ArseLeader.CONST_ATT_MLEADERSTYLE, leaderStyle.Name);
@@ -179,7 +179,6 @@ namespace ArsenalCoreACAD.Geometrics
                 }
 
                 mleader.ContentType = ContentType.MTextContent;
-                mleader.MText = mText;
 
                 // With the text left of the arrow, anchoring at bottom-right makes the text extend
                 // away from the line instead of across it.
@@ -196,8 +195,9 @@ namespace ArsenalCoreACAD.Geometrics
                 mleader.SetTextAttachmentType(TextAttachmentType.AttachmentBottomLine, LeaderDirectionType.RightLeader);
 
                 // The location is set after the attachment so that TextPt is the anchor for the
-                // chosen corner.
+                // chosen corner. The leader takes a copy of the text, so it is handed over last.
                 mText.Location = TextPt;
+                mleader.MText = mText;
 
                 mText.Dispose();
 

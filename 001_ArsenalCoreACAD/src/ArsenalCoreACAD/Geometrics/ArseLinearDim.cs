@@ -18,7 +18,7 @@ namespace ArsenalCoreACAD.Geometrics
     /// </summary>
     public class ArseLinearDim : ArseEntity
     {
-        public const string CONST_CLASS = "ArseLeader";
+        public const string CONST_CLASS = "ArseLinearDim";
         public const string CONST_ATT_TEXTVALUE = "TextValue";
         public const string CONST_ATT_STARTPT = "StartPt";
         public const string CONST_ATT_ENDPT = "EndPt";
@@ -29,7 +29,8 @@ namespace ArsenalCoreACAD.Geometrics
 
         /// <summary>
         /// TextPosition is applied only when it is passed in. Otherwise the dimension places its
-        /// own text. The style is looked up by name, and an unknown name leaves DimStyleId unset.
+        /// own text. The style is looked up by name, and a null, empty or unknown name leaves
+        /// DimStyleId unset.
         /// </summary>
         public ArseLinearDim(Point3d startPt, Point3d endPt, Point3d linePt, string textValue = null, string styleName = null, string propertyId = null, Point3d? textPosition = null) : base(propertyId)
         {
@@ -47,7 +48,7 @@ namespace ArsenalCoreACAD.Geometrics
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
                 DimStyleTable dimstyles = (DimStyleTable)_Tr.GetObject(db.DimStyleTableId, OpenMode.ForRead);
-                if (dimstyles.Has(styleName) == true)
+                if (string.IsNullOrEmpty(styleName) == false && dimstyles.Has(styleName) == true)
                 {
                     this.DimStyleId = dimstyles[styleName];
                 }
@@ -58,7 +59,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// The style is looked up only when the record holds a name. Without one, DimStyleId stays
         /// unset and the drawing's default dimension style applies.
         /// </summary>
-        public ArseLinearDim(Arsenal.Utils.DNA.DNACadData dna) : base(null)
+        public ArseLinearDim(Arsenal.Utils.DNA.DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             base.SetByDNA(dna);
             this.TextValue = dna.GetAtt<string>(ArseLinearDim.CONST_ATT_TEXTVALUE, null);
@@ -86,11 +87,11 @@ namespace ArsenalCoreACAD.Geometrics
         /// <summary>
         /// UseTextPosition is saved together with the position, so that a stored origin point is
         /// not taken as a chosen text spot. The style is stored by name for the same reason as in
-        /// the constructor.
+        /// the constructor, and an unset style id writes no name.
         /// </summary>
         public DNACadData GetDNA()
         {
-            DNACadData dna = base.GetDNA(ArseLeader.CONST_CLASS);
+            DNACadData dna = base.GetDNA(ArseLinearDim.CONST_CLASS);
 
             dna.AddOrSetAtt<string>(ArseLinearDim.CONST_ATT_TEXTVALUE, this.TextValue);
             dna.AddOrSetAtt<Point3d>(ArseLinearDim.CONST_ATT_STARTPT, this.StartPt);
@@ -102,7 +103,7 @@ namespace ArsenalCoreACAD.Geometrics
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
-                DimStyleTableRecord tableRecord = _Tr.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord;
+                DimStyleTableRecord tableRecord = DimStyleId.IsValid ? _Tr.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord : null;
                 if (tableRecord != null)
                 {
                     dna.AddOrSetAtt<string>(ArseLinearDim.CONST_ATT_DIMSTYLE, tableRecord.Name);

@@ -44,7 +44,7 @@ namespace ArsenalCoreACAD.Geometrics
 			TextStyleId = entity.TextStyleId;
 		}
 
-		public ArseText(DNACadData dna) : base()
+		public ArseText(DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
 		{
 			SetByDNA(dna);
 			Location = dna.GetAtt(CONST_ATT_LOCATION,Point3d.Origin);
@@ -79,11 +79,11 @@ namespace ArsenalCoreACAD.Geometrics
 			dna.AddOrSetAtt(CONST_ATT_TEXTHEIGHT, TextHeight);
 			dna.AddOrSetAtt(CONST_ATT_ATTACHMENT, Attachment);
 			dna.AddOrSetAtt(CONST_ATT_BOXSHAPE, Box);
-			// Saves the style name, not the ObjectId. The name is skipped when the id does not
-			// open as a text style record.
+			// Saves the style name, not the ObjectId. The name is skipped when the id is unset or
+			// does not open as a text style record.
 			MGDTransaction.Open((doc, editor, db, t, getObjcsToRedo) =>
 			{
-				TRecord txtRecord = t.GetObject(TextStyleId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as TRecord;
+				TRecord txtRecord = TextStyleId.IsValid ? t.GetObject(TextStyleId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as TRecord : null;
 				if (txtRecord != null)
 				{
 					dna.AddOrSetAtt(CONST_ATT_TEXTSTYLE_NAME, txtRecord.Name);
@@ -224,10 +224,13 @@ namespace ArsenalCoreACAD.Geometrics
 
 		public override void TransformBy(Matrix3d transform, Extents area = null)
 		{
-			// With an area given, the text moves only when Location lies inside it.
+			// With an area given, the text moves only when Location lies inside it. Its height and
+			// direction follow the transform as well.
 			if (area == null || area.IsInside(Location))
 			{
 				Location = Location.TransformBy(transform);
+				TextHeight *= Vector3d.YAxis.RotateBy(Rotation, Vector3d.ZAxis).TransformBy(transform).Length;
+				Rotation = Vector3d.XAxis.GetAngleTo(Vector3d.XAxis.RotateBy(Rotation, Vector3d.ZAxis).TransformBy(transform), Vector3d.ZAxis);
 			}
 		}
 

@@ -68,7 +68,8 @@ namespace ArsenalCoreACAD.Geometrics
         {
             var dna = new DNACadData(CONST_CLASS, true);
             dna.AddOrSetAtt(CONST_ATT_POINT, Pt3d);
-            dna.AddOrSetAtt(CONST_ATT_BULGE, Bulge);
+            // The bulge is written as text in the same fixed culture the reader parses it with.
+            dna.AddOrSetAtt(CONST_ATT_BULGE, Bulge.ToString(new System.Globalization.CultureInfo(ArsenalTags.ARSE_NL_UNIVERSALNVARIANT_CODE)));
 
             return dna;
         }
@@ -103,7 +104,7 @@ namespace ArsenalCoreACAD.Geometrics
 
                 // When either test signals a reversal, the bulge changes sign so the arc keeps
                 // bending the same way on screen after the transform.
-                if (angleBetweenBulge != 0 || !Arsenal.Core.Utils.Extensions.EqualWithFuzz(angleBetweenLeft, Math.PI))
+                if (!Arsenal.Core.Utils.Extensions.EqualWithFuzz(angleBetweenBulge, 0) || !Arsenal.Core.Utils.Extensions.EqualWithFuzz(angleBetweenLeft, Math.PI))
                 {
 
                     Bulge = -Bulge;
