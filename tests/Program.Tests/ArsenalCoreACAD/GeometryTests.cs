@@ -129,10 +129,12 @@ namespace Program.Tests.ArsenalCoreACAD
         {
             var db = Acad.NewDoc().Database;
             Assert.Equal(1, Added<Circle>(new ArseCircle(new Point3d(1, 1, 0), 2), db).LinetypeScale);
+            Assert.Equal(1, Added<Line>(new ArseLine(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), db).LinetypeScale);
             CadController.MdStyleMgd.GetStyleByName("Default").GetAttByID(CmdCADStyleAttTypeGroup.AttActive).Value = "False";
             var hidden = new ArseCircle(new Point3d(1, 1, 0), 2, "Default");
             Assert.False(hidden.Visible);
             Assert.False(hidden.Clone().Visible);
+            Assert.False(new ArseLine(new Point3d(0, 0, 0), new Point3d(1, 0, 0), "Default").Clone().Visible);
         }
 
         [Fact]

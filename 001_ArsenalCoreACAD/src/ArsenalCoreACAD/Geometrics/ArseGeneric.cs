@@ -32,7 +32,7 @@ namespace ArsenalCoreACAD.Geometrics
 			BaseEntity = baseEntity;
 		}
 
-		public ArseGeneric(DNACadData dna) : base()
+		public ArseGeneric(DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
 		{
 			SetByDNA(dna);
 		}

@@ -27,6 +27,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// missing, the null reaches double.Parse and throws.
         /// </summary>
         public ArseLine(DNACadData dna)
+            : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             SetByDNA(dna);
             var cl = new System.Globalization.CultureInfo(CONST_CIUL_BR);
@@ -345,7 +346,9 @@ namespace ArsenalCoreACAD.Geometrics
                     // already requires !LineType.IsValid.
                     if (LineType.IsValid)
                         line.LinetypeId = LineType;
-                    line.LinetypeScale = LineTypeScale;
+                    // An unset (zero) scale is not assigned, so the line keeps its default scale.
+                    if (LineTypeScale > 0)
+                        line.LinetypeScale = LineTypeScale;
                     result.Add(line);
 
                 }
@@ -358,7 +361,8 @@ namespace ArsenalCoreACAD.Geometrics
                     var cl = new Polyline2d(Poly2dType.SimplePoly, lstPt3D, LstVertex.First().Pt3d.Z, Closed, StartWidth, EndWidth, lstBulges);
                     cl.ColorIndex = Color;
                     cl.Layer = GetValidLayer();
-                    cl.LinetypeScale = LineTypeScale;
+                    if (LineTypeScale > 0)
+                        cl.LinetypeScale = LineTypeScale;
                     if (LineType.IsValid)
                         cl.LinetypeId = LineType;
                     result.Add(cl);
