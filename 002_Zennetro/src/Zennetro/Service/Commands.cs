@@ -30,38 +30,45 @@ namespace Zennetro.Service
                     if (cotnextCAD?.CADMGR != null)
                     {
                         // Transient events are muted while the database is changed so the edits
-                        // below are not fed back into the transient list.
+                        // below are not fed back into the transient list, and unmuted even if
+                        // the change throws.
                         VMCADMGR._transienteEventsDesabled = true;
-                        MGDTransaction.Open((doc, ed, db, t, commitAction) =>
+                        try
                         {
-                            var modelSpace = t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
-                            // Keys are copied first because the loop writes back into the same
-                            // dictionary.
-                            var lstObjs = cotnextCAD.CADMGR.LstObjTransiente.Keys.ToList();
-                            foreach (var objES in lstObjs)
+                            MGDTransaction.Open((doc, ed, db, t, commitAction) =>
                             {
-                              
-                                // Objects marked erased but still holding a database id are opened
-                                // including erased ones and un-erased.
-                                if (objES.Id.IsValid && objES.IsErased)
+                                var modelSpace = t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
+                                // Keys are copied first because the loop writes back into the same
+                                // dictionary.
+                                var lstObjs = cotnextCAD.CADMGR.LstObjTransiente.Keys.ToList();
+                                foreach (var objES in lstObjs)
                                 {
-                                    var mgdObj = t.GetObject(objES.Id, OpenMode.ForWrite, true, false) as Entity;
-                                    if (mgdObj != null)
+                              
+                                    // Objects marked erased but still holding a database id are opened
+                                    // including erased ones and un-erased.
+                                    if (objES.Id.IsValid && objES.IsErased)
                                     {
-                                        mgdObj.Erase(false);
+                                        var mgdObj = t.GetObject(objES.Id, OpenMode.ForWrite, true, false) as Entity;
+                                        if (mgdObj != null)
+                                        {
+                                            mgdObj.Erase(false);
+                                        }
+                                    }
+                                    else if (!objES.Id.IsValid)
+                                    {
+                                        // Objects with no valid id have never been added, so they go
+                                        // into the current space and their new id is recorded.
+                                        modelSpace.AppendEntity(objES as Entity);
+                                        t.AddNewlyCreatedDBObject(objES, true);
+                                        cotnextCAD.CADMGR.LstObjTransiente[objES as Entity] = objES.Id;
                                     }
                                 }
-                                else if (!objES.Id.IsValid)
-                                {
-                                    // Objects with no valid id have never been added, so they go
-                                    // into the current space and their new id is recorded.
-                                    modelSpace.AppendEntity(objES as Entity);
-                                    t.AddNewlyCreatedDBObject(objES, true);
-                                    cotnextCAD.CADMGR.LstObjTransiente[objES as Entity] = objES.Id;
-                                }
-                            }
-                        }, null, true, true);
-                        VMCADMGR._transienteEventsDesabled = false;
+                            }, null, true, true);
+                        }
+                        finally
+                        {
+                            VMCADMGR._transienteEventsDesabled = false;
+                        }
                     }
                 }
             }
