@@ -52,7 +52,7 @@ namespace ZennetroDesktop
             // is acted on.
             if (msg == global::App.Startup.NativeMethods.ActivateMessage)
             {
-                BringToRESTORE();
+                RestoreAndBringToFront();
 
                 if (File.Exists(global::App.Startup.NativeMethods.MessageFilePath))
                 {
@@ -71,7 +71,7 @@ namespace ZennetroDesktop
             return IntPtr.Zero;
         }
 
-        private void BringToRESTORE()
+        private void RestoreAndBringToFront()
         {
             if (this.WindowState == WindowState.Minimized)
             {
@@ -79,20 +79,20 @@ namespace ZennetroDesktop
             }
 
             // Gambiarra
-            var c = Topmost;
+            var wasTopmost = Topmost;
             // Setting Topmost on and back off brings the window to the front without leaving it
             // pinned above others.
             Topmost = true;
-            Topmost = c;
+            Topmost = wasTopmost;
         }
 
         private void Initialize()
         {
-            Zennetro.Service.Controller.InitializeBson();
-            Zennetro.Service.Controller._dlgDesktop = this;
-            Zennetro.Service.Controller._dlgSlideContent = SlideContent;
-            Zennetro.Service.Controller._vmPalette = new VMPalette();
-            DataContext = Zennetro.Service.Controller._vmPalette;
+            Controller.InitializeBson();
+            Controller._dlgDesktop = this;
+            Controller._dlgSlideContent = SlideContent;
+            Controller._vmPalette = new VMPalette();
+            DataContext = Controller._vmPalette;
         }
 
         private void DockPanel_MouseDown(object sender, MouseButtonEventArgs e)
@@ -106,18 +106,18 @@ namespace ZennetroDesktop
 
         private void btnConfig_Click(object sender, RoutedEventArgs e)
         {
-            Zennetro.Service.Commands.cmdNdSettings();
+            Commands.cmdNdSettings();
         }
 
         private void btnAbout_Click(object sender, RoutedEventArgs e)
         {
-            Zennetro.Service.Commands.CmdSobre();
+            Commands.CmdSobre();
         }
 
         private void btnAddFile_Click(object sender, RoutedEventArgs e)
         {
-            var path = System.IO.Path.Combine(Zennetro.Service.Controller.GetTelnotixSystemLocation, StringTable.GetText4());
-            Zennetro.Service.Controller._vmPalette.OpenNotebook(path);
+            var path = System.IO.Path.Combine(Controller.GetTelnotixSystemLocation, StringTable.GetText4());
+            Controller._vmPalette.OpenNotebook(path);
         }
 
         private void btnSellTech_Click(object sender, RoutedEventArgs e)

@@ -10,13 +10,13 @@ namespace App.Startup
 {
     [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [DebuggerNonUserCode]
-    internal class Resources2
+    internal class Resources
     {
         private static ResourceManager resourceMan;
 
         private static CultureInfo resourceCulture;
 
-        internal Resources2()
+        internal Resources()
         {
         }
 
@@ -27,7 +27,7 @@ namespace App.Startup
             {
                 if (object.ReferenceEquals(resourceMan, null))
                 {
-                    ResourceManager resourceManager = new ResourceManager("A.B", typeof(Resources2).Assembly);
+                    ResourceManager resourceManager = new ResourceManager("A.B", typeof(Resources).Assembly);
                     resourceMan = resourceManager;
                 }
                 return resourceMan;
