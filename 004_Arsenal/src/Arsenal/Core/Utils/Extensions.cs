@@ -13,13 +13,12 @@ namespace Arsenal.Core.Utils
         public static double RoundUp(this double input, int places)
         {
             double multiplier = Math.Pow(10, Convert.ToDouble(places));
-            return (double)(Math.Ceiling(input * multiplier) / multiplier);
+            return Math.Ceiling(input * multiplier) / multiplier;
         }
 
         public static double R2(this double thisVal)
         {
-            var rezult = Math.Round(thisVal, 2);
-            return rezult;
+            return Math.Round(thisVal, 2);
         }
 
         public static string ToStringR2Infinity(this double thisVal)
@@ -80,8 +79,7 @@ namespace Arsenal.Core.Utils
                 thisValRadians -= Math.PI / 2 * 3;
             }
 
-            var rezult = thisValRadians.ToDegreesMinSec() + sectional;
-            return rezult;
+            return thisValRadians.ToDegreesMinSec() + sectional;
         }
 
         public static bool EqualWithFuzz(this double thisVal, double valToCompare)
@@ -121,15 +119,15 @@ namespace Arsenal.Core.Utils
             }
             else
             {
-                var t1 = thisVal / 26;
-                var t2 = thisVal % 26;
-                if (t2 == 0)
+                var leadingIndex = thisVal / 26;
+                var lastIndex = thisVal % 26;
+                if (lastIndex == 0)
                 {
-                    t2 = 26;
-                    t1--;
+                    lastIndex = 26;
+                    leadingIndex--;
                 }
 
-                return IndexToLetter(t1) + IndexToLetter(t2);
+                return IndexToLetter(leadingIndex) + IndexToLetter(lastIndex);
             }
         }
 
@@ -162,15 +160,15 @@ namespace Arsenal.Core.Utils
         }
         public static string PreviewsSequence(this string thisVal)
         {
-            var v3 = 0.0;
-            if (double.TryParse(thisVal, out v3))
+            var number = 0.0;
+            if (double.TryParse(thisVal, out number))
             {
-                return (v3 - 1).ToString();
+                return (number - 1).ToString();
             }
             else
             {
-                var i1 = LetterToIndex(thisVal);
-                return IndexToLetter(--i1);
+                var index = LetterToIndex(thisVal);
+                return IndexToLetter(--index);
             }
         }
 
@@ -179,18 +177,18 @@ namespace Arsenal.Core.Utils
             if (thisVal == ba.bp.v())
                 return 0;
 
-            var _ar = new int[thisVal.Length];
+            var letterIndexes = new int[thisVal.Length];
             for (int i = 0; i < thisVal.Length; i++)
             {
-                _ar[i] = Convert.ToInt32(thisVal[i]) - 64;
+                letterIndexes[i] = Convert.ToInt32(thisVal[i]) - 64;
             }
 
-            var i1 = 1;
+            var weight = 1;
             var rez = 0;
-            for (int i = _ar.Length - 1; i >= 0; i--)
+            for (int i = letterIndexes.Length - 1; i >= 0; i--)
             {
-                rez += _ar[i] * i1;
-                i1 *= 26;
+                rez += letterIndexes[i] * weight;
+                weight *= 26;
             }
             return rez;
         }
@@ -210,11 +208,11 @@ namespace Arsenal.Core.Utils
         {
             if (value != ba.bp.w())
             {
-                var val1 = 0.0;
-                if (double.TryParse(value, out val1))
+                var number = 0.0;
+                if (double.TryParse(value, out number))
                 {
                     foreach (var item in lst)
-                        act.Invoke(item, val1);
+                        act.Invoke(item, number);
 
                     return true;
                 }
@@ -395,13 +393,13 @@ namespace Arsenal.Core.Utils
         {
             return new Point(pt.X + x, pt.Y + y);
         }
-        public static Vector PerpendicularClockwise(this Vector vector2)
+        public static Vector PerpendicularClockwise(this Vector vector)
         {
-            return new Vector(vector2.Y, -vector2.X);
+            return new Vector(vector.Y, -vector.X);
         }
-        public static Vector PerpendicularCounterClockwise(this Vector vector2)
+        public static Vector PerpendicularCounterClockwise(this Vector vector)
         {
-            return new Vector(-vector2.Y, vector2.X);
+            return new Vector(-vector.Y, vector.X);
         }
 
         public static void Save(this BitmapImage image, string filePath)
