@@ -57,8 +57,7 @@ namespace Arsenal.Utils.DNA
             var ret = LstChildrens.Where(a => a.Name.Equals(name));
             if (ret.Count() > 0)
             {
-                var retTag = ret.First();
-                return retTag;
+                return ret.First();
             }
             else
             {
@@ -119,8 +118,8 @@ namespace Arsenal.Utils.DNA
                         case "System.Double":
                             // Uses the "en" culture so "1.5" always parses as 1.5 whatever the
                             // machine locale is.
-                            var Inv = new CultureInfo("en");
-                            outAtt = Convert.ToDouble(DictAtt[attName], Inv);
+                            var english = new CultureInfo("en");
+                            outAtt = Convert.ToDouble(DictAtt[attName], english);
                             break;
                         case "System.String":
                             outAtt = Convert.ToString(DictAtt[attName]);
@@ -156,19 +155,19 @@ namespace Arsenal.Utils.DNA
         /// </summary>
         public virtual bool HasIssues()
         {
-            bool mHasIssue = LstIssues.Count() > 0;
-            if (!mHasIssue)
+            bool hasIssue = LstIssues.Count() > 0;
+            if (!hasIssue)
             {
                 foreach (var item in LstChildrens)
                 {
-                    mHasIssue = item.HasIssues();
-                    if (mHasIssue)
+                    hasIssue = item.HasIssues();
+                    if (hasIssue)
                     {
                         break;
                     }
                 }
             }
-            return mHasIssue;
+            return hasIssue;
         }
     }
 }

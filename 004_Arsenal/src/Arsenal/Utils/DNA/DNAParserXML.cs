@@ -58,9 +58,9 @@ namespace Arsenal.Utils.DNA
 					objWriter.WriteAttributeString(keyValuePair.Key, Convert.ToString(keyValuePair.Value, new CultureInfo("en")));
 				}
 			}
-			foreach (DNAData xml in xmlTag.LstChildrens)
+			foreach (DNAData child in xmlTag.LstChildrens)
 			{
-				WrhiteXMLContent(xml, objWriter);
+				WrhiteXMLContent(child, objWriter);
 			}
 			objWriter.WriteEndElement();
 		}
@@ -162,15 +162,15 @@ namespace Arsenal.Utils.DNA
 
 		private static string checkStringLanguage(string xmlNode)
 		{
-			double num = 0.0;
-			string text = StringTable.Literal38();
+			double number = 0.0;
+			string prefix = StringTable.Literal38();
 			// Any name that double.TryParse accepts gets the prefix. Whether it parses depends on
 			// the current culture, for example "1,5".
-			if (double.TryParse(xmlNode, out num))
+			if (double.TryParse(xmlNode, out number))
 			{
-				text = StringTable.Literal84();
+				prefix = StringTable.Literal84();
 			}
-			return text + xmlNode;
+			return prefix + xmlNode;
 		}
 
 		/// <summary>
@@ -180,13 +180,13 @@ namespace Arsenal.Utils.DNA
 		/// </summary>
 		private static Stream OpenFileUTF8(string file)
 		{
-			string s = string.Empty;
+			string text = string.Empty;
 			using (StreamReader streamReader = new StreamReader(file, Encoding.GetEncoding(CultureInfo.GetCultureInfo(StringTable.Literal85()).TextInfo.ANSICodePage)))
 			{
-				s = streamReader.ReadToEnd();
+				text = streamReader.ReadToEnd();
 				streamReader.Close();
 			}
-			return new MemoryStream(Encoding.Default.GetBytes(s));
+			return new MemoryStream(Encoding.Default.GetBytes(text));
 		}
 	}
 }
