@@ -195,9 +195,9 @@ namespace ArsenalCore.Reports
                 VMArseRepCell cell = GetCell(columnName);
                 if (cell != null)
                 {
-                    double num = 0.0;
-                    double.TryParse(cell.Value, out num);
-                    return num;
+                    double number = 0.0;
+                    double.TryParse(cell.Value, out number);
+                    return number;
                 }
                 else
                 {
@@ -222,11 +222,11 @@ namespace ArsenalCore.Reports
                 VMArseRepCell cell = GetCell(columnName);
                 if (cell != null)
                 {
-                    double num = 0.0;
-                    double.TryParse(cell.Value, out num);
+                    double current = 0.0;
+                    double.TryParse(cell.Value, out current);
                     // Accumulates: an existing "2.5" plus 1 gives "3.5", and an empty cell counts
                     // as 0. Parsing and formatting use the current culture.
-                    cell.Value = (num + value).ToString();
+                    cell.Value = (current + value).ToString();
                     cell.Unit = unit;
                 }
             }

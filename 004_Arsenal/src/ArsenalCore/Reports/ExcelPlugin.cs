@@ -220,27 +220,27 @@ namespace ArsenalCore.Reports
             excelRange.Value = mediafinalmkp;
             // The counter is incremented before writing, so the first student lands on row 18 and
             // each later student on the next row.
-            int primeira = 17;
+            int row = 17;
             foreach (dynamic item in lstObject)
             {
-                primeira += 1;
+                row += 1;
                 // Columns 3 to 6 are C to F, one per copied field.
-                for (int segunda = 3; segunda <= 6; segunda++)
+                for (int column = 3; column <= 6; column++)
                 {
-                    excelRange = worksheet.Cells[primeira, segunda];
-                    if (segunda == 3)
+                    excelRange = worksheet.Cells[row, column];
+                    if (column == 3)
                     {
                         excelRange.Value = item.aluno;
                     }
-                    else if (segunda == 4)
+                    else if (column == 4)
                     {
                         excelRange.Value = item.ra;
                     }
-                    else if (segunda == 5)
+                    else if (column == 5)
                     {
                         excelRange.Value = item.nome;
                     }
-                    else if (segunda == 6)
+                    else if (column == 6)
                     {
                         excelRange.Value = item.msnnotafalta;
                     }
