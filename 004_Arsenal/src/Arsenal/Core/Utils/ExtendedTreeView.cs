@@ -27,7 +27,7 @@ namespace Arsenal.Core.Utils
         {
             get
             {
-                return (object)GetValue(SelectedItem_Property);
+                return GetValue(SelectedItem_Property);
             }
             set
             {

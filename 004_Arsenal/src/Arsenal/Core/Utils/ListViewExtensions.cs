@@ -47,14 +47,14 @@ namespace Arsenal.Core.Utils
                 );
 
 
-        public static void SetSelectedValues(Selector elementName, System.Collections.IEnumerable value)
+        public static void SetSelectedValues(Selector elementName, IEnumerable value)
         {
             elementName.SetValue(SelectedValuesProperty, value);
         }
 
-        public static System.Collections.IEnumerable GetSelectedValues(Selector elementName)
+        public static IEnumerable GetSelectedValues(Selector elementName)
         {
-            return (System.Collections.IEnumerable)elementName.GetValue(SelectedValuesProperty);
+            return (IEnumerable)elementName.GetValue(SelectedValuesProperty);
         }
     }
 

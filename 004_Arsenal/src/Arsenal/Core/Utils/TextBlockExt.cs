@@ -103,17 +103,17 @@ namespace Arsenal.Core.Utils
             if (span == null)
                 return;
 
-            var replaceList = new Dictionary<System.Windows.Documents.Inline, List<System.Windows.Documents.Inline>>();
+            var replaceList = new Dictionary<Inline, List<Inline>>();
             var inlineList = new List<Inline>(span.Inlines);
             foreach (var inline in inlineList)
             {
-                System.Windows.Documents.Run run;
+                Run run;
                 switch (inline)
                 {
-                    case System.Windows.Documents.Hyperlink _link:
+                    case Hyperlink _link:
                         continue;
 
-                    case System.Windows.Documents.Run _run:
+                    case Run _run:
                         run = _run;
                         break;
 
@@ -153,7 +153,7 @@ namespace Arsenal.Core.Utils
                 if (!urlExpression.IsMatch(text))
                 {
                     if (!string.IsNullOrEmpty(text))
-                        resultInlineList.Add(new System.Windows.Documents.Run(text));
+                        resultInlineList.Add(new Run(text));
 
                     break;
                 }
@@ -162,11 +162,11 @@ namespace Arsenal.Core.Utils
 
                 if (m.Index > 0)
                 {
-                    var item = new System.Windows.Documents.Run(text.Substring(0, m.Index));
+                    var item = new Run(text.Substring(0, m.Index));
                     resultInlineList.Add(item);
                 }
 
-                var link = new System.Windows.Documents.Hyperlink()
+                var link = new Hyperlink()
                 {
                     NavigateUri = new Uri(m.Value)
                 };
