@@ -155,7 +155,7 @@ namespace Arsenal.Utils.DNA
 			if (xmlName.StartsWith(StringTable.Literal84()))
 			{
 				// Removes exactly the prefix length, leaving the original numeric name.
-				xmlName = xmlName.Remove(0, StringTable.Literal84().Count<char>());
+				xmlName = xmlName.Remove(0, StringTable.Literal84().Count());
 			}
 			return xmlName;
 		}

@@ -219,10 +219,10 @@ namespace Arsenal.Utils.EasyData
             // Reuses the matching option if its text is found, otherwise wraps the typed text in a
             // new item, so editable entries that are not in the list survive. Options must not be
             // null here.
-            VMEasyDataComboBoxItem mVal = Options.FirstOrDefault(c=>c.cbText == value);
-            if(mVal != null)
+            VMEasyDataComboBoxItem match = Options.FirstOrDefault(c=>c.cbText == value);
+            if(match != null)
             {
-                mValText = mVal;
+                mValText = match;
             }
             else
             {
