@@ -121,8 +121,8 @@ namespace Zennetro.ViewModel
                     // SpaceIdToZoom holds the handle of the layout's block record as hex text. If that
                     // handle no longer resolves to a live layout block record, the code falls back to
                     // looking up the layout by name in the layout dictionary.
-                    long lnNodeNameHexCode = Convert.ToInt64(MdMarkCAD.SpaceIdToZoom, 16);
-                    Handle han = new Handle(lnNodeNameHexCode);
+                    long handleValue = Convert.ToInt64(MdMarkCAD.SpaceIdToZoom, 16);
+                    Handle han = new Handle(handleValue);
                     ObjectId objId = database.GetObjectId(true, han, 0);
                     if (objId.IsValid == true && objId.IsErased == false && objId.ObjectClass.DxfName == "BLOCK_RECORD" && ((BlockTableRecord)objId.GetObject(OpenMode.ForRead)).IsLayout)
                     {
@@ -197,9 +197,9 @@ namespace Zennetro.ViewModel
             ViewTableRecord reEscapeView = doc.Editor.GetCurrentView();
             ViewTableRecord escapeView = new ViewTableRecord();
             escapeView.IsPaperspaceView = reEscapeView.IsPaperspaceView; ;
-            var t = GenericCadUtils.GetCadZoomPts(doc);
-            Point2d min2dCurr = t.Item1;
-            Point2d max2dCurr = t.Item2;
+            var zoomPts = GenericCadUtils.GetCadZoomPts(doc);
+            Point2d min2dCurr = zoomPts.Item1;
+            Point2d max2dCurr = zoomPts.Item2;
             Point2d center2dCurr = new Point2d((min2dCurr.X + max2dCurr.X) / 2.0, (min2dCurr.Y + max2dCurr.Y) / 2.0);
             Point2d center2dNext = new Point2d((max2dNext.X + min2dNext.X) / 2.0, (max2dNext.Y + min2dNext.Y) / 2.0);
 
@@ -207,13 +207,13 @@ namespace Zennetro.ViewModel
             // over 20 frames (Fast) steps 5 units per frame.
             double centerMX = (center2dNext.X - center2dCurr.X) / frameCount;
             double centerMY = (center2dNext.Y - center2dCurr.Y) / frameCount;
-            double maxMX = max2dCurr.X - min2dCurr.X;
-            double maxMY = max2dCurr.Y - min2dCurr.Y;
-            double min2dMX = max2dNext.X - min2dNext.X;
-            double min2dMY = max2dNext.Y - min2dNext.Y;
+            double widthCurr = max2dCurr.X - min2dCurr.X;
+            double heightCurr = max2dCurr.Y - min2dCurr.Y;
+            double widthNext = max2dNext.X - min2dNext.X;
+            double heightNext = max2dNext.Y - min2dNext.Y;
 
-            double escMX = (maxMX - min2dMX) / frameCount;
-            double escMY = (maxMY - min2dMY) / frameCount;
+            double escMX = (widthCurr - widthNext) / frameCount;
+            double escMY = (heightCurr - heightNext) / frameCount;
 
             // Animation runs when the center moves or the width or the height changes; otherwise
             // the view is already the target and only the refresh below runs.
@@ -235,23 +235,23 @@ namespace Zennetro.ViewModel
                 // heights 100 and 100 with total travel 50 give ceiling(200/50) = 4, so only every
                 // 4th frame is drawn. A result of zero or below is forced to 1 so the loop always
                 // advances.
-                int direction = (int)Math.Ceiling((a1 + a2) / allc);
-                direction = (direction <= 0) ? 1 : direction;
-                for (int i = 1; i <= frameCount; i=i+direction)
+                int frameStep = (int)Math.Ceiling((a1 + a2) / allc);
+                frameStep = (frameStep <= 0) ? 1 : frameStep;
+                for (int i = 1; i <= frameCount; i=i+frameStep)
                 {
                     escapeView.CenterPoint = new Point2d(center2dCurr.X + centerMX * i, center2dCurr.Y + centerMY * i);
-                    escapeView.Height = maxMY - escMY * i;
-                    escapeView.Width = maxMX - escMX * i;
+                    escapeView.Height = heightCurr - escMY * i;
+                    escapeView.Width = widthCurr - escMX * i;
 
                     // update the current view
                     doc.Editor.SetCurrentView(escapeView);
                     Thread.Sleep(6);
                 }
-                // The loop may stop before the last frame when direction is above 1, so the target
+                // The loop may stop before the last frame when frameStep is above 1, so the target
                 // view is set exactly here.
                 escapeView.CenterPoint = center2dNext;
-                escapeView.Height = min2dMY;
-                escapeView.Width = min2dMX;
+                escapeView.Height = heightNext;
+                escapeView.Width = widthNext;
                 // update the current view
                 doc.Editor.SetCurrentView(escapeView);
                 // Re-enabled only after the final exact view is set. The two calls below then
@@ -271,14 +271,13 @@ namespace Zennetro.ViewModel
             if (LayoutManager.Current.CurrentLayout != Constants.SYS_MODEL_LAYOUT)
             {
                 Point3d p3dCenter = ((Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWCTR")).TransformBy(doc.Editor.CurrentUserCoordinateSystem);
-                var t2 = doc.Window.GetSize();
                 ViewTableRecord reg = doc.Editor.GetCurrentView();
                 if (p3dCenter.X != reg.CenterPoint.X || p3dCenter.Y != reg.CenterPoint.Y)
                     return;
             }
-            var t3 = GenericCadUtils.GetCadZoomPts(doc);
-            Point2d min2dNext = t3.Item1;
-            Point2d max2dNext = t3.Item2;
+            var zoomPts = GenericCadUtils.GetCadZoomPts(doc);
+            Point2d min2dNext = zoomPts.Item1;
+            Point2d max2dNext = zoomPts.Item2;
 
             FirstZoomCadPt = new Point(min2dNext.X, min2dNext.Y);
             SecondZoomCadPt = new Point(max2dNext.X, max2dNext.Y);

@@ -93,7 +93,7 @@ namespace Zennetro.ViewModel
         {
             IntegerCollection intCol = new IntegerCollection( );
 
-            MGDTransaction.Open((c , d , e , f , g) =>
+            MGDTransaction.Open((doc , ed , db , tr , addEntities) =>
             {
                 // Keys and values are read by the same index, which relies on the dictionary
                 // enumerating both in matching order.
@@ -107,7 +107,7 @@ namespace Zennetro.ViewModel
                         // When the entity has been added to the drawing, the database-resident
                         // object is opened instead of the cached key, so the transient erased is
                         // the one currently drawn.
-                        ent = f.GetObject(id , OpenMode.ForRead , true , false) as Entity;
+                        ent = tr.GetObject(id , OpenMode.ForRead , true , false) as Entity;
                     }
 
                     TransientManager.CurrentTransientManager.EraseTransient(ent , intCol);
@@ -160,11 +160,11 @@ namespace Zennetro.ViewModel
                 ClearBoxTransiente( );
 
                 IntegerCollection intCol = new IntegerCollection( );
-                Point2dCollection dblCol;
+                Point2dCollection vertices;
 
                 // A square about 2e8 units wide, meant to cover any drawing extents so the overlay
                 // dims everything behind the markup.
-                dblCol =
+                vertices =
                     new Point2dCollection( )
                     {
                         new Point2d( -100000000 ,  -100000000 ),
@@ -173,15 +173,15 @@ namespace Zennetro.ViewModel
                         new Point2d( -100000000 ,   100000000 )
                     };
 
-                if (dblCol.Count > 0)
+                if (vertices.Count > 0)
                 {
                     // The first vertex is repeated to close the loop; a bulge of 0 for each of the
                     // five vertices keeps every edge straight.
-                    dblCol.Add(dblCol[0]);
+                    vertices.Add(vertices[0]);
                 }
 
-                var aux = Enumerable.Repeat(0.0 , dblCol.Count).ToArray();
-                DoubleCollection doubleCollection = new DoubleCollection(aux);
+                var aux = Enumerable.Repeat(0.0 , vertices.Count).ToArray();
+                DoubleCollection bulges = new DoubleCollection(aux);
                 HatchBackground = new Hatch( );
 
                 HatchBackground.Layer = Utils.Constants.CLASSIFICATION;
@@ -190,7 +190,7 @@ namespace Zennetro.ViewModel
                 // 250) fill.
                 HatchBackground.Transparency = new Transparency(150);
                 HatchBackground.ColorIndex = 250;
-                HatchBackground.AppendLoop(HatchLoopTypes.Outermost , dblCol , doubleCollection);
+                HatchBackground.AppendLoop(HatchLoopTypes.Outermost , vertices , bulges);
 
                 // DirectTopmost is used so the dim layer sits over the drawing, while markup uses
                 // DirectShortTerm.
@@ -375,19 +375,19 @@ namespace Zennetro.ViewModel
         {
             List<Entity> lstNew = new List<Entity>();
 
-            MGDTransaction.Open((c , d , e , f , g) =>
+            MGDTransaction.Open((doc , ed , db , tr , addEntities) =>
             {
                 // SpaceIdToZoom holds the target space handle as a hex string; for example "1F"
                 // becomes 31 here. A value that is not hex throws before anything is appended.
                 long id = Convert.ToInt64(Parent.MdMarkCAD.SpaceIdToZoom, 16);
                 Handle handle = new Handle(id);
-                ObjectId blockRecordId = e.GetObjectId(true , handle , 0);
+                ObjectId blockRecordId = db.GetObjectId(true , handle , 0);
 
                 // Nothing is appended when the handle no longer resolves to a live block record,
                 // so entities keep their null ids in that case.
                 if (blockRecordId.IsValid && !blockRecordId.IsErased && !blockRecordId.IsEffectivelyErased)
                 {
-                    BlockTableRecord graphicalSpace = f.GetObject(blockRecordId , OpenMode.ForWrite , false , false) as BlockTableRecord;
+                    BlockTableRecord graphicalSpace = tr.GetObject(blockRecordId , OpenMode.ForWrite , false , false) as BlockTableRecord;
 
                     foreach (Entity item in lstEnt)
                     {
@@ -397,7 +397,7 @@ namespace Zennetro.ViewModel
                         if (!item.ObjectId.IsValid)
                         {
                             graphicalSpace.AppendEntity(item);
-                            f.AddNewlyCreatedDBObject(item , true);
+                            tr.AddNewlyCreatedDBObject(item , true);
                             item.Erase(true);
                         }
                         // Re-keyed with the new id so later erase, unerase and event lookups can
@@ -412,13 +412,13 @@ namespace Zennetro.ViewModel
 
         public void EreseAddingObj()
         {
-            MGDTransaction.Open((c , d , e , f , g) =>
+            MGDTransaction.Open((doc , ed , db , tr , addEntities) =>
             {
                 foreach (ObjectId id in LstObjTransiente.Values)
                 {
                     if (id.IsValid && !id.IsErased)
                     {
-                        Entity ent = f.GetObject(id , OpenMode.ForWrite , false , false) as Entity;
+                        Entity ent = tr.GetObject(id , OpenMode.ForWrite , false , false) as Entity;
 
                         if (ent != null)
                         {
@@ -652,7 +652,7 @@ namespace Zennetro.ViewModel
             // is zero.
             if (wd != null && vd.Viewport.ViewportId == System.IntPtr.Zero)
             {
-                ((Drawable) Ent).WorldDraw(wd);
+                Ent.WorldDraw(wd);
             }
         }
 
