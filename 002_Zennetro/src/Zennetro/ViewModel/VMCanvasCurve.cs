@@ -549,14 +549,14 @@ namespace Zennetro.ViewModel
         {
             get
             {     
-                double iterator = 1;
+                double progress = 1;
                 if (IsAnimating)
-                    iterator = animatedStageIterator / (double)AnimatedStageTotal;
+                    progress = animatedStageIterator / (double)AnimatedStageTotal;
                 // Needs the rectangle of at least five points; indices 1 to 3 give its corners.
                 if (Points.Count >= 5 && AnimatedStageIterator > 0)
                 {
                     var distance = Points[2].X - Points[1].X;                  
-                    return distance / 2 * iterator;
+                    return distance / 2 * progress;
                 }
                 else
                     return 0;                    
@@ -567,13 +567,13 @@ namespace Zennetro.ViewModel
         {
             get
             {
-                double iterator = 1;
+                double progress = 1;
                 if (IsAnimating)
-                    iterator = animatedStageIterator / (double)AnimatedStageTotal;
+                    progress = animatedStageIterator / (double)AnimatedStageTotal;
                 if (Points.Count >= 5 && AnimatedStageIterator > 0)
                 {
                     var distance = Points[2].Y - Points[3].Y;               
-                    return distance / 2 * iterator;
+                    return distance / 2 * progress;
                 }
                 else
                     return 0;
@@ -586,12 +586,12 @@ namespace Zennetro.ViewModel
             {
                 if (string.IsNullOrEmpty(Model.TextContent))
                     return string.Empty;
-                double iterator = 1;
+                double progress = 1;
                 if (IsAnimating)
-                    iterator = animatedStageIterator / (double)AnimatedStageTotal;
+                    progress = animatedStageIterator / (double)AnimatedStageTotal;
                 int length = Model.TextContent != null ? Model.TextContent.Length : 0;
                 // Example: 10 characters at stage 4 of 10 shows the first 4.
-                length = Math.Min(length, (int)(length * iterator));
+                length = Math.Min(length, (int)(length * progress));
                 return Model.TextContent.Substring(0, length);
             }
             set { Model.TextContent = value; FirePropertyChanged(nameof(Text)); }

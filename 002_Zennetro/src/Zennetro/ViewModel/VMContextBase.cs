@@ -39,13 +39,13 @@ namespace Zennetro.ViewModel
             {
                 return true;
             }
-            enDlgResult vm = VICustomMessage.ShowDialog(
+            enDlgResult answer = VICustomMessage.ShowDialog(
                 $"{"Die angegebene Datei wird nicht gefunden unter:"}\r\n" +
                 $"{FilePath}\r\n" +
                 $"{"Soll die Datei gesucht Verknüpft werden?"}",
                 enButtonsOpt.YesNo,
                 GenericUtils.GetImageFromRD("MsgQuestion32"));
-            if (vm == enDlgResult.Yes)
+            if (answer == enDlgResult.Yes)
                 return RelinkAll(false);
             return false;
         }
@@ -81,14 +81,14 @@ namespace Zennetro.ViewModel
                 NoteParent.SaveDB();
                 Notebook.WasChangend = true;
 
-                enDlgResult vm = VICustomMessage.ShowDialog(
+                enDlgResult answer = VICustomMessage.ShowDialog(
                     $"{"Sollen die Verknüpfungen zu '"}" +
                     $"{oldFilePath}" +
                     $"{"' in annderen Folien in diesem Notizbuch auch angepasst werden?"}",
                     enButtonsOpt.YesNo,
                     GenericUtils.GetImageFromRD("MsgQuestion32"));
 
-                if (vm == enDlgResult.Yes)
+                if (answer == enDlgResult.Yes)
                 {
                     foreach (VMNote note in Notebook.RootNote.GetAllNotes(false))
                     {

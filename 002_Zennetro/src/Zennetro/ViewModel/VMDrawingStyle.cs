@@ -94,7 +94,7 @@ namespace Zennetro.ViewModel
             get
             {
                 // Starts as a copy, so adding drawn or edited items never changes LstObj itself.
-                List<VMCanvasCurve> myChoobj = new List<VMCanvasCurve>(LstObj.ToArray());
+                List<VMCanvasCurve> lstExtended = new List<VMCanvasCurve>(LstObj.ToArray());
                 foreach (var e in Controller._vmSlide.LstCanvasObj)
                 {
                     if (e.IsBeingDrawed || e.IsEditMode)
@@ -105,7 +105,7 @@ namespace Zennetro.ViewModel
                         {
                             if (e is VMCanvasCurve)
                             {
-                                myChoobj.Add(e as VMCanvasCurve);
+                                lstExtended.Add(e as VMCanvasCurve);
                                 continue;
                             }
                             else if (e is VMCanvasImage)
@@ -118,7 +118,7 @@ namespace Zennetro.ViewModel
                                     // made to it are not kept between reads.
                                     VMCanvasCurve crv = new VMCanvasCurve(new MDCanvasCurve(e.ParentSlide.MdSlide, CanvasType.Image), e.ParentSlide);
                                     crv.ImgHosting = img;
-                                    myChoobj.Add(crv);
+                                    lstExtended.Add(crv);
                                 }
                                 // Background images and other object kinds are left out of the
                                 // list.
@@ -127,7 +127,7 @@ namespace Zennetro.ViewModel
                         }
                     }
                 }
-                return myChoobj;
+                return lstExtended;
             }
         }
         /// <summary>

@@ -1167,12 +1167,12 @@ public class VMNote : NotifyPropertyChangedBase
     {
         if (this.Parent != null)
         {
-            VMNote vmNext = this.Parent.Children.ToList().Previous(this);
-            if (vmNext != null)
+            VMNote vmPrevious = this.Parent.Children.ToList().Previous(this);
+            if (vmPrevious != null)
             {
                 // The previous sibling's deepest last note is returned; with onlyIfExpanded,
                 // collapsed notes are not entered.
-                return vmNext.GetLastNote(onlyIfExpanded);
+                return vmPrevious.GetLastNote(onlyIfExpanded);
             }
             else
             {

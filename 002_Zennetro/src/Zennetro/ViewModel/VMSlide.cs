@@ -590,7 +590,6 @@ namespace Zennetro.ViewModel
                     // pointer until the next click fixes it.
                     if (DrawingPoligon)
                     {
-                        var ptInit = curve.Points.Last();
                         curve.Points.RemoveAt(curve.Points.Count - 1);
                         curve.Points.Add(pt);
                     }
@@ -1210,9 +1209,9 @@ namespace Zennetro.ViewModel
             // The thumbnail is 250 wide and keeps the aspect ratio, using integer division. For
             // example, 1000×600 becomes 250×150.
             int newHeigh = bitmap.Height * newWidth / bitmap.Width;
-            var bitmap2 = new System.Drawing.Bitmap(bitmap, new System.Drawing.Size(newWidth, newHeigh));
+            var resized = new System.Drawing.Bitmap(bitmap, new System.Drawing.Size(newWidth, newHeigh));
 
-            Thumbnail = GenericUtils.GetBitmapImage(bitmap2);
+            Thumbnail = GenericUtils.GetBitmapImage(resized);
         }
         /// <summary>
         /// The slide is rendered into a temporary window with only the objects shown. The window is
