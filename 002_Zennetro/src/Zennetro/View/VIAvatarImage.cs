@@ -22,7 +22,7 @@ namespace Zennetro.View
         /// </summary>
         private Bitmap m_processBitmap;
         private Point _prev;
-        private double m_imgOriginalWidth = 0;
+        private double m_imgShownWidth = 0;
 
         /// <summary>
         /// Avatar file is named by the current user's id, so each user gets a separate file in the
@@ -38,7 +38,7 @@ namespace Zennetro.View
         {
             // Get the orientation property
             PropertyItem orientationProperty =
-                bitmapProcess.PropertyItems.Select(x => x).FirstOrDefault(x => x.Id == 0x0112);
+                bitmapProcess.PropertyItems.FirstOrDefault(x => x.Id == 0x0112);
 
             // Images without the EXIF orientation tag are left as stored.
             if (orientationProperty == null) return;
@@ -93,7 +93,7 @@ namespace Zennetro.View
 
             // Holds the displayed width; OK divides the bitmap width by it to map screen pixels
             // back to source pixels.
-            m_imgOriginalWidth = brdImg.Width;
+            m_imgShownWidth = brdImg.Width;
 
             // Starting scale follows the bitmap width, so for a portrait image it differs from the
             // fitted size set above until the first wheel step.
@@ -173,7 +173,7 @@ namespace Zennetro.View
             brdImg.Margin = new Thickness(left, top, 0, 0);
 
             // Must be updated after every zoom, or the crop on OK would use a stale scale.
-            m_imgOriginalWidth = brdImg.Width;
+            m_imgShownWidth = brdImg.Width;
         }
 
         /// <summary>
@@ -256,15 +256,15 @@ namespace Zennetro.View
                 {
                     // Source pixels per displayed pixel. Example: a 2000-wide bitmap shown 500
                     // wide gives 4, so the 128 circle crops 512 source pixels.
-                    double zoomRatio = m_processBitmap.Width / m_imgOriginalWidth;
+                    double cropScale = m_processBitmap.Width / m_imgShownWidth;
                     // Circle position relative to the image's top-left, in displayed pixels.
                     double left = 190 - brdImg.Margin.Left;
                     double top = 160 - brdImg.Margin.Top;
 
-                    double width = 128 * zoomRatio;
-                    double height = 128 * zoomRatio;
+                    double width = 128 * cropScale;
+                    double height = 128 * cropScale;
 
-                    var cropRect = new Rectangle((int)(left * zoomRatio), (int)(top * zoomRatio),
+                    var cropRect = new Rectangle((int)(left * cropScale), (int)(top * cropScale),
                         (int)width, (int)height);
 
                     Bitmap target = m_processBitmap.Clone(cropRect, m_processBitmap.PixelFormat);

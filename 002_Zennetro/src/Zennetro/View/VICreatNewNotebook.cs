@@ -17,9 +17,9 @@ namespace Zennetro.View
             this.PreviewKeyDown += Window_PreviewKeyDown;
         }
         /// <summary>
-        /// Wired in XAML to the grid's MouseDown despite its name; drags the borderless window.
+        /// Wired in XAML to the grid's MouseDown; drags the borderless window.
         /// </summary>
-        private void VIPrintPDF_PreviewKeyDown(object sender, MouseButtonEventArgs e)
+        private void Grid_MouseDown(object sender, MouseButtonEventArgs e)
         {    
             if (Mouse.LeftButton == MouseButtonState.Pressed)
             {

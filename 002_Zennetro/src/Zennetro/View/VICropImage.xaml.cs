@@ -38,18 +38,18 @@ namespace Zennetro.View
             
         }
 
-        void Image_SizeChanged(object sender, RoutedEventArgs e)
+        void BtnPreview_Click(object sender, RoutedEventArgs e)
         {
             // Offset of the image inside the grid, used to express the red rectangle in
             // image-local coordinates.
-            var rectangle1Bounds = imgFindimg.TransformToAncestor(contGrid).
+            var imgOffset = imgFindimg.TransformToAncestor(contGrid).
                 Transform(new Point(0, 0));
 
             // A rectangle that reaches past the image is cut to it, so the crop keeps to the part
             // of the image inside the rectangle.
             Rect area = new Rect(
-                Canvas.GetLeft(rectCrop) - rectangle1Bounds.X,
-                Canvas.GetTop(rectCrop) - rectangle1Bounds.Y,
+                Canvas.GetLeft(rectCrop) - imgOffset.X,
+                Canvas.GetTop(rectCrop) - imgOffset.Y,
                 rectCrop.Width, rectCrop.Height);
             area.Intersect(new Rect(0, 0, imgFindimg.ActualWidth, imgFindimg.ActualHeight));
 

@@ -166,7 +166,7 @@ namespace Zennetro.View
             if(!seuSlide.DrawingText)
                 foreach (VMCanvasObj obj in seuSlide.LstCanvasObj)
                 {
-                    if (obj as VMCanvasBox is VMCanvasBox)
+                    if (obj is VMCanvasBox)
                         ((VMCanvasBox)obj).IsEditMode = estado;
                 }
         }       
@@ -209,7 +209,7 @@ namespace Zennetro.View
                 }
         }
 
-        private void IrStackPanelMenuContexto_Loaded(object sender, RoutedEventArgs e)
+        private void TextBox_Loaded(object sender, RoutedEventArgs e)
         {
             // A TextBox created while its object is already in edit mode takes focus as soon as it
             // loads.
