@@ -41,16 +41,16 @@ namespace Zennetro.View
             if (!Controller.IsDesktop)
                 Controller._paletteBrowser.KeepFocus = true;
 
-            VMNote obj = (VMNote)DataContext;
+            VMNote vmNote = (VMNote)DataContext;
 
             if (showTitle)
-                obj.ShowTitleBox = Visibility.Visible;
+                vmNote.ShowTitleBox = Visibility.Visible;
             else
-                obj.ShowTextBox = Visibility.Visible;
+                vmNote.ShowTextBox = Visibility.Visible;
                         
             // Setting false first makes the second assignment a real change, so listeners react
             // even when IsFocused was already true.
-            obj.IsFocused = false; obj.IsFocused = true;
+            vmNote.IsFocused = false; vmNote.IsFocused = true;
         }
 
         private void TxtChanged(object sender, RoutedEventArgs e)

@@ -32,7 +32,7 @@ namespace Zennetro.ViewModel
         Brush backgroundColor;
         const string fname_Copied = "canvas_copy";
         static List<MDCanvasObj> LstCopiedObj;
-        static System.Windows.Forms.Timer CliboardTimer;
+        static System.Windows.Forms.Timer SlideTimer;
         public static bool CopiedFromCad;
         bool wasChanged;
         bool showOnlyObject;
@@ -1349,17 +1349,17 @@ namespace Zennetro.ViewModel
         /// </summary>
         public void InitSlidTimer()
         {
-            CliboardTimer = new System.Windows.Forms.Timer();
-            CliboardTimer.Tick += TimerEventProcessor;
-            CliboardTimer.Interval = 500;
-            CliboardTimer.Start();
+            SlideTimer = new System.Windows.Forms.Timer();
+            SlideTimer.Tick += TimerEventProcessor;
+            SlideTimer.Interval = 500;
+            SlideTimer.Start();
         }
         public void StopSlidTimer()
         {
-            if (CliboardTimer != null)
+            if (SlideTimer != null)
             {
-                CliboardTimer.Stop();
-                CliboardTimer = null;
+                SlideTimer.Stop();
+                SlideTimer = null;
             }
         }
         static void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
