@@ -32,7 +32,7 @@ namespace Zennetro.ViewModel
         Brush backgroundColor;
         const string fname_Copied = "canvas_copy";
         static List<MDCanvasObj> LstCopiedObj;
-        static System.Windows.Forms.Timer CliboardTimer;
+        static System.Windows.Forms.Timer SlideTimer;
         public static bool CopiedFromCad;
         bool wasChanged;
         bool showOnlyObject;
@@ -590,7 +590,6 @@ namespace Zennetro.ViewModel
                     // pointer until the next click fixes it.
                     if (DrawingPoligon)
                     {
-                        var ptInit = curve.Points.Last();
                         curve.Points.RemoveAt(curve.Points.Count - 1);
                         curve.Points.Add(pt);
                     }
@@ -1210,9 +1209,9 @@ namespace Zennetro.ViewModel
             // The thumbnail is 250 wide and keeps the aspect ratio, using integer division. For
             // example, 1000×600 becomes 250×150.
             int newHeigh = bitmap.Height * newWidth / bitmap.Width;
-            var bitmap2 = new System.Drawing.Bitmap(bitmap, new System.Drawing.Size(newWidth, newHeigh));
+            var resized = new System.Drawing.Bitmap(bitmap, new System.Drawing.Size(newWidth, newHeigh));
 
-            Thumbnail = GenericUtils.GetBitmapImage(bitmap2);
+            Thumbnail = GenericUtils.GetBitmapImage(resized);
         }
         /// <summary>
         /// The slide is rendered into a temporary window with only the objects shown. The window is
@@ -1350,17 +1349,17 @@ namespace Zennetro.ViewModel
         /// </summary>
         public void InitSlidTimer()
         {
-            CliboardTimer = new System.Windows.Forms.Timer();
-            CliboardTimer.Tick += TimerEventProcessor;
-            CliboardTimer.Interval = 500;
-            CliboardTimer.Start();
+            SlideTimer = new System.Windows.Forms.Timer();
+            SlideTimer.Tick += TimerEventProcessor;
+            SlideTimer.Interval = 500;
+            SlideTimer.Start();
         }
         public void StopSlidTimer()
         {
-            if (CliboardTimer != null)
+            if (SlideTimer != null)
             {
-                CliboardTimer.Stop();
-                CliboardTimer = null;
+                SlideTimer.Stop();
+                SlideTimer = null;
             }
         }
         static void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
