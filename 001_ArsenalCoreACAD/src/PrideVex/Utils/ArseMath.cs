@@ -12,17 +12,17 @@ namespace PrideVex.Utils
         /// Splits the closed outline at ptStart. Because the outline is closed, SplitLine joins the
         /// tail piece onto the first piece, so one piece remains, starting and ending at ptStart.
         /// </summary>
-        public static ArseMath.MathLine ChangeStartPt(ArseMath.MathLine poligon, Point ptStart)
+        public static MathLine ChangeStartPt(MathLine poligon, Point ptStart)
         {
-            List<ArseMath.MathLine> list = poligon.SplitLine(new List<Point>()
+            List<MathLine> list = poligon.SplitLine(new List<Point>()
             {
         ptStart
             });
-            MathLine IsClosed = list.First();
+            MathLine piece = list.First();
             // The piece is reversed in place, so the returned outline runs the opposite way to the
             // input; list.First() below is this same reversed object.
-            IsClosed.Reverse();
-            IsClosed.IsClosed = true;
+            piece.Reverse();
+            piece.IsClosed = true;
             return list.First();
         }
 
@@ -34,10 +34,10 @@ namespace PrideVex.Utils
             double y2 = end.Y;
             // Only the direction of end matters, not its distance. With start (0,0), end (3,4) and
             // distance 10, the result is (6,8), past end.
-            double num1 = Math.Atan2(y2 - y1, x2 - x1);
-            double num2 = x1 + distance * Math.Cos(num1);
-            double num3 = y1 + distance * Math.Sin(num1);
-            return new Point(num2, num3);
+            double angle = Math.Atan2(y2 - y1, x2 - x1);
+            double x = x1 + distance * Math.Cos(angle);
+            double y = y1 + distance * Math.Sin(angle);
+            return new Point(x, y);
         }
 
         public struct IntersectionTwoLines
@@ -67,9 +67,9 @@ namespace PrideVex.Utils
                 this.Line1Condition = ((x1 - x3) * (y3 - y4) - (y1 - y3) * (x3 - x4)) / ((x1 - x2) * (y3 - y4) - (y1 - y2) * (x3 - x4));
                 // Parametric position along line 2, measured from l2Start.
                 this.Line2Condition = -(((x1 - x2) * (y1 - y3) - (y1 - y2) * (x1 - x3)) / ((x1 - x2) * (y3 - y4) - (y1 - y2) * (x3 - x4)));
-                double num4 = x1 + this.Line1Condition * (x2 - x1);
-                double num5 = y1 + this.Line1Condition * (y2 - y1);
-                this.IntersectionPoint = new Point(num4, num5);
+                double x = x1 + this.Line1Condition * (x2 - x1);
+                double y = y1 + this.Line1Condition * (y2 - y1);
+                this.IntersectionPoint = new Point(x, y);
             }
 
             /// <summary>
@@ -94,7 +94,7 @@ namespace PrideVex.Utils
                 List<Point> pointList = new List<Point>();
                 // Works on a copy so the caller's list is not changed by the duplicate removal
                 // below.
-                lines.ForEach((Action<Point>)(x => pointList.Add(x)));
+                lines.ForEach(x => pointList.Add(x));
                 lines = pointList;
                 // Removes consecutive repeated points, which would otherwise form zero-length
                 // segments with a zero denominator.
@@ -114,21 +114,21 @@ namespace PrideVex.Utils
                     }
                     else
                     {
-                        bool flag1 = false;
+                        bool onLine1 = false;
                         if (0.0 <= intersectionTwoLines.Line1Condition && intersectionTwoLines.Line1Condition <= 1.0)
-                            flag1 = true;
+                            onLine1 = true;
                         else if (extendLine1 && point1 == lines.First() && intersectionTwoLines.Line1Condition <= 0.0)
-                            flag1 = true;
+                            onLine1 = true;
                         else if (extendLine1 && point2 == lines.Last() && intersectionTwoLines.Line1Condition >= 1.0)
-                            flag1 = true;
-                        if (flag1)
+                            onLine1 = true;
+                        if (onLine1)
                         {
                             // With extendLine2, line 2 counts as infinite, so any hit on the
                             // accepted part of line 1 is kept.
-                            bool flag2 = extendLine2;
+                            bool onLine2 = extendLine2;
                             if (0.0 <= intersectionTwoLines.Line2Condition && intersectionTwoLines.Line2Condition <= 1.0)
-                                flag2 = true;
-                            if (flag1 & flag2)
+                                onLine2 = true;
+                            if (onLine1 & onLine2)
                                 this.IntersectionPoints.Add(intersectionTwoLines.IntersectionPoint);
                         }
                     }
@@ -139,13 +139,13 @@ namespace PrideVex.Utils
         public static double Angle2D(Point pt1, Point pt2)
         {
             // Signed turn from pt1 to pt2 around the origin, normalised to the range -π to π.
-            double a = Math.Atan2(pt1.Y, pt1.X);
-            double num = Math.Atan2(pt2.Y, pt2.X) - a;
-            while (num > Math.PI)
-                num -= 2.0 * Math.PI;
-            while (num < -Math.PI)
-                num += 2.0 * Math.PI;
-            return num;
+            double startAngle = Math.Atan2(pt1.Y, pt1.X);
+            double angle = Math.Atan2(pt2.Y, pt2.X) - startAngle;
+            while (angle > Math.PI)
+                angle -= 2.0 * Math.PI;
+            while (angle < -Math.PI)
+                angle += 2.0 * Math.PI;
+            return angle;
         }
 
         public class MathSegment
@@ -159,19 +159,19 @@ namespace PrideVex.Utils
                 this.EndPt = entPt;
             }
 
-            public ArseMath.MathSegment Clone() => new ArseMath.MathSegment(this.StartPt, this.EndPt);
+            public MathSegment Clone() => new MathSegment(this.StartPt, this.EndPt);
 
             public bool IsOver(Point pt)
             {
                 // The point must lie between StartPt and EndPt. The tolerance is 1E-06 in drawing
                 // units.
                 double distance = this.StartPt.GetDistance(pt);
-                return distance <= this.Length + 1E-06 && pt.GetDistance(ArseMath.PointCalc(this.StartPt, this.EndPt, distance)) < 1E-06;
+                return distance <= this.Length + 1E-06 && pt.GetDistance(PointCalc(this.StartPt, this.EndPt, distance)) < 1E-06;
             }
 
-            public bool IntersectWith(ArseMath.MathSegment seg, out Point ptResult)
+            public bool IntersectWith(MathSegment seg, out Point ptResult)
             {
-                ArseMath.IntersectionTwoLines intersectionTwoLines = new ArseMath.IntersectionTwoLines(this.StartPt, this.EndPt, seg.StartPt, seg.EndPt);
+                IntersectionTwoLines intersectionTwoLines = new IntersectionTwoLines(this.StartPt, this.EndPt, seg.StartPt, seg.EndPt);
                 ptResult = intersectionTwoLines.IntersectionPoint;
                 return intersectionTwoLines.RealIntersection;
             }
@@ -211,19 +211,19 @@ namespace PrideVex.Utils
         public class MathLine
         {
             private string name;
-            private List<ArseMath.MathSegment> segments;
+            private List<MathSegment> segments;
             private bool isClosed;
             private int boundaryIndex;
 
             public MathLine()
             {
-                this.Segments = new List<ArseMath.MathSegment>();
+                this.Segments = new List<MathSegment>();
                 this.IsClosed = false;
             }
 
             public MathLine(List<Point> lstPt, bool isClosed)
             {
-                this.Segments = new List<ArseMath.MathSegment>();
+                this.Segments = new List<MathSegment>();
                 foreach (Point newPt in lstPt)
                     this.AddPoint(newPt);
                 // Closing repeats the first point, so a closed line always ends where it starts.
@@ -232,23 +232,23 @@ namespace PrideVex.Utils
                 this.IsClosed = isClosed;
             }
 
-            public List<Point> GetIntersections(List<ArseMath.MathLine> lines)
+            public List<Point> GetIntersections(List<MathLine> lines)
             {
                 List<Point> intersections = new List<Point>();
-                foreach (ArseMath.MathLine line in lines)
-                    intersections.AddRange((IEnumerable<Point>)this.GetIntersections(line));
+                foreach (MathLine line in lines)
+                    intersections.AddRange(this.GetIntersections(line));
                 // Distinct uses exact coordinate equality, so near-equal points from different
                 // lines both remain.
-                intersections = intersections.Distinct<Point>().ToList<Point>();
+                intersections = intersections.Distinct().ToList();
                 return intersections;
             }
 
-            public List<Point> GetIntersections(ArseMath.MathLine line)
+            public List<Point> GetIntersections(MathLine line)
             {
                 List<Point> intersections = new List<Point>();
-                foreach (ArseMath.MathSegment segment1 in this.Segments)
+                foreach (MathSegment segment1 in this.Segments)
                 {
-                    foreach (ArseMath.MathSegment segment2 in line.Segments)
+                    foreach (MathSegment segment2 in line.Segments)
                     {
                         Point ptResult;
                         if (segment1.IntersectWith(segment2, out ptResult))
@@ -258,40 +258,40 @@ namespace PrideVex.Utils
                 return intersections;
             }
 
-            public List<ArseMath.MathLine> SplitLine(List<Point> lstPtIntersection)
+            public List<MathLine> SplitLine(List<Point> lstPtIntersection)
             {
-                List<ArseMath.MathLine> list = new List<ArseMath.MathLine>();
+                List<MathLine> list = new List<MathLine>();
                 // With no split points, the line itself is returned, not a copy.
                 if (lstPtIntersection.Count > 0)
                 {
-                    ArseMath.MathLine line = new ArseMath.MathLine();
-                    foreach (ArseMath.MathSegment segment in this.Segments)
+                    MathLine line = new MathLine();
+                    foreach (MathSegment segment in this.Segments)
                     {
-                        List<Point> list2 = new List<Point>();
+                        List<Point> pointsOnSegment = new List<Point>();
                         foreach (Point item in lstPtIntersection)
                         {
                             if (segment.IsOver(item))
-                                list2.Add(item);
+                                pointsOnSegment.Add(item);
                         }
-                        if (list2.Count > 0)
+                        if (pointsOnSegment.Count > 0)
                         {
                             // Points are sorted along the segment so the pieces follow the line's
                             // direction.
-                            list2 = list2.OrderBy<Point, double>((Func<Point, double>)(X => X.GetDistance(segment.StartPt))).ToList<Point>();
+                            pointsOnSegment = pointsOnSegment.OrderBy(X => X.GetDistance(segment.StartPt)).ToList();
                             Point startPt = segment.StartPt;
-                            foreach (Point point in list2)
+                            foreach (Point point in pointsOnSegment)
                             {
                                 // A split point on the segment start adds no segment but still
                                 // closes the current piece; an empty piece is not kept.
                                 if (startPt != point)
-                                    line.Segments.Add(new ArseMath.MathSegment(startPt, point));
+                                    line.Segments.Add(new MathSegment(startPt, point));
                                 if (line.Segments.Count > 0)
                                     list.Add(line);
-                                line = new ArseMath.MathLine();
+                                line = new MathLine();
                                 startPt = point;
                             }
                             if (startPt != segment.EndPt)
-                                line.Segments.Add(new ArseMath.MathSegment(startPt, segment.EndPt));
+                                line.Segments.Add(new MathSegment(startPt, segment.EndPt));
                         }
                         else
                             line.Segments.Add(segment.Clone());
@@ -306,7 +306,7 @@ namespace PrideVex.Utils
                 else
                     list.Add(this);
                 // Iterates over a copy because pieces are removed from the list.
-                foreach (ArseMath.MathLine line in list.ToList<ArseMath.MathLine>())
+                foreach (MathLine line in list.ToList())
                 {
                     if (line.Length == 0.0)
                         list.Remove(line);
@@ -323,16 +323,16 @@ namespace PrideVex.Utils
                 }
                 else
                 {
-                    startPt = this.Segments.Last<ArseMath.MathSegment>().EndPt;
+                    startPt = this.Segments.Last().EndPt;
                     // Drops the zero-length seed segment. AddPoint(A) gives (A,A), then
                     // AddPoint(B) replaces it with (A,B).
-                    if (this.Segments.Last<ArseMath.MathSegment>().StartPt == this.Segments.Last<ArseMath.MathSegment>().EndPt)
-                        this.Segments.Remove(this.Segments.Last<ArseMath.MathSegment>());
+                    if (this.Segments.Last().StartPt == this.Segments.Last().EndPt)
+                        this.Segments.Remove(this.Segments.Last());
                 }
-                this.Segments.Add(new ArseMath.MathSegment(startPt, newPt));
+                this.Segments.Add(new MathSegment(startPt, newPt));
             }
 
-            public List<ArseMath.MathLine> SplitLine(ArseMath.MathLine line)
+            public List<MathLine> SplitLine(MathLine line)
             {
                 // Only strict crossings are found, so lines that merely touch at an endpoint are
                 // not split.
@@ -340,28 +340,28 @@ namespace PrideVex.Utils
                 return this.SplitLine(lstPtIntersection);
             }
 
-            public List<ArseMath.MathLine> SplitLine(List<ArseMath.MathLine> cutingLines)
+            public List<MathLine> SplitLine(List<MathLine> cutingLines)
             {
                 List<Point> lstPtIntersection = new List<Point>();
-                foreach (ArseMath.MathLine cutingLine in cutingLines)
-                    lstPtIntersection.AddRange((IEnumerable<Point>)this.GetIntersections(cutingLine));
+                foreach (MathLine cutingLine in cutingLines)
+                    lstPtIntersection.AddRange(this.GetIntersections(cutingLine));
                 return this.SplitLine(lstPtIntersection);
             }
 
             public void Reverse()
             {
-                List<ArseMath.MathSegment> mathSegmentList = new List<ArseMath.MathSegment>();
+                List<MathSegment> mathSegmentList = new List<MathSegment>();
                 // Inserting at index 0 reverses the order. The clones are then flipped, so
                 // segments shared with other lines are left as they were.
-                this.Segments.ForEach((Action<ArseMath.MathSegment>)(X => mathSegmentList.Insert(0, X.Clone())));
-                mathSegmentList.ForEach((Action<ArseMath.MathSegment>)(X => X.Reverse()));
+                this.Segments.ForEach(X => mathSegmentList.Insert(0, X.Clone()));
+                mathSegmentList.ForEach(X => X.Reverse());
                 this.Segments = mathSegmentList;
             }
 
-            public List<ArseMath.MathSegment> CloneSegments()
+            public List<MathSegment> CloneSegments()
             {
-                List<ArseMath.MathSegment> mathSegmentList = new List<ArseMath.MathSegment>();
-                this.Segments.ForEach((Action<ArseMath.MathSegment>)(X => mathSegmentList.Add(X.Clone())));
+                List<MathSegment> mathSegmentList = new List<MathSegment>();
+                this.Segments.ForEach(X => mathSegmentList.Add(X.Clone()));
                 return mathSegmentList;
             }
 
@@ -369,69 +369,69 @@ namespace PrideVex.Utils
             /// Joins at whichever ends coincide, using exact equality. The argument may be reversed
             /// in place. Returns false and changes nothing when no ends meet.
             /// </summary>
-            public bool JoinLine(ArseMath.MathLine line)
+            public bool JoinLine(MathLine line)
             {
                 if (this.StartPt == line.StartPt)
                 {
                     line.Reverse();
-                    List<ArseMath.MathSegment> mathSegmentList = line.CloneSegments();
-                    mathSegmentList.AddRange((IEnumerable<ArseMath.MathSegment>)this.Segments);
+                    List<MathSegment> mathSegmentList = line.CloneSegments();
+                    mathSegmentList.AddRange(this.Segments);
                     this.Segments = mathSegmentList;
                 }
                 else if (this.StartPt == line.EndPt)
                 {
-                    List<ArseMath.MathSegment> mathSegmentList = line.CloneSegments();
-                    mathSegmentList.AddRange((IEnumerable<ArseMath.MathSegment>)this.Segments);
+                    List<MathSegment> mathSegmentList = line.CloneSegments();
+                    mathSegmentList.AddRange(this.Segments);
                     this.Segments = mathSegmentList;
                 }
                 else if (this.EndPt == line.StartPt)
                 {
-                    List<ArseMath.MathSegment> mathSegmentList = line.CloneSegments();
-                    this.Segments.AddRange((IEnumerable<ArseMath.MathSegment>)mathSegmentList);
+                    List<MathSegment> mathSegmentList = line.CloneSegments();
+                    this.Segments.AddRange(mathSegmentList);
                 }
                 else
                 {
                     if (!(this.EndPt == line.EndPt))
                         return false;
                     line.Reverse();
-                    List<ArseMath.MathSegment> mathSegmentList = line.CloneSegments();
-                    this.Segments.AddRange((IEnumerable<ArseMath.MathSegment>)mathSegmentList);
+                    List<MathSegment> mathSegmentList = line.CloneSegments();
+                    this.Segments.AddRange(mathSegmentList);
                 }
                 return true;
             }
 
-            public List<ArseMath.MathLine> GetUnion(ArseMath.MathLine otherLine)
+            public List<MathLine> GetUnion(MathLine otherLine)
             {
-                List<ArseMath.MathLine> mathLineList = new List<ArseMath.MathLine>();
+                List<MathLine> mathLineList = new List<MathLine>();
                 // Each outline is cut where it crosses the other.
-                List<ArseMath.MathLine> source1 = this.SplitLine(otherLine);
-                List<ArseMath.MathLine> source2 = otherLine.SplitLine(this);
-                if (source1.Count == 0)
+                List<MathLine> thisPieces = this.SplitLine(otherLine);
+                List<MathLine> otherPieces = otherLine.SplitLine(this);
+                if (thisPieces.Count == 0)
                 {
-                    if (this.Points.All<Point>((Func<Point, bool>)(X => otherLine.PointIsInside(X))))
-                        mathLineList.Add(new ArseMath.MathLine(this.Points, this.IsClosed));
-                    else if (otherLine.Points.All<Point>((Func<Point, bool>)(X => this.PointIsInside(X))))
-                        mathLineList.Add(new ArseMath.MathLine(otherLine.Points, otherLine.IsClosed));
+                    if (this.Points.All(X => otherLine.PointIsInside(X)))
+                        mathLineList.Add(new MathLine(this.Points, this.IsClosed));
+                    else if (otherLine.Points.All(X => this.PointIsInside(X)))
+                        mathLineList.Add(new MathLine(otherLine.Points, otherLine.IsClosed));
                 }
                 else
                 {
-                    foreach (ArseMath.MathLine mathLine in source1)
+                    foreach (MathLine mathLine in thisPieces)
                     {
                         // A piece is kept if any segment midpoint lies outside the other outline.
-                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => !otherLine.PointIsInside(X.MidPt))))
+                        if (mathLine.Segments.Any(X => !otherLine.PointIsInside(X.MidPt)))
                             mathLineList.Add(mathLine);
                     }
-                    foreach (ArseMath.MathLine mathLine in source2)
+                    foreach (MathLine mathLine in otherPieces)
                     {
-                        if (mathLine.Segments.Any<ArseMath.MathSegment>((Func<ArseMath.MathSegment, bool>)(X => !this.PointIsInside(X.MidPt))))
+                        if (mathLine.Segments.Any(X => !this.PointIsInside(X.MidPt)))
                             mathLineList.Add(mathLine);
                     }
-                    foreach (ArseMath.MathLine mathLine1 in mathLineList.ToList<ArseMath.MathLine>())
+                    foreach (MathLine mathLine1 in mathLineList.ToList())
                     {
                         // Skips pieces already absorbed by an earlier join.
                         if (mathLineList.Contains(mathLine1))
                         {
-                            foreach (ArseMath.MathLine mathLine2 in mathLineList.ToList<ArseMath.MathLine>())
+                            foreach (MathLine mathLine2 in mathLineList.ToList())
                             {
                                 if (mathLine1 != mathLine2)
                                 {
@@ -455,59 +455,59 @@ namespace PrideVex.Utils
             public bool PointIsInside(Point pt)
             {
                 double a2d = 0.0;
-                foreach (ArseMath.MathSegment segment in this.Segments)
+                foreach (MathSegment segment in this.Segments)
                 {
                     Point pt1 = new Point(segment.StartPt.X - pt.X, segment.StartPt.Y - pt.Y);
                     Point pt2 = new Point(segment.EndPt.X - pt.X, segment.EndPt.Y - pt.Y);
-                    a2d += ArseMath.Angle2D(pt1, pt2);
+                    a2d += Angle2D(pt1, pt2);
                 }
                 return Math.Abs(a2d) >= Math.PI;
             }
 
             public Point PointAt(double dist)
             {
-                double num = 0.0;
-                foreach (ArseMath.MathSegment segment in this.Segments)
+                double covered = 0.0;
+                foreach (MathSegment segment in this.Segments)
                 {
-                    double a = num;
-                    double b = num + segment.Length;
-                    if (a <= dist && dist < b)
+                    double segStart = covered;
+                    double segEnd = covered + segment.Length;
+                    if (segStart <= dist && dist < segEnd)
                     {
-                        double length = dist - a;
+                        double length = dist - segStart;
                         Vector vector = segment.Vector;
                         vector.Normalize();
-                        Vector Vector = vector * length;
+                        Vector offset = vector * length;
                         // Moves from StartPt towards EndPt, since Vector points backwards.
-                        return segment.StartPt - Vector;
+                        return segment.StartPt - offset;
                     }
-                    num = b;
+                    covered = segEnd;
                 }
                 // Distances at or beyond the total length, and negative ones, return the last end
                 // point. Throws on a line with no segments.
-                return this.Segments.Last<ArseMath.MathSegment>().EndPt;
+                return this.Segments.Last().EndPt;
             }
 
             public double LengthAt(Point ptTouching)
             {
-                double num = 0.0;
-                foreach (ArseMath.MathSegment segment in this.Segments)
+                double length = 0.0;
+                foreach (MathSegment segment in this.Segments)
                 {
                     if (segment.IsOver(ptTouching))
                     {
                         // Stops at the first segment the point lies over, counting only part of
                         // that segment.
-                        num += segment.StartPt.GetDistance(ptTouching);
+                        length += segment.StartPt.GetDistance(ptTouching);
                         break;
                     }
-                    num += segment.Length;
+                    length += segment.Length;
                 }
-                return num;
+                return length;
             }
 
-            public ArseMath.MathSegment SegmentAt(Point ptTouching)
+            public MathSegment SegmentAt(Point ptTouching)
             {
-                ArseMath.MathSegment mathSegment = (ArseMath.MathSegment)null;
-                foreach (ArseMath.MathSegment segment in this.Segments)
+                MathSegment mathSegment = null;
+                foreach (MathSegment segment in this.Segments)
                 {
                     // No break, so at a shared vertex the later segment wins. Returns null when
                     // the point is on no segment.
@@ -517,22 +517,22 @@ namespace PrideVex.Utils
                 return mathSegment;
             }
 
-            public ArseMath.MathSegment SegmentAt(double dist)
+            public MathSegment SegmentAt(double dist)
             {
-                ArseMath.MathSegment mathSegment = (ArseMath.MathSegment)null;
-                double num = 0.0;
-                foreach (ArseMath.MathSegment segment in this.Segments)
+                MathSegment mathSegment = null;
+                double covered = 0.0;
+                foreach (MathSegment segment in this.Segments)
                 {
-                    double a = num;
-                    double b = num + segment.Length;
+                    double segStart = covered;
+                    double segEnd = covered + segment.Length;
                     // Half-open ranges, so a vertex belongs to the following segment and a
                     // distance at or past the total length returns null.
-                    if (a <= dist && dist < b)
+                    if (segStart <= dist && dist < segEnd)
                     {
                         mathSegment = segment;
                         break;
                     }
-                    num = b;
+                    covered = segEnd;
                 }
                 return mathSegment;
             }
@@ -545,10 +545,10 @@ namespace PrideVex.Utils
 
             public double Length
             {
-                get => this.Segments.Sum<ArseMath.MathSegment>((Func<ArseMath.MathSegment, double>)(X => X.Length));
+                get => this.Segments.Sum(X => X.Length);
             }
 
-            public List<ArseMath.MathSegment> Segments
+            public List<MathSegment> Segments
             {
                 get => this.segments;
                 set => this.segments = value;
@@ -565,10 +565,10 @@ namespace PrideVex.Utils
                     List<Point> points = new List<Point>();
                     if (this.Segments.Count > 0)
                     {
-                        foreach (ArseMath.MathSegment segment in this.Segments)
+                        foreach (MathSegment segment in this.Segments)
                             points.Add(segment.StartPt);
                         if (!this.IsClosed)
-                            points.Add(this.Segments.Last<ArseMath.MathSegment>().EndPt);
+                            points.Add(this.Segments.Last().EndPt);
                     }
                     return points;
                 }
@@ -577,9 +577,9 @@ namespace PrideVex.Utils
             /// <summary>
             /// Throws on a line with no segments, as does EndPt.
             /// </summary>
-            public Point StartPt => this.Segments.First<ArseMath.MathSegment>().StartPt;
+            public Point StartPt => this.Segments.First().StartPt;
 
-            public Point EndPt => this.Segments.Last<ArseMath.MathSegment>().EndPt;
+            public Point EndPt => this.Segments.Last().EndPt;
 
             public bool IsClosed
             {
