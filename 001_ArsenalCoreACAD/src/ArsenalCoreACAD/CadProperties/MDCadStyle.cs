@@ -313,7 +313,6 @@ namespace ArsenalCoreACAD.CadProperties
         /// </summary>
         bool LoadInfos()
         {
-            MDCadStyle thiz = this;
             // Every field is reset at the start of each call, so settings from an earlier load
             // never carry over when this style lacks an attribute.
             ObjectColor = null;
@@ -356,14 +355,14 @@ namespace ArsenalCoreACAD.CadProperties
                 this.ObjectLayer = att.Value;
                 bool layerHidden = false;
                 // The lambda runs inside its own transaction, so results are passed back through
-                // captured locals and through thiz rather than return values. A layer that does
+                // captured locals and through fields rather than return values. A layer that does
                 // not exist yet is not treated as hidden.
                 MGDTransaction.Open((Document tDoc, Editor tEditor, Database tDb, Transaction tTransaction, Action<List<Entity>> obj) =>
                 {
                     LayerTable lt = tTransaction.GetObject(tDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    if (lt.Has(thiz.ObjectLayer))
+                    if (lt.Has(this.ObjectLayer))
                     {
-                        LayerTableRecord ltr = tTransaction.GetObject(lt[thiz.ObjectLayer], OpenMode.ForRead) as LayerTableRecord;
+                        LayerTableRecord ltr = tTransaction.GetObject(lt[this.ObjectLayer], OpenMode.ForRead) as LayerTableRecord;
                         layerHidden = ltr.IsFrozen || ltr.IsHidden || ltr.IsOff;
                     }
                 }, null, true, false);
@@ -426,7 +425,7 @@ namespace ArsenalCoreACAD.CadProperties
                         {
                             leads = lDict.GetAt(leaderConst);
                         }
-                        thiz.ObjectLeaderStyle = leads;
+                        this.ObjectLeaderStyle = leads;
                     }, null, true, false);
 
 

@@ -143,8 +143,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public virtual List<DBObject> GetDBObjects()
         {
-            var list = new List<DBObject>();
-            return list;
+            return new List<DBObject>();
         }
 
         public virtual List<Entity> GetEntityObjects()

@@ -39,8 +39,7 @@ namespace ArsenalCoreACAD.Geometrics
 
 		public DNACadData GetDNA()
 		{
-			var rt = base.GetDNA(CONST_CLASS);
-			return rt;
+			return base.GetDNA(CONST_CLASS);
 		}
 
 		public override ArseEntity Clone()

@@ -191,8 +191,7 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public override ArseEntity Clone()
         {
-            var newE = new ArseLine(this.GetDNA());
-            return newE;
+            return new ArseLine(this.GetDNA());
         }
 
         public List<ArseVertex> LstVertex { get; set; }
@@ -205,8 +204,7 @@ namespace ArsenalCoreACAD.Geometrics
             get
             {
                 // With an empty list, FirstOrDefault gives null and reading Pt3d throws.
-                var result = LstVertex.FirstOrDefault().Pt3d;
-                return result;
+                return LstVertex.FirstOrDefault().Pt3d;
             }
             set
             {
@@ -227,8 +225,7 @@ namespace ArsenalCoreACAD.Geometrics
             get
             {
                 // With one vertex, the start and the end are the same vertex.
-                var result = LstVertex.LastOrDefault().Pt3d;
-                return result;
+                return LstVertex.LastOrDefault().Pt3d;
             }
             set
             {
@@ -425,8 +422,7 @@ namespace ArsenalCoreACAD.Geometrics
 
         public override Arsenal.Core.Utils.GenericCadUtils.Extents GetExtents()
         {
-            var result = new Arsenal.Core.Utils.GenericCadUtils.Extents(LstVertex.ConvertAll(f => f.Pt3d));
-            return result;
+            return new Arsenal.Core.Utils.GenericCadUtils.Extents(LstVertex.ConvertAll(f => f.Pt3d));
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ public class GripTrigger : CustonGrip
         // drag.
         TriggerGrip = true;
         // Without an assigned action, activating the grip reports failure.
-        TriggerAction = new Func<ReturnValue>(() => ReturnValue.Failure);
+        TriggerAction = () => ReturnValue.Failure;
     }
 
     private Func<GripData.ReturnValue> triggerAction;

@@ -29,9 +29,7 @@ namespace ArsenalCoreACAD.Service
                 Document doc = AcApp.DocumentManager.MdiActiveDocument;
                 // One style set is kept per open document; the first read for a document creates a
                 // new one and stores it.
-                MDCadStyleMgd tableMgd = lstAtualMasterTable.GetOrAdd(doc, () => new MDCadStyleMgd(readNod: true));
-
-                return tableMgd;
+                return lstAtualMasterTable.GetOrAdd(doc, () => new MDCadStyleMgd(readNod: true));
             }
             set
             {
