@@ -213,8 +213,8 @@ namespace ArsenalCoreACAD.CadProperties
                     {
                         // Multileader styles live in a dictionary rather than a symbol table, so
                         // their names are taken from the dictionary keys.
-                        Autodesk.AutoCAD.DatabaseServices.DBDictionary nod = tr.GetObject(db.MLeaderStyleDictionaryId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.DBDictionary;
-                        Autodesk.AutoCAD.DatabaseServices.DbDictionaryEnumerator curMember = nod.GetEnumerator();
+                        Autodesk.AutoCAD.DatabaseServices.DBDictionary styleDict = tr.GetObject(db.MLeaderStyleDictionaryId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.DBDictionary;
+                        Autodesk.AutoCAD.DatabaseServices.DbDictionaryEnumerator curMember = styleDict.GetEnumerator();
                         while (curMember.MoveNext())
                         {
                             lsMLeaderStyle.Add(curMember.Key);

@@ -117,10 +117,10 @@ namespace ArsenalCoreACAD.Geometrics
 			// whatever drawing reads this record. An unset style id writes no name.
 			MGDTransaction.Open((doc, editor, database, transaction, objToCommit) =>
 			{
-				DimStyleTableRecord textStyle;
-				textStyle = DimStyleId.IsValid ? transaction.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord : null;
-				if (textStyle != null)
-					rt.AddOrSetAtt(CONST_ATT_DIMSTYLE, textStyle.Name);
+				DimStyleTableRecord dimStyle;
+				dimStyle = DimStyleId.IsValid ? transaction.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord : null;
+				if (dimStyle != null)
+					rt.AddOrSetAtt(CONST_ATT_DIMSTYLE, dimStyle.Name);
 			});
 			return rt;
 		}

@@ -147,14 +147,14 @@ namespace ArsenalCoreACAD.Geometrics
             {
                 var pt = new Point2d(lstPt[i].X, lstPt[i].Y);
 
-                var tol = 0d;
+                var bulge = 0d;
 
                 if (i <= lastIndex)
                 {
-                    tol = lstBulges[i];
+                    bulge = lstBulges[i];
                 }
 
-                lstVertices.Add(new ArseVertex(pt, tol));
+                lstVertices.Add(new ArseVertex(pt, bulge));
             }
 
             // An empty point list leaves one empty loop and adds no closing vertex.

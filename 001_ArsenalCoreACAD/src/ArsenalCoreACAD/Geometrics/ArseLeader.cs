@@ -38,10 +38,10 @@ namespace ArsenalCoreACAD.Geometrics
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
-                DBDictionary m_DBDictionary = (DBDictionary)_Tr.GetObject(db.MLeaderStyleDictionaryId, OpenMode.ForRead);
-                if (m_DBDictionary.Contains(Config.CONST_LEADERSTYLENAME))
+                DBDictionary leaderStyles = (DBDictionary)_Tr.GetObject(db.MLeaderStyleDictionaryId, OpenMode.ForRead);
+                if (leaderStyles.Contains(Config.CONST_LEADERSTYLENAME))
                 {
-                    this.LeaderStyleId = m_DBDictionary.GetAt(Config.CONST_LEADERSTYLENAME);
+                    this.LeaderStyleId = leaderStyles.GetAt(Config.CONST_LEADERSTYLENAME);
                 }
             });
         }
@@ -66,10 +66,10 @@ namespace ArsenalCoreACAD.Geometrics
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
-                DBDictionary m_DBDictionary = (DBDictionary)_Tr.GetObject(db.MLeaderStyleDictionaryId, OpenMode.ForRead);
-                if (m_DBDictionary.Contains(leaderStyleName))
+                DBDictionary leaderStyles = (DBDictionary)_Tr.GetObject(db.MLeaderStyleDictionaryId, OpenMode.ForRead);
+                if (leaderStyles.Contains(leaderStyleName))
                 {
-                    this.LeaderStyleId = m_DBDictionary.GetAt(leaderStyleName);
+                    this.LeaderStyleId = leaderStyles.GetAt(leaderStyleName);
                 }
             });
         }

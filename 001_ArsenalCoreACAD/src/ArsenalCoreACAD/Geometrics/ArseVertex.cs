@@ -90,17 +90,17 @@ namespace ArsenalCoreACAD.Geometrics
 
                 // The transformed X and Y axes are compared to decide whether the transform
                 // mirrors, which reverses arc direction.
-                Vector3d UP = Vector3d.XAxis;
-                Vector3d vLeft = Vector3d.YAxis;
+                Vector3d xAxis = Vector3d.XAxis;
+                Vector3d yAxis = Vector3d.YAxis;
 
-                UP = UP.TransformBy(transform);
-                vLeft = vLeft.TransformBy(transform);
+                xAxis = xAxis.TransformBy(transform);
+                yAxis = yAxis.TransformBy(transform);
 
-                Vector3d bulgeLan = UP.GetPerpendicularVector();
-                double angleBetweenBulge = bulgeLan.GetAngleTo(vLeft);
+                Vector3d xPerp = xAxis.GetPerpendicularVector();
+                double angleBetweenBulge = xPerp.GetAngleTo(yAxis);
 
-                Vector3d VLeftPlan = vLeft.GetPerpendicularVector();
-                double angleBetweenLeft = VLeftPlan.GetAngleTo(UP);
+                Vector3d yPerp = yAxis.GetPerpendicularVector();
+                double angleBetweenLeft = yPerp.GetAngleTo(xAxis);
 
                 // When either test signals a reversal, the bulge changes sign so the arc keeps
                 // bending the same way on screen after the transform.

@@ -152,7 +152,7 @@ public class CustonGrip : Autodesk.AutoCAD.DatabaseServices.GripData
         worldDraw.SubEntityTraits.FillType = FillType.FillAlways;
         // The current color is saved and restored after drawing so later geometry is not drawn in
         // the grip color.
-        short a = worldDraw.SubEntityTraits.Color;
+        short lastColor = worldDraw.SubEntityTraits.Color;
 
         if (Color != 0)
         {
@@ -161,7 +161,7 @@ public class CustonGrip : Autodesk.AutoCAD.DatabaseServices.GripData
 
         worldDraw.Geometry.Polygon(pnts);
 
-        worldDraw.SubEntityTraits.Color = a;
+        worldDraw.SubEntityTraits.Color = lastColor;
 
         // True tells the host the grip was drawn here and needs no default marker.
         return true;

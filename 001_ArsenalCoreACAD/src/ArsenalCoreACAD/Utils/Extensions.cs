@@ -50,8 +50,8 @@ namespace ArsenalCoreACAD.Utils
             // The angle is measured from X, and the negative Y test puts the result in the 0 to
             // 2π range.
             double angle = vecNorm.GetAngleTo(Vector3d.XAxis);
-            var perpVec = vecNorm.GetAngleTo(-Vector3d.YAxis);
-            if (perpVec > Math.PI / 2) angle = 2*Math.PI - angle;
+            var perpAngle = vecNorm.GetAngleTo(-Vector3d.YAxis);
+            if (perpAngle > Math.PI / 2) angle = 2*Math.PI - angle;
             return angle;
         }
 
@@ -67,8 +67,8 @@ namespace ArsenalCoreACAD.Utils
             // Measured against the reference vector turned a quarter clockwise, as the overload
             // above uses -Y for X (GetPerpendicularVector turns it counter-clockwise in the XY
             // plane).
-            var perpVec = vecNorm.GetAngleTo(-vecRef.GetPerpendicularVector());
-            if (perpVec > Math.PI / 2) angle = 2 * Math.PI - angle;
+            var perpAngle = vecNorm.GetAngleTo(-vecRef.GetPerpendicularVector());
+            if (perpAngle > Math.PI / 2) angle = 2 * Math.PI - angle;
             return angle;
         }
 

@@ -44,16 +44,16 @@ namespace ArsenalCoreACAD.Utils
                 // Entities passed to this callback are appended to the current space and
                 // registered with the transaction; their new ids are what Open returns. Null or
                 // empty lists add nothing.
-                Action<List<Entity>> retAction = _ =>
+                Action<List<Entity>> retAction = entities =>
                 {
-                    if (_ is not null && _.Count > 0)
+                    if (entities is not null && entities.Count > 0)
                     {
                         BlockTable bt = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForRead);
                         // The current space is opened for write only when there is something to
                         // append.
                         BlockTableRecord btr = trans.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
 
-                        foreach (Entity x in _)
+                        foreach (Entity x in entities)
                         {
                             btr.AppendEntity(x);
                             trans.AddNewlyCreatedDBObject(x, true);

@@ -143,10 +143,10 @@ namespace Arsenal.Core.Utils
 
             // The vector runs from the view centre to ptCAD.
             Vector3d vec = ptCAD - ((Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.E())).TransformBy(doc.Editor.CurrentUserCoordinateSystem);
-            var screenCenter = (Point2d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.F());
+            var screenSize = (Point2d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ba.bo.F());
             // Half of each screen size component is the screen centre, and the scaled offset is
             // added to it. Z is always 0.
-            return new Point3d(screenCenter.X / 2, screenCenter.Y / 2, 0).Add(vec.X * scrFactor, vec.Y * scrFactor, 0);
+            return new Point3d(screenSize.X / 2, screenSize.Y / 2, 0).Add(vec.X * scrFactor, vec.Y * scrFactor, 0);
         }
         /// <summary>
         /// Plots a window of doc's layout to a file at path using plotConfig. Errors are shown in a
