@@ -30,9 +30,9 @@ namespace PrideVex.Properties
       {
         get
         {
-          if (ResourceStrings.resourceMan == null)
-            ResourceStrings.resourceMan = new System.Resources.ResourceManager("A.A", typeof (ResourceStrings).Assembly);
-          return ResourceStrings.resourceMan;
+          if (resourceMan == null)
+            resourceMan = new System.Resources.ResourceManager("A.A", typeof (ResourceStrings).Assembly);
+          return resourceMan;
         }
       }
 
@@ -43,8 +43,8 @@ namespace PrideVex.Properties
       [EditorBrowsable(EditorBrowsableState.Advanced)]
       internal static CultureInfo Culture
       {
-        get => ResourceStrings.resourceCulture;
-        set => ResourceStrings.resourceCulture = value;
+        get => resourceCulture;
+        set => resourceCulture = value;
       }
 
       /// <summary>
@@ -52,7 +52,7 @@ namespace PrideVex.Properties
       /// </summary>
       internal static Bitmap BitmapOne()
       {
-        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.A(), ResourceStrings.resourceCulture);
+        return (Bitmap) ResourceManager.GetObject(ba.bo.A(), resourceCulture);
       }
 
       /// <summary>
@@ -60,7 +60,7 @@ namespace PrideVex.Properties
       /// </summary>
       internal static Bitmap BitmapTwo()
       {
-        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.a(), ResourceStrings.resourceCulture);
+        return (Bitmap) ResourceManager.GetObject(ba.bo.a(), resourceCulture);
       }
 
       /// <summary>
@@ -68,7 +68,7 @@ namespace PrideVex.Properties
       /// </summary>
       internal static Bitmap BitmapThree()
       {
-        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.B(), ResourceStrings.resourceCulture);
+        return (Bitmap) ResourceManager.GetObject(ba.bo.B(), resourceCulture);
       }
 
       /// <summary>
@@ -76,7 +76,7 @@ namespace PrideVex.Properties
       /// </summary>
       internal static Bitmap BitmapFour()
       {
-        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.b(), ResourceStrings.resourceCulture);
+        return (Bitmap) ResourceManager.GetObject(ba.bo.b(), resourceCulture);
       }
 
       /// <summary>
@@ -84,7 +84,7 @@ namespace PrideVex.Properties
       /// </summary>
       internal static Bitmap BitmapFive()
       {
-        return (Bitmap) ResourceStrings.ResourceManager.GetObject(ba.bo.C(), ResourceStrings.resourceCulture);
+        return (Bitmap) ResourceManager.GetObject(ba.bo.C(), resourceCulture);
       }
     }
 }

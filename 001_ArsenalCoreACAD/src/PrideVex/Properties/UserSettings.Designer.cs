@@ -7,8 +7,8 @@ namespace PrideVex.Properties
   [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.2.0.0")]
     internal sealed class UserSettings : ApplicationSettingsBase
     {
-      private static UserSettings defaultInstance = (UserSettings) SettingsBase.Synchronized((SettingsBase) new UserSettings());
+      private static UserSettings defaultInstance = (UserSettings) SettingsBase.Synchronized(new UserSettings());
 
-      public static UserSettings Default() => UserSettings.defaultInstance;
+      public static UserSettings Default() => defaultInstance;
     }
 }
