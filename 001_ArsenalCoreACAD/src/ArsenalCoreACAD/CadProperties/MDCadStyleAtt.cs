@@ -154,8 +154,8 @@ namespace ArsenalCoreACAD.CadProperties
                     {
                         foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId item in (Autodesk.AutoCAD.DatabaseServices.TextStyleTable)tr.GetObject(db.TextStyleTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead))
                         {
-                            Autodesk.AutoCAD.DatabaseServices.TextStyleTableRecord lt = tr.GetObject(item, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.TextStyleTableRecord;
-                            lstTextStyle.Add(lt.Name);
+                            Autodesk.AutoCAD.DatabaseServices.TextStyleTableRecord ts = tr.GetObject(item, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.TextStyleTableRecord;
+                            lstTextStyle.Add(ts.Name);
                         }
                     });
                     result = new VMEasyDataComboBox(Name, lstTextStyle, -1)
@@ -170,8 +170,8 @@ namespace ArsenalCoreACAD.CadProperties
                     {
                         foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId item in (Autodesk.AutoCAD.DatabaseServices.LayerTable)tr.GetObject(db.LayerTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead))
                         {
-                            Autodesk.AutoCAD.DatabaseServices.LayerTableRecord lt = tr.GetObject(item, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
-                            lstLayer.Add(lt.Name);
+                            Autodesk.AutoCAD.DatabaseServices.LayerTableRecord layer = tr.GetObject(item, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
+                            lstLayer.Add(layer.Name);
                         }
                     });
                     // A saved layer name that does not exist in this drawing is appended to the
@@ -190,15 +190,13 @@ namespace ArsenalCoreACAD.CadProperties
                     {
                         PressButtom = () =>
                         {
-                            string val;
                             // Value is passed as the pattern shown first in the hatch palette; the
                             // chosen pattern name comes back through an unmanaged buffer that is
                             // read as a string only when the dialog returns true.
                             bool selected = acedHatchPalletteDialog(Value, true, out IntPtr bufferOut);
                             if (selected)
                             {
-                                val = Marshal.PtrToStringAuto(bufferOut);
-                                Value = val;
+                                Value = Marshal.PtrToStringAuto(bufferOut);
                                 ((NotifyPropertyChangedBase)result).FirePropertyChanged(nameof(Value));
                             }
                             return null;

@@ -355,14 +355,14 @@ namespace ArsenalCoreACAD.Geometrics
                     var lstBulges = new DoubleCollection(LstVertex.ConvertAll(f => f.Bulge).ToArray());
                     // The elevation comes from the first vertex's Z. Z values of the other
                     // vertices are not used for the plane.
-                    var cl = new Polyline2d(Poly2dType.SimplePoly, lstPt3D, LstVertex.First().Pt3d.Z, Closed, StartWidth, EndWidth, lstBulges);
-                    cl.ColorIndex = Color;
-                    cl.Layer = GetValidLayer();
+                    var polyline = new Polyline2d(Poly2dType.SimplePoly, lstPt3D, LstVertex.First().Pt3d.Z, Closed, StartWidth, EndWidth, lstBulges);
+                    polyline.ColorIndex = Color;
+                    polyline.Layer = GetValidLayer();
                     if (LineTypeScale > 0)
-                        cl.LinetypeScale = LineTypeScale;
+                        polyline.LinetypeScale = LineTypeScale;
                     if (LineType.IsValid)
-                        cl.LinetypeId = LineType;
-                    result.Add(cl);
+                        polyline.LinetypeId = LineType;
+                    result.Add(polyline);
                 }
             }
             return result;
