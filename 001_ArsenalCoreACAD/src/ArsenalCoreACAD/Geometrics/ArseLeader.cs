@@ -54,11 +54,11 @@ namespace ArsenalCoreACAD.Geometrics
         public ArseLeader(Arsenal.Utils.DNA.DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             base.SetByDNA(dna);
-            this.TextValue = dna.GetAtt<string>(ArseLeader.CONST_ATT_TEXTVALUE, null);
-            this.TextHeight = dna.GetAtt<double>(ArseLeader.CONST_ATT_TEXTHEIGHT, 0);
-            this.StartPt = dna.GetAtt<Point3d>(ArseLeader.CONST_ATT_STARTPT, default(Point3d));
-            this.TextPt = dna.GetAtt<Point3d>(ArseLeader.CONST_ATT_TEXTPT, default(Point3d));
-            string leaderStyleName = dna.GetAtt<string>(ArseLeader.CONST_ATT_MLEADERSTYLE, null);
+            this.TextValue = dna.GetAtt<string>(CONST_ATT_TEXTVALUE, null);
+            this.TextHeight = dna.GetAtt<double>(CONST_ATT_TEXTHEIGHT, 0);
+            this.StartPt = dna.GetAtt<Point3d>(CONST_ATT_STARTPT, default(Point3d));
+            this.TextPt = dna.GetAtt<Point3d>(CONST_ATT_TEXTPT, default(Point3d));
+            string leaderStyleName = dna.GetAtt<string>(CONST_ATT_MLEADERSTYLE, null);
             if (string.IsNullOrEmpty(leaderStyleName))
             {
                 leaderStyleName = Config.CONST_LEADERSTYLENAME;
@@ -81,19 +81,19 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public DNACadData GetDNA()
         {
-            DNACadData dna = base.GetDNA(ArseLeader.CONST_CLASS);
+            DNACadData dna = base.GetDNA(CONST_CLASS);
 
-            dna.AddOrSetAtt<string>(ArseLeader.CONST_ATT_TEXTVALUE, this.TextValue);
-            dna.AddOrSetAtt<double>(ArseLeader.CONST_ATT_TEXTHEIGHT, this.TextHeight);
-            dna.AddOrSetAtt<Point3d>(ArseLeader.CONST_ATT_STARTPT, this.StartPt);
-            dna.AddOrSetAtt<Point3d>(ArseLeader.CONST_ATT_TEXTPT, this.TextPt);
+            dna.AddOrSetAtt<string>(CONST_ATT_TEXTVALUE, this.TextValue);
+            dna.AddOrSetAtt<double>(CONST_ATT_TEXTHEIGHT, this.TextHeight);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_STARTPT, this.StartPt);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_TEXTPT, this.TextPt);
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
                 MLeaderStyle leaderStyle = this.LeaderStyleId.IsValid ? _Tr.GetObject(this.LeaderStyleId, OpenMode.ForRead) as MLeaderStyle : null;
                 if (leaderStyle != null)
                 {
-                    dna.AddOrSetAtt<string>(ArseLeader.CONST_ATT_MLEADERSTYLE, leaderStyle.Name);
+                    dna.AddOrSetAtt<string>(CONST_ATT_MLEADERSTYLE, leaderStyle.Name);
                 }
             });
 

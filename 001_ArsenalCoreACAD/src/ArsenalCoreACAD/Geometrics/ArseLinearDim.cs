@@ -62,15 +62,15 @@ namespace ArsenalCoreACAD.Geometrics
         public ArseLinearDim(Arsenal.Utils.DNA.DNACadData dna) : base(dna.GetAtt(CONST_ATT_PROPERTYID, (string)null))
         {
             base.SetByDNA(dna);
-            this.TextValue = dna.GetAtt<string>(ArseLinearDim.CONST_ATT_TEXTVALUE, null);
-            this.StartPt = dna.GetAtt<Point3d>(ArseLinearDim.CONST_ATT_STARTPT, default(Point3d));
-            this.EndPt = dna.GetAtt<Point3d>(ArseLinearDim.CONST_ATT_ENDPT, default(Point3d));
-            this.LinePt = dna.GetAtt<Point3d>(ArseLinearDim.CONST_ATT_LINEPT, default(Point3d));
+            this.TextValue = dna.GetAtt<string>(CONST_ATT_TEXTVALUE, null);
+            this.StartPt = dna.GetAtt<Point3d>(CONST_ATT_STARTPT, default(Point3d));
+            this.EndPt = dna.GetAtt<Point3d>(CONST_ATT_ENDPT, default(Point3d));
+            this.LinePt = dna.GetAtt<Point3d>(CONST_ATT_LINEPT, default(Point3d));
 
-            this.UseTextPosition = dna.GetAtt<bool>(ArseLinearDim.CONST_ATT_USETEXTPOSITION, false);
-            this.TextPosition = dna.GetAtt<Point3d>(ArseLinearDim.CONST_ATT_TEXTPOSITION, default(Point3d));
+            this.UseTextPosition = dna.GetAtt<bool>(CONST_ATT_USETEXTPOSITION, false);
+            this.TextPosition = dna.GetAtt<Point3d>(CONST_ATT_TEXTPOSITION, default(Point3d));
 
-            string dimstyleName = dna.GetAtt<string>(ArseLinearDim.CONST_ATT_DIMSTYLE, null);
+            string dimstyleName = dna.GetAtt<string>(CONST_ATT_DIMSTYLE, null);
             if (string.IsNullOrEmpty(dimstyleName) == false)
             {
                 MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
@@ -91,22 +91,22 @@ namespace ArsenalCoreACAD.Geometrics
         /// </summary>
         public DNACadData GetDNA()
         {
-            DNACadData dna = base.GetDNA(ArseLinearDim.CONST_CLASS);
+            DNACadData dna = base.GetDNA(CONST_CLASS);
 
-            dna.AddOrSetAtt<string>(ArseLinearDim.CONST_ATT_TEXTVALUE, this.TextValue);
-            dna.AddOrSetAtt<Point3d>(ArseLinearDim.CONST_ATT_STARTPT, this.StartPt);
-            dna.AddOrSetAtt<Point3d>(ArseLinearDim.CONST_ATT_ENDPT, this.EndPt);
-            dna.AddOrSetAtt<Point3d>(ArseLinearDim.CONST_ATT_LINEPT, this.LinePt);
+            dna.AddOrSetAtt<string>(CONST_ATT_TEXTVALUE, this.TextValue);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_STARTPT, this.StartPt);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_ENDPT, this.EndPt);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_LINEPT, this.LinePt);
 
-            dna.AddOrSetAtt<bool>(ArseLinearDim.CONST_ATT_USETEXTPOSITION, this.UseTextPosition);
-            dna.AddOrSetAtt<Point3d>(ArseLinearDim.CONST_ATT_TEXTPOSITION, this.TextPosition);
+            dna.AddOrSetAtt<bool>(CONST_ATT_USETEXTPOSITION, this.UseTextPosition);
+            dna.AddOrSetAtt<Point3d>(CONST_ATT_TEXTPOSITION, this.TextPosition);
 
             MGDTransaction.Open((_Doc, _Ed, db, _Tr, andThen) =>
             {
                 DimStyleTableRecord tableRecord = DimStyleId.IsValid ? _Tr.GetObject(DimStyleId, OpenMode.ForRead) as DimStyleTableRecord : null;
                 if (tableRecord != null)
                 {
-                    dna.AddOrSetAtt<string>(ArseLinearDim.CONST_ATT_DIMSTYLE, tableRecord.Name);
+                    dna.AddOrSetAtt<string>(CONST_ATT_DIMSTYLE, tableRecord.Name);
                 }
             });
 
