@@ -27,10 +27,10 @@ namespace ArsenalCoreACAD.CadProperties
 
         void SetColorMethod()
         {
-            Autodesk.AutoCAD.Windows.ColorDialog _autoCADDialog = new Autodesk.AutoCAD.Windows.ColorDialog();
-            if (_autoCADDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            Autodesk.AutoCAD.Windows.ColorDialog colorDialog = new Autodesk.AutoCAD.Windows.ColorDialog();
+            if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                CadColor = _autoCADDialog.Color;
+                CadColor = colorDialog.Color;
                 // Assigning CadColor already raises a change for Value, but the brush and the name
                 // are derived from it, so they are raised separately.
                 FirePropertyChanged(nameof(ColorBrush));

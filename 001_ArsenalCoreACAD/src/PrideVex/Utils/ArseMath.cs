@@ -166,7 +166,7 @@ namespace PrideVex.Utils
                 // The point must lie between StartPt and EndPt. The tolerance is 1E-06 in drawing
                 // units.
                 double distance = this.StartPt.GetDistance(pt);
-                return distance <= this.Length + 1E-06 && pt.GetDistance(PointCalc(this.StartPt, this.EndPt, distance)) < 1E-06;
+                return distance <= this.Length + Constants.FUZZ && pt.GetDistance(PointCalc(this.StartPt, this.EndPt, distance)) < Constants.FUZZ;
             }
 
             public bool IntersectWith(MathSegment seg, out Point ptResult)

@@ -227,7 +227,7 @@ namespace Arsenal.Utils.DNA
 					if (exDic.Contains(dicName)) exDic.Remove(dicName);
 				}
 
-				DNAExtensionDictionary.UnsetRegAppNameOnObject(dbObj);
+				UnsetRegAppNameOnObject(dbObj);
 			}, null, true, false);
 		}
 
