@@ -26,8 +26,8 @@ namespace Zennetro.Service
             {
                 if (Controller._vmSlide?.Context != null)
                 {
-                    var cotnextCAD = Controller._vmSlide.Context as VMContextCAD;
-                    if (cotnextCAD?.CADMGR != null)
+                    var contextCAD = Controller._vmSlide.Context as VMContextCAD;
+                    if (contextCAD?.CADMGR != null)
                     {
                         // Transient events are muted while the database is changed so the edits
                         // below are not fed back into the transient list, and unmuted even if
@@ -40,7 +40,7 @@ namespace Zennetro.Service
                                 var modelSpace = t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
                                 // Keys are copied first because the loop writes back into the same
                                 // dictionary.
-                                var lstObjs = cotnextCAD.CADMGR.LstObjTransiente.Keys.ToList();
+                                var lstObjs = contextCAD.CADMGR.LstObjTransiente.Keys.ToList();
                                 foreach (var objES in lstObjs)
                                 {
                               
@@ -60,7 +60,7 @@ namespace Zennetro.Service
                                         // into the current space and their new id is recorded.
                                         modelSpace.AppendEntity(objES as Entity);
                                         t.AddNewlyCreatedDBObject(objES, true);
-                                        cotnextCAD.CADMGR.LstObjTransiente[objES as Entity] = objES.Id;
+                                        contextCAD.CADMGR.LstObjTransiente[objES as Entity] = objES.Id;
                                     }
                                 }
                             }, null, true, true);
@@ -117,12 +117,12 @@ namespace Zennetro.Service
         [CommandMethod("ndsettings")]
         public static void cmdNdSettings()
         {
-            VISettings newSettings = new VISettings();
+            VISettings settingsView = new VISettings();
             // Edits a clone so cancelling the dialog leaves the live settings untouched.
             VMSettings vmSettings = new VMSettings(Controller.SettingsLocal.Clone());
-            newSettings.DataContext = vmSettings;
-            Controller.SetDefaultWindowsOwner(newSettings);
-            if (Controller.ShowDialog(newSettings) == true)
+            settingsView.DataContext = vmSettings;
+            Controller.SetDefaultWindowsOwner(settingsView);
+            if (Controller.ShowDialog(settingsView) == true)
             {
                 vmSettings.ApplyUserChanges();
             }
@@ -149,15 +149,15 @@ namespace Zennetro.Service
         [CommandMethod("ndAbout")]
         public static void CmdSobre()
         {
-            Zennetro.Initialize.SplashScreen ss = new Zennetro.Initialize.SplashScreen(true);
+            Zennetro.Initialize.SplashScreen splash = new Zennetro.Initialize.SplashScreen(true);
             // Modeless on the desktop; inside the host it is shown as a modal window.
             if (Controller.IsDesktop)
             {
-                ss.Show();
+                splash.Show();
             }
             else
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(ss);
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(splash);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Zennetro.Service
         static XUnit heightPDF = XUnit.FromMillimeter(10);
         static XUnit separatorHeight = XUnit.FromMillimeter(10);
         static XColor oxlightblue = new XColor
-        { R = (byte)115, G = (byte)197, B = (byte)255 };
+        { R = 115, G = 197, B = 255 };
 
         /// <summary>
         /// Bitmap cache keyed by resource name. It is shared across exports, so each header or
@@ -68,7 +68,7 @@ namespace Zennetro.Service
 
                 // Usable bottom edge of the page: page height minus the top margin and the bottom
                 // separator (10 mm + 10 mm).
-                XUnit maxHeight = (XUnit)(page.Height - (heightPDF + separatorHeight));
+                XUnit maxHeight = page.Height - (heightPDF + separatorHeight);
 
                 int countSubscene = 0;
 
@@ -156,7 +156,7 @@ namespace Zennetro.Service
                     #endregion
 
                     // desenhar a linha lateral
-                    DrawSideLine(ref gfx, (double)y1, (double)atualHeight);
+                    DrawSideLine(ref gfx, y1, atualHeight);
 
                     countSubscene++;
                     // Cancel is checked after each note. On cancel the method returns before the
@@ -206,9 +206,9 @@ namespace Zennetro.Service
         /// </summary>
         public static void DrawSideLine(ref XGraphics gfx,double y1,double y2)
         {
-            XUnit lineHeight = XUnit.FromMillimeter(16);
+            XUnit lineX = XUnit.FromMillimeter(16);
             var pen = new XPen(XColor.FromArgb(115, 197, 255), 8);
-            gfx.DrawLine(pen, lineHeight, y1, lineHeight, y2);
+            gfx.DrawLine(pen, lineX, y1, lineX, y2);
         }
         #endregion
 
@@ -242,9 +242,9 @@ namespace Zennetro.Service
         /// <summary>
         /// Draws a cached bitmap at (x, y), scaled down by divider. Example: a 800x200 image with
         /// divider 8 is drawn at 100x50 pt. The header image comes from ImageProvider, and others
-        /// come from resources at resIcon.
+        /// come from resources at size.
         /// </summary>
-        private static void AdicionarImagemPDF(string btIcon, int resIcon, double divider, double x, double y, XGraphics gfx)
+        private static void AdicionarImagemPDF(string btIcon, int size, double divider, double x, double y, XGraphics gfx)
         {
             System.Drawing.Bitmap img = null;
             if (DictImages.ContainsKey(btIcon))
@@ -259,7 +259,7 @@ namespace Zennetro.Service
                 }
                 else
                 {
-                    img = Arsenal.Core.Utils.GenericUtils.GetBitmapFromRD(btIcon, resIcon);
+                    img = Arsenal.Core.Utils.GenericUtils.GetBitmapFromRD(btIcon, size);
                 }
                 DictImages.Add(btIcon, img);
             }
@@ -304,11 +304,11 @@ namespace Zennetro.Service
                 gfx.DrawLine(penHighDown, anchorX.Point, atualHeight.Point + height + rectangleHigh * 2.1, anchorX.Point + width, atualHeight.Point + height + rectangleHigh * 2.1);
 
                 fontFilePath = new XFont(StringTable.D_Verdana, 4);
-                string modelName = cadMark.GetSlideScript();
-                gfx.DrawString(modelName, fontFilePath, XBrushes.White, anchorX.Point + 2, atualHeight.Point + height + rectangleHigh * 1.5, centerFormatFilePath);
+                string script = cadMark.GetSlideScript();
+                gfx.DrawString(script, fontFilePath, XBrushes.White, anchorX.Point + 2, atualHeight.Point + height + rectangleHigh * 1.5, centerFormatFilePath);
 
                 // The cursor moves past the image and both bars: height + 8 + 5 pt.
-                atualHeight = (XUnit)(atualHeight + height + rectangleItemSize + rectangleHigh);
+                atualHeight = atualHeight + height + rectangleItemSize + rectangleHigh;
             }
             else
             {
@@ -431,13 +431,13 @@ namespace Zennetro.Service
                 gfx.DrawString(note.UserName, font, XBrushes.Black, appendTextX.Point, yPosition.Point, appendTextFormat);
 
                 font = new XFont(StringTable.D_Verdana, 6, XFontStyle.Bold);
-                XUnit yDate = XUnit.FromMillimeter(40);
+                XUnit dateX = XUnit.FromMillimeter(40);
                 // The date's x position is estimated at 40 mm plus 8 pt per name character, so
                 // that it sits after the user name.
-                yDate += note.UserName.Length * 8;
+                dateX += note.UserName.Length * 8;
 
                 yPosition += XUnit.FromMillimeter(1.5);
-                gfx.DrawString(note.LastChange, font, XBrushes.Gray, yDate.Point, yPosition.Point, appendTextFormat);
+                gfx.DrawString(note.LastChange, font, XBrushes.Gray, dateX.Point, yPosition.Point, appendTextFormat);
 
 
                 yPosition += XUnit.FromMillimeter(5);

@@ -51,12 +51,12 @@ namespace Zennetro.Service.NAudio
 
             return null;
         }
-        public int GetMicIndex(string NameofMic)
+        public int GetMicIndex(string micName)
         {
             for (int i = 0; i < WaveIn.DeviceCount; i++)
             {
                 var capabilities = WaveIn.GetCapabilities(i);
-                if (capabilities.ProductName == NameofMic)
+                if (capabilities.ProductName == micName)
                 {
                     MicDefaultIndex = i;
                     break;
