@@ -199,26 +199,26 @@ namespace Zennetro.Initialize
         /// </summary>
         public static void ATButtons(RibbonTab ribTab, RibbonPanelSource pSource)
         {
-            RibbonRowPanel _sp = new RibbonRowPanel();
-            pSource.Items.Add(_sp);
+            RibbonRowPanel rowPanel = new RibbonRowPanel();
+            pSource.Items.Add(rowPanel);
 
             //Settings Button
             RibbonButton btOption =
                 BindButton(null, fa.cf().GetImageFromRD(16), fa.Dq());
             btOption.ToolTip = BindToolTip(fa.DR(), fa.Dr(),
                     fa.Dq(), fa.cf().GetBitmapFromRD(100));
-                _sp.Items.Add(btOption);
+                rowPanel.Items.Add(btOption);
 
-            _sp.Items.Add(new RibbonRowBreak());
+            rowPanel.Items.Add(new RibbonRowBreak());
 
             //Quiz Button
             RibbonButton btQuiz =
                 BindButton(null, fa.DS().GetImageFromRD(16), fa.Ds());
             btQuiz.ToolTip = BindToolTip(fa.DT(), fa.Dt(),
                     fa.Ds(), fa.DS().GetBitmapFromRD(100));
-            _sp.Items.Add(btQuiz);
+            rowPanel.Items.Add(btQuiz);
 
-            _sp.Items.Add(new RibbonRowBreak());
+            rowPanel.Items.Add(new RibbonRowBreak());
 
             //Share Button
             RibbonButton btShare =
@@ -227,7 +227,7 @@ namespace Zennetro.Initialize
             btShare.ToolTip = BindToolTip(fa.DV(), fa.Dv(), fa.Du(),  
                 fa.CS().GetBitmapFromRD(100));
 
-            _sp.Items.Add(btShare);
+            rowPanel.Items.Add(btShare);
 
 
         }
@@ -285,13 +285,13 @@ namespace Zennetro.Initialize
 
             public void Execute(object parameter)
             {
-                RibbonButton but = parameter as RibbonButton;
+                RibbonButton button = parameter as RibbonButton;
                 // The ribbon passes the clicked item; any other parameter is ignored.
-                if (but == null)
+                if (button == null)
                     return;
                 // Runs in the active document with activate true, wrapUpInactiveDoc false and echo
                 // true.
-                AcMulDoc.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute((string)(but).CommandParameter, true, false, true);
+                AcMulDoc.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute((string)button.CommandParameter, true, false, true);
             }
         }
 
