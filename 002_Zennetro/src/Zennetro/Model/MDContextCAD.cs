@@ -76,7 +76,7 @@ namespace Zennetro.Model
 
         public void AddInDb()
         {
-            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, "Blocks", BlcokId, FileBlockPath);
+            CRUD.AddFile(NoteParent.Notebook.DBTempConnection, MDNotebook.BlocksTable, BlcokId, FileBlockPath);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Zennetro.Model
         /// </summary>
         public override void DeleteFromDb()
         {
-            CRUD.DeleteFile(NoteParent.Notebook.DBTempConnection, "Blocks", BlcokId);
+            CRUD.DeleteFile(NoteParent.Notebook.DBTempConnection, MDNotebook.BlocksTable, BlcokId);
             if(File.Exists(FileBlockPath))
                 File.Delete(FileBlockPath);
         }
@@ -104,8 +104,8 @@ namespace Zennetro.Model
             }
             else
             {
-                CRUD.DownloadFile(NoteParent.Notebook.DBTempConnection, "Blocks", BlcokId, obj.FileBlockPath);
-                CRUD.AddFile(NoteParent.Notebook.DBTempConnection, "Blocks", obj.BlcokId.ToString(), obj.FileBlockPath);
+                CRUD.DownloadFile(NoteParent.Notebook.DBTempConnection, MDNotebook.BlocksTable, BlcokId, obj.FileBlockPath);
+                CRUD.AddFile(NoteParent.Notebook.DBTempConnection, MDNotebook.BlocksTable, obj.BlcokId, obj.FileBlockPath);
             }
 
             obj.SpaceIdToZoom = SpaceIdToZoom;
@@ -157,7 +157,7 @@ namespace Zennetro.Model
                 // in the block file.
                 using (Database dbToSave = new Database())
                 {
-                    db.Wblock(dbToSave, oic, new Point3d(0, 0, 0), DuplicateRecordCloning.Replace);
+                    db.Wblock(dbToSave, oic, Point3d.Origin, DuplicateRecordCloning.Replace);
                     dbToSave.SaveAs(FileBlockPath, DwgVersion.Current);
                 }
 

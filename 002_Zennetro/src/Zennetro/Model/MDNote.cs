@@ -51,18 +51,18 @@ namespace Zennetro.Model
 
                 // The loop runs over a copy, so removing from notes inside it is allowed. It keeps
                 // only notes whose slide shows the same space of the same drawing file.
-                foreach (MDNote vmnote in notes.ToList())
+                foreach (MDNote note in notes.ToList())
                 {
-                    if (vmnote.Slide != null)
+                    if (note.Slide != null)
                     {
-                        var context = vmnote.Slide.Context as MDContextCAD;
+                        var context = note.Slide.Context as MDContextCAD;
                         if (context.SpaceIdToZoom == thisContext.SpaceIdToZoom &&
                             context.AbsoluteFilePath == thisContext.AbsoluteFilePath)
                         {
                             continue; //ok read the next
                         }
                     }
-                    notes.Remove(vmnote);
+                    notes.Remove(note);
                 }
                 //now get all print able objects
 
@@ -72,11 +72,11 @@ namespace Zennetro.Model
                     foreach (MDCanvasObj mdCanvasObj in mdnote.Slide.LstCanvasObj)
                     {
                         if (mdCanvasObj is MDCanvasImage image &&
-                            (mdCanvasObj as MDCanvasImage).IsBackgroundImg)
+                            image.IsBackgroundImg)
                         {
                             // The clone is marked as non-background so it can be drawn as an
                             // ordinary image over this slide.
-                            MDCanvasImage imageCertified = (mdCanvasObj as MDCanvasImage).Clone(true) as MDCanvasImage;
+                            MDCanvasImage imageCertified = image.Clone(true) as MDCanvasImage;
                             imageCertified.IsBackgroundImg = false;
 
                             double modelWidth = context.SecondPointToZoom.X - context.FirstPointToZoom.X;
