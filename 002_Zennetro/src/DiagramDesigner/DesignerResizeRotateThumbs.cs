@@ -39,8 +39,8 @@ namespace DiagramDesigner
 
     void ResizeThumb_DragStarted(object sender, DragStartedEventArgs e)
     {
-      ContentControl items = DataContext as ContentControl;
-      presenter = VisualTreeHelper.GetParent(items) as ContentPresenter;
+      ContentControl designerItem = DataContext as ContentControl;
+      presenter = VisualTreeHelper.GetParent(designerItem) as ContentPresenter;
       if (presenter == null) return;
       canvas = VisualTreeHelper.GetParent(presenter) as Canvas;
       DependencyObject parent = VisualTreeHelper.GetParent(presenter);
@@ -58,7 +58,7 @@ namespace DiagramDesigner
         AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(canvas);
         if (adornerLayer != null)
         {
-          hintAdorner = new SizeAdorner(items);
+          hintAdorner = new SizeAdorner(designerItem);
           adornerLayer.Add(hintAdorner);
         }
       }
@@ -273,8 +273,8 @@ namespace DiagramDesigner
 
     void RotateThumb_DragStarted(object sender, DragStartedEventArgs e)
     {
-      ContentControl items = DataContext as ContentControl;
-      presenter = VisualTreeHelper.GetParent(items) as ContentPresenter;
+      ContentControl designerItem = DataContext as ContentControl;
+      presenter = VisualTreeHelper.GetParent(designerItem) as ContentPresenter;
       vm = presenter.DataContext as VMCanvasBox;
       if (presenter != null)
       {
@@ -310,8 +310,8 @@ namespace DiagramDesigner
         // never drifts.
         vm.Rotation = rotationAngle + Math.Round(angle, 0);
         vm.FirePropertyChanged(GlobalDim.Rotation);
-        var xx = presenter.RenderTransform as RotateTransform;
-        xx.Angle = rotationAngle + Math.Round(angle, 0);
+        var transform = presenter.RenderTransform as RotateTransform;
+        transform.Angle = rotationAngle + Math.Round(angle, 0);
         presenter.InvalidateMeasure();
       }
     }

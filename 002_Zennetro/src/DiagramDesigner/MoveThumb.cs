@@ -25,7 +25,7 @@ namespace DiagramDesigner
             DragDelta += this.MoveThumb_DragDelta;
             // المانی که انتخاب میشود را در لیست انتخاب می اضافه می کنیم
             this.PreviewMouseLeftButtonUp += MouseUpToSelect;
-            // Right-click reuses the left-click path with shift_pressed set, so right-clicking an
+            // Right-click reuses the left-click path with keepSelection set, so right-clicking an
             // item that is already selected keeps the group selected.
             this.PreviewMouseRightButtonUp += MouseRightUpToSelect;
             Loaded += MoveThumb_Loaded;
@@ -73,7 +73,7 @@ namespace DiagramDesigner
             {
                 // Marks the gesture as a drag, so the mouse-up that ends it keeps this item
                 // selected.
-                shift_pressed = true;
+                keepSelection = true;
                 var v = new Vector(e.HorizontalChange, e.VerticalChange);
                 var m = Matrix.Identity;
                 // Maps the drag from the item's rotated frame to the canvas. At Rotation 90, a
@@ -149,10 +149,10 @@ namespace DiagramDesigner
                 Controller._dlgDrawingStyle.DataContext = Controller._vmCurrentStyle;
         }
 
-        bool shift_pressed;
+        bool keepSelection;
         public void MouseRightUpToSelect(object sender, MouseButtonEventArgs e)
         {
-            shift_pressed = true;
+            keepSelection = true;
             MouseUpToSelect(sender, e);
         }
 
@@ -163,7 +163,7 @@ namespace DiagramDesigner
             if (!Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.RightShift))
             {
 
-                if (!shift_pressed
+                if (!keepSelection
                     || !_lstSelControl.Contains(_CContrl))
                     ClearSelection();
 
@@ -173,7 +173,7 @@ namespace DiagramDesigner
             {
                 // With Shift held and no drag or right-click, clicking a selected item deselects
                 // it, so Shift-click toggles.
-                if (!shift_pressed)
+                if (!keepSelection)
                 {
                     _lstSelControl.Remove(_CContrl);
                     Selector.SetIsSelected(_CContrl, false);
@@ -189,7 +189,7 @@ namespace DiagramDesigner
                 Controller._dlgDrawingStyle.DataContext = Controller._vmCurrentStyle;
 
             // Reset after every mouse-up so the flag covers just one gesture.
-            shift_pressed = false;
+            keepSelection = false;
             // Turns off edit mode on every other canvas object, leaving at most this one editing.
             foreach (var cObj in Controller._vmSlide.LstCanvasObj)
             {
