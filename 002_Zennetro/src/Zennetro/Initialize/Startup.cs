@@ -66,22 +66,22 @@ namespace Zennetro.Initialize
         {
             if (scanProcessed == false)
             {
-                bool showSlidesByDefault = true;
+                bool showWelcome = true;
                
                 // Both conditions must hold to skip the dialog, so a missing settings file brings
                 // the dialog back even if the flag is set in memory.
                 if ((System.IO.File.Exists(Controller.SettingsFilePath)) && Controller.SettingsLocal.WelcomeShown)
                 {
-                    showSlidesByDefault = false;
+                    showWelcome = false;
                 }
                     
 
-                if(showSlidesByDefault == true)
+                if(showWelcome == true)
                 {
 
-                    var drt = VICustomMessage.ShowDialog(fa.DL(), enButtonsOpt.None, fa.CS().GetImageFromRD(190), false, fa.Dl(), fa.DM(), fa.Dm());
+                    var answer = VICustomMessage.ShowDialog(fa.DL(), enButtonsOpt.None, fa.CS().GetImageFromRD(190), false, fa.Dl(), fa.DM(), fa.Dm());
                         
-                    if (drt == enDlgResult.Go)
+                    if (answer == enDlgResult.Go)
                     {
                         if(!Controller.IsDesktop)
                         {
